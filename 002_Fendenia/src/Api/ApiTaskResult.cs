@@ -1,0 +1,10 @@
+using System.Net;
+
+namespace Fendenia.Api
+{
+    public class ApiTaskResult
+    {
+        public HttpStatusCode StatusCode;
+        public object OutputData;
+    }
+}

@@ -1,0 +1,66 @@
+using System.Text;
+
+using Fendenia.Renderers;
+using Fendenia.Utils;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Fendenia.Components
+{
+    /// <summary>
+    /// Web view that shows HtmlString inside a page that links style_fendenia.css and fixes the
+    /// viewport.
+    /// </summary>
+    public class ExtraInfoHtmlView : ExtraInfoWebView
+    {
+        public static readonly BindableProperty HtmlStringProperty =
+            BindableProperty.Create("HtmlString", typeof(string), typeof(ExtraInfoHtmlView), null, BindingMode.OneWay, null, HtmlContentChanged);
+
+
+        public string HtmlString
+        {
+            get => (string)GetValue(HtmlStringProperty);
+            set => SetValue(HtmlStringProperty, value);
+        }
+
+        static void HtmlContentChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var ieyWeb = bindable as ExtraInfoHtmlView;
+
+            if (ieyWeb == null)
+                return;
+            var html = (string)newValue;
+
+            // Null, empty or whitespace-only HTML returns early and leaves the current Source
+            // unchanged.
+            if (string.IsNullOrWhiteSpace(html))
+                return;
+
+            StringBuilder sb = new StringBuilder();
+            sb.Append("<html>");
+            sb.Append("<head>");
+            sb.Append("<link rel=\"stylesheet\" href=\"style_fendenia.css\">");
+            // The viewport pins the scale at 1.0 and turns off user zoom.
+            sb.Append("<meta name='viewport' content='width=device-width, initial-scale=1.0, maximum-scale=1.0, minimum-scale=1.0, user-scalable=no'>");
+            sb.Append("</head>");
+            sb.Append("<body>");
+            sb.Append(html);
+            sb.Append("</body>");
+            sb.Append("</html>");
+
+            var htmlSource = new HtmlWebViewSource();
+
+            // The base URL comes from the platform IBaseUrl service. It is what lets the relative
+            // style_fendenia.css link resolve.
+            htmlSource.BaseUrl = DependencyService.Get<IBaseUrl>().Get();
+            htmlSource.Html = sb.ToString();
+
+            ieyWeb.Source = htmlSource;
+            ieyWeb.BindingContextChanged += (sender, args) =>
+            {
+                htmlSource.BindingContext = htmlSource.BindingContext;
+            };
+        }
+    }
+}
