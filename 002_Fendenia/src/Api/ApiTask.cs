@@ -17,11 +17,11 @@ namespace Fendenia.Api
     public class ApiTask
     {
         private static readonly string TAG = StringUtils.Decrypt("FwUdZyo2IA==");
-        private static readonly string appTypeJson = StringUtils.Decrypt("Fj0TTCkSPBAhEEE0UyoGPCBEGCg=");
-        private static readonly string appTypeProto = StringUtils.Decrypt("Fj0TTCkSPBAhEEQ8BzURPxtVEzlDCTU0IQ==");
-        private static readonly string encTypeGzip= StringUtils.Decrypt("MQ8dQw==");
-        private static readonly string encTypeDefl = StringUtils.Decrypt("MhASXyoxLg==");
-        private static readonly string x_header_name = StringUtils.Decrypt("DC4XDzQNJCExNlAjAAsVIzJQFyE0");
+        private static readonly string appTypeJson = SysConstants.Setting("FENDENIA_API_JSON_TYPE", StringUtils.Decrypt("Fj0TTCkSPBAhEEE0UyoGPCBEGCg="));
+        private static readonly string appTypeProto = SysConstants.Setting("FENDENIA_API_PROTO_TYPE", StringUtils.Decrypt("Fj0TTCkSPBAhEEQ8BzURPxtVEzlDCTU0IQ=="));
+        private static readonly string encTypeGzip= SysConstants.Setting("FENDENIA_API_GZIP", StringUtils.Decrypt("MQ8dQw=="));
+        private static readonly string encTypeDefl = SysConstants.Setting("FENDENIA_API_DEFLATE", StringUtils.Decrypt("MhASXyoxLg=="));
+        private static readonly string x_header_name = SysConstants.Setting("FENDENIA_API_HEADER_NAME", StringUtils.Decrypt("DC4XDzQNJCExNlAjAAsVIzJQFyE0"));
 
         private static readonly int compressBytesThr = 1024;
         private static readonly object cbSyncLock = new object();
@@ -35,9 +35,9 @@ namespace Fendenia.Api
 
         public ApiTask(string endpoint)
         {
-            apiBaseUrl = SysConstants.ApiUrlProtocol + SysConstants.ApiUrl;
+            apiBaseUrl = SysConstants.Setting("FENDENIA_API_URL", SysConstants.ApiUrlProtocol + SysConstants.ApiUrl);
             apiEndpoint = endpoint;
-            appGuid = SysConstants.apiGuid;
+            appGuid = SysConstants.Setting("FENDENIA_API_HEADER_VALUE", SysConstants.apiGuid);
 
             string api = apiBaseUrl + "/" + apiEndpoint;
 

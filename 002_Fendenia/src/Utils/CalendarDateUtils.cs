@@ -230,5 +230,14 @@ namespace Fendenia.Utils
                 return null;
             }
         }
+
+        /// <summary>
+        /// Name of the date's weekday in the app's selected language.
+        /// </summary>
+        public static string TranslateWeekDay(DateTime date)
+        {
+            string lang = Localization.LangUtils.GetSelectedLang() ?? "it";
+            return new System.Globalization.CultureInfo(lang).DateTimeFormat.GetDayName(date.DayOfWeek);
+        }
     }
 }

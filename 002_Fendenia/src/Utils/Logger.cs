@@ -6,7 +6,7 @@ namespace Fendenia.Utils
     public class Logger
     {
         //enumeratore
-        public enum LogSeverity { VERBOSE, DEBUG, INFO, ERROR };
+        public enum LogSeverity { VERBOSE, DEBUG, INFO, ERROR, Critical };
 
         private const string PKG_NAME = "it.qualetor.fendenia";
         

@@ -5,6 +5,15 @@ namespace Fendenia.Utils
 {
     public static class SysConstants
     {
+        /// <summary>
+        /// A connection setting from the environment (FENDENIA_API_*), else the built-in value.
+        /// </summary>
+        public static string Setting(string name, string builtIn)
+        {
+            string value = System.Environment.GetEnvironmentVariable(name);
+            return string.IsNullOrEmpty(value) ? builtIn : value;
+        }
+
         public static string ApiUrlProtocol
         {
             get { return StringUtils.Decrypt("PgEAQzh/ZFY="); }

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Fendenia.Api.Output;
-using Fendenia.Models.Conversion;
 using Fendenia.Models.Db;
 using Fendenia.Utils.Command;
-using Fendenia.Utils.Extensions;
 using Xamarin.Forms;
 
 namespace Fendenia.ViewModel

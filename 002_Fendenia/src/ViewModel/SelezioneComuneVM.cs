@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using Fendenia.Resx;
-using Fendenia.ViewModel.Enum;
 using Xamarin.Forms;
 
 namespace Fendenia.ViewModel {

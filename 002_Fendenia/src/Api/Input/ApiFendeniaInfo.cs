@@ -2,7 +2,6 @@ using System;
 using Fendenia.Utils;
 using Fendenia.Models.Db;
 using Fendenia.Models.Pref;
-using Fendenia.ViewModels;
 using ProtoBuf;
 
 namespace Fendenia.Api.Input

@@ -1,4 +1,3 @@
-using Fendenia.Db;
 using Fendenia.Models.Db;
 using Fendenia.Models.Pref;
 using ProtoBuf;

@@ -201,6 +201,14 @@ namespace Fendenia.Models.Pref {
       Preferences.Set("localization_status", status, "jprfs");
     }
 
+    // Advertising allowed by the connector (showPub)
+    public static bool GetShowAdv() {
+      return Preferences.Get("show_adv", false, "jprfs");
+    }
+    public static void SetShowAdv(bool show) {
+      Preferences.Set("show_adv", show, "jprfs");
+    }
+
     internal static void SetWebviewServicesActivationPage(string webviewServicesActivationPage) {
       Preferences.Set("webviewServicesActivationPage",
           webviewServicesActivationPage, "jprfs");

@@ -1,0 +1,58 @@
+using System.Net;
+using Fendenia.Api;
+using Fendenia.Api.Input;
+using Fendenia.Api.Output;
+using Fendenia.Models.Db;
+using Fendenia.Models.Pref;
+using Fendenia.Utils;
+
+namespace Fendenia.Services
+{
+    /// <summary>
+    /// Downloads the communications newer than the stored row version (getcommunications).
+    /// </summary>
+    public class CommunicationsDownload : IApiCallback
+    {
+        private const string TAG = "CommunicationsDownload";
+
+        private static CommunicationsDownload instance;
+        private static readonly object instanceLock = new object();
+
+        public static CommunicationsDownload GetInstance()
+        {
+            lock (instanceLock)
+            {
+                if (instance == null)
+                {
+                    instance = new CommunicationsDownload();
+                }
+                return instance;
+            }
+        }
+
+        public void Download()
+        {
+            if (RlmMunicipality.GetMunicipality() == null)
+                return;
+            ApiCommunicationsInput input = new ApiCommunicationsInput();
+            input.localMaxRowversion = (ulong)PrefsHelper.GetCommunicationsRowversion();
+            input.Execute<ApiCommunicationsOutput>(this);
+        }
+
+        public void OnApiCallComplete(ApiInput input, HttpStatusCode result, ApiOutput output)
+        {
+            if (result != HttpStatusCode.OK || !(output is ApiCommunicationsOutput comms))
+            {
+                Logger.Log(Logger.LogSeverity.ERROR, TAG, "OnApiCallComplete", "http error : " + result.ToString());
+                return;
+            }
+            if ((ulong)PrefsHelper.GetCommunicationsRowversion() < comms.maxRowversion
+                && RlmCommunication.SaveCommunications(comms.communications))
+            {
+                PrefsHelper.SetCommunicationsRowversion((long)comms.maxRowversion);
+            }
+            PrefsHelper.SetCommunicationsUpdateDate();
+            Messaging.SendMessage("CommunicationsUpdated");
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace Fendenia.Utils.Command
+{
+    /// <summary>
+    /// ICommand running an async method. CanExecute is asked to the given predicate; callers
+    /// refresh it with RaiseCanExecuteChanged when the state it reads changes.
+    /// </summary>
+    public class AsyncCommand : ICommand
+    {
+        private readonly Func<Task> execute;
+        private readonly Func<object, bool> canExecute;
+        private readonly Action<Exception> onException;
+        private readonly bool continueOnCapturedContext;
+
+        public event EventHandler CanExecuteChanged;
+
+        public AsyncCommand(Func<Task> execute, Func<object, bool> canExecute = null,
+            Action<Exception> onException = null, bool continueOnCapturedContext = false)
+        {
+            this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
+            this.canExecute = canExecute;
+            this.onException = onException;
+            this.continueOnCapturedContext = continueOnCapturedContext;
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return canExecute == null || canExecute(parameter);
+        }
+
+        public Task ExecuteAsync()
+        {
+            return execute();
+        }
+
+        public void Execute(object parameter)
+        {
+            ExecuteAsync().SafeFireAndForget(continueOnCapturedContext, onException);
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// AsyncCommand whose method takes the command parameter, converted to T.
+    /// </summary>
+    public class AsyncCommand<T> : ICommand
+    {
+        private readonly Func<T, Task> execute;
+        private readonly Func<object, bool> canExecute;
+        private readonly Action<Exception> onException;
+        private readonly bool continueOnCapturedContext;
+
+        public event EventHandler CanExecuteChanged;
+
+        public AsyncCommand(Func<T, Task> execute, Func<object, bool> canExecute = null,
+            Action<Exception> onException = null, bool continueOnCapturedContext = false)
+        {
+            this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
+            this.canExecute = canExecute;
+            this.onException = onException;
+            this.continueOnCapturedContext = continueOnCapturedContext;
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return canExecute == null || canExecute(parameter);
+        }
+
+        public Task ExecuteAsync(T parameter)
+        {
+            return execute(parameter);
+        }
+
+        public void Execute(object parameter)
+        {
+            T value = parameter is T t ? t : default(T);
+            ExecuteAsync(value).SafeFireAndForget(continueOnCapturedContext, onException);
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public static class TaskExtensions
+    {
+        /// <summary>
+        /// Runs the task without awaiting it; an exception goes to onException (or is logged)
+        /// instead of being lost. Returns the task that observes it.
+        /// </summary>
+        public static Task SafeFireAndForget(this Task task, bool continueOnCapturedContext = false, Action<Exception> onException = null)
+        {
+            return Observe(task, continueOnCapturedContext, onException);
+        }
+
+        private static async Task Observe(Task task, bool continueOnCapturedContext, Action<Exception> onException)
+        {
+            try
+            {
+                await task.ConfigureAwait(continueOnCapturedContext);
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(Logger.LogSeverity.ERROR, "AsyncCommand", "SafeFireAndForget", ex.ToString());
+                onException?.Invoke(ex);
+            }
+        }
+    }
+}

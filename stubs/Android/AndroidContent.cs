@@ -1,0 +1,593 @@
+// Stand-in for Android.Content (+ .PM, .Res), Android.Net, Android.Provider, Android.Media,
+// Android.Locations, Android.Manifest and Android.Icu.Text: contexts, intents and their
+// delivery, resources, URIs, settings. Started activities are recorded for the phone host;
+// broadcasts reach the receivers whose [IntentFilter] or explicit class they name.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using Android.App;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+
+namespace Android.Content
+{
+    public abstract class Context : Java.Lang.Object
+    {
+        public const string NotificationService = "notification";
+        public const string AlarmService = "alarm";
+        public const string LocationService = "location";
+        public const string InputMethodService = "input_method";
+
+        static readonly object s_lock = new object();
+        static readonly Dictionary<string, Java.Lang.Object> s_services = new Dictionary<string, Java.Lang.Object>();
+        static readonly Resources s_resources = new Resources();
+        static readonly ContentResolver s_resolver = new ContentResolver();
+        static readonly List<Intent> s_started = new List<Intent>();
+
+        public virtual Context ApplicationContext => Android.App.Application.Context;
+        public virtual string PackageName => "it.qualetor.fendenia";
+        public virtual Resources Resources => s_resources;
+        public virtual ContentResolver ContentResolver => s_resolver;
+
+        // One instance of each system service per process.
+        public Java.Lang.Object GetSystemService(string name)
+        {
+            lock (s_lock)
+            {
+                if (s_services.TryGetValue(name, out var service))
+                    return service;
+                switch (name)
+                {
+                    case NotificationService: service = new NotificationManager(); break;
+                    case AlarmService: service = new AlarmManager(); break;
+                    case LocationService: service = new Android.Locations.LocationManager(); break;
+                    case InputMethodService: service = new Android.Views.InputMethods.InputMethodManager(); break;
+                    default: return null;
+                }
+                s_services[name] = service;
+                return service;
+            }
+        }
+
+        public Permission CheckSelfPermission(string permission) => Permission.Granted;
+
+        // Recorded for the phone host, which routes it (ActivityStarted) as Android would.
+        public virtual void StartActivity(Intent intent)
+        {
+            if (intent == null)
+                throw new ArgumentNullException(nameof(intent));
+            var copy = new Intent(intent);
+            lock (s_lock)
+                s_started.Add(copy);
+            ActivityStarted?.Invoke(this, copy);
+        }
+
+        // Delivered at once, on the calling thread, to each receiver the intent names.
+        public virtual void SendBroadcast(Intent intent)
+        {
+            foreach (var type in ResolveComponents(typeof(BroadcastReceiver), intent))
+            {
+                var receiver = (BroadcastReceiver)Activator.CreateInstance(type);
+                receiver.OnReceive(Android.App.Application.Context, new Intent(intent));
+            }
+        }
+
+        // Host hook: every intent passed to StartActivity, oldest first.
+        public static IReadOnlyList<Intent> StartedActivities
+        {
+            get { lock (s_lock) return s_started.ToList(); }
+        }
+
+        // Host hook: raised by StartActivity (sender context, copy of the intent).
+        public static event Action<Context, Intent> ActivityStarted;
+
+        // Host hook: the Activity class an intent reaches (explicit class, else a matching
+        // [IntentFilter]), or null.
+        public static Type ResolveActivity(Intent intent) =>
+            ResolveComponents(typeof(Activity), intent).FirstOrDefault();
+
+        internal static IEnumerable<Type> ResolveComponents(Type baseType, Intent intent)
+        {
+            if (intent.ComponentType != null)
+                return new[] { intent.ComponentType };
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == "Mono.Android"))
+                .SelectMany(LoadableTypes)
+                .Where(t => baseType.IsAssignableFrom(t) && !t.IsAbstract)
+                .Where(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Matches(intent)))
+                .ToList();
+        }
+
+        internal static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
+    }
+
+    [Flags]
+    public enum ActivityFlags
+    {
+        ClearTop = 0x04000000,
+        NewTask = 0x10000000,
+        SingleTop = 0x20000000,
+    }
+
+    public class Intent : Java.Lang.Object
+    {
+        public const string ActionMain = "android.intent.action.MAIN";
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionSend = "android.intent.action.SEND";
+        public const string ActionDial = "android.intent.action.DIAL";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
+        public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
+        public const string ExtraEmail = "android.intent.extra.EMAIL";
+        public const string ExtraCc = "android.intent.extra.CC";
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
+        public const string ExtraText = "android.intent.extra.TEXT";
+        public const string ExtraIntent = "android.intent.extra.INTENT";
+        public const string ExtraTitle = "android.intent.extra.TITLE";
+
+        Bundle _extras;
+
+        public Intent() { }
+        public Intent(string action) { Action = action; }
+        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
+        public Intent(Context packageContext, System.Type type) { ComponentType = type; }
+
+        public Intent(Intent o)
+        {
+            Action = o.Action;
+            Data = o.Data;
+            Type = o.Type;
+            ComponentType = o.ComponentType;
+            Flags = o.Flags;
+            Categories = new List<string>(o.Categories);
+            _extras = o._extras == null ? null : new Bundle(o._extras);
+        }
+
+        public string Action { get; set; }
+        public Android.Net.Uri Data { get; set; }
+        public string Type { get; set; }
+        public ActivityFlags Flags { get; set; }
+        public ICollection<string> Categories { get; private set; } = new List<string>();
+
+        // The component class of an explicit intent (Android's ComponentName).
+        public System.Type ComponentType { get; set; }
+
+        // A copy, or null when the intent has no extras (as on Android).
+        public Bundle Extras => _extras == null ? null : new Bundle(_extras);
+
+        public Intent SetAction(string action) { Action = action; return this; }
+        public Intent SetType(string type) { Type = type; return this; }
+        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent AddCategory(string category) { Categories.Add(category); return this; }
+
+        Intent Put(string name, object value)
+        {
+            (_extras ??= new Bundle()).Put(name, value);
+            return this;
+        }
+
+        public Intent PutExtra(string name, string value) => Put(name, value);
+        public Intent PutExtra(string name, bool value) => Put(name, value);
+        public Intent PutExtra(string name, int value) => Put(name, value);
+        public Intent PutExtra(string name, long value) => Put(name, value);
+        public Intent PutExtra(string name, string[] value) => Put(name, value);
+        public Intent PutExtras(Bundle extras) { (_extras ??= new Bundle()).PutAll(extras); return this; }
+        public Intent ReplaceExtras(Bundle extras) { _extras = extras == null ? null : new Bundle(extras); return this; }
+
+        public string GetStringExtra(string name) => _extras?.GetString(name);
+        public string[] GetStringArrayExtra(string name) => _extras?.GetStringArray(name);
+        public int GetIntExtra(string name, int defaultValue) => _extras == null ? defaultValue : _extras.GetInt(name, defaultValue);
+        public bool GetBooleanExtra(string name, bool defaultValue) => _extras == null ? defaultValue : _extras.GetBoolean(name, defaultValue);
+
+        public static Intent CreateChooser(Intent target, string title)
+        {
+            return new Intent(ActionChooser).Put(ExtraIntent, new Intent(target)).Put(ExtraTitle, title);
+        }
+
+        // Same action, data, type, class and categories (extras and flags don't count).
+        public bool FilterEquals(Intent other) => other != null && FilterKey == other.FilterKey;
+
+        internal string FilterKey =>
+            $"{Action}|{Data}|{Type}|{ComponentType?.FullName}|{string.Join(",", Categories.OrderBy(c => c))}";
+
+        public override string ToString()
+        {
+            var parts = new List<string>();
+            if (Action != null) parts.Add("act=" + Action);
+            if (Categories.Count > 0) parts.Add("cat=[" + string.Join(",", Categories) + "]");
+            if (Data != null) parts.Add("dat=" + Data);
+            if (Type != null) parts.Add("typ=" + Type);
+            if (Flags != 0) parts.Add("flg=0x" + ((int)Flags).ToString("x"));
+            if (ComponentType != null) parts.Add("cmp=" + ComponentType.FullName);
+            if (_extras != null) parts.Add("extras=" + _extras);
+            return "Intent { " + string.Join(" ", parts) + " }";
+        }
+    }
+
+    public abstract class BroadcastReceiver : Java.Lang.Object
+    {
+        public abstract void OnReceive(Context context, Intent intent);
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute
+    {
+        public bool Enabled { get; set; }
+        public bool Exported { get; set; }
+    }
+
+    public class ContentResolver : Java.Lang.Object
+    {
+        // file: URIs only (the phone host hands files over as file: URIs).
+        public Stream OpenInputStream(Android.Net.Uri uri)
+        {
+            if (uri?.Scheme == "file" && File.Exists(uri.Path))
+                return File.OpenRead(uri.Path);
+            throw new FileNotFoundException("No content for " + uri);
+        }
+    }
+}
+
+namespace Android.Content.PM
+{
+    [Flags]
+    public enum ConfigChanges
+    {
+        Orientation = 0x80,
+        ScreenSize = 0x400,
+    }
+
+    public enum LaunchMode
+    {
+        Multiple = 0,
+        SingleTop = 1,
+        SingleTask = 2,
+        SingleInstance = 3,
+    }
+
+    public enum ScreenOrientation
+    {
+        Unspecified = -1,
+        Landscape = 0,
+        Portrait = 1,
+    }
+
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0,
+    }
+}
+
+namespace Android.Content.Res
+{
+    [Flags]
+    public enum UiMode
+    {
+        TypeNormal = 0x01,
+        NightNo = 0x10,
+        NightYes = 0x20,
+    }
+
+    public class Configuration : Java.Lang.Object
+    {
+        public UiMode UiMode { get; set; } = UiMode.TypeNormal | UiMode.NightNo;
+    }
+
+    public class Resources : Java.Lang.Object
+    {
+        readonly object _lock = new object();
+        readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
+        readonly Dictionary<int, string> _names = new Dictionary<int, string>();
+        int _nextFrameworkId = 0x01020000;
+
+        // Host hook: folder holding the app's resource folders (drawable*, mipmap*, ...).
+        public static string ResourceDirectory { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        public Configuration Configuration { get; } = new Configuration();
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
+
+        // "[package:]type/entry"; the app's ids are those of its generated Resource class, the
+        // framework's ("android:...") get fixed numbers of their own.
+        public int GetIdentifier(string name, string defType, string defPackage)
+        {
+            string package = defPackage, type = defType, entry = name;
+            int colon = entry.IndexOf(':');
+            if (colon >= 0) { package = entry.Substring(0, colon); entry = entry.Substring(colon + 1); }
+            int slash = entry.IndexOf('/');
+            if (slash >= 0) { type = entry.Substring(0, slash); entry = entry.Substring(slash + 1); }
+            lock (_lock)
+            {
+                if (package != "android")
+                {
+                    LoadAppTable();
+                    return _ids.TryGetValue(type + "/" + entry, out int appId) ? appId : 0;
+                }
+                string key = "android:" + type + "/" + entry;
+                if (!_ids.TryGetValue(key, out int id))
+                {
+                    id = _nextFrameworkId++;
+                    _ids[key] = id;
+                    _names[id] = key;
+                }
+                return id;
+            }
+        }
+
+        public string GetResourceTypeName(int id) => Name(id).Split(':').Last().Split('/')[0];
+        public string GetResourceEntryName(int id) => Name(id).Split('/').Last();
+
+        string Name(int id)
+        {
+            lock (_lock)
+            {
+                if (!_names.ContainsKey(id))
+                    LoadAppTable();
+                return _names.TryGetValue(id, out var name) ? name
+                    : throw new Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
+            }
+        }
+
+        // Reads the static int fields of every loaded Resource.<Type> class (Resource.Drawable ...).
+        void LoadAppTable()
+        {
+            var classes = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == "Mono.Android"))
+                .SelectMany(Context.LoadableTypes)
+                .Where(t => t.IsNested && t.DeclaringType.Name == "Resource");
+            foreach (var cls in classes)
+            {
+                foreach (var field in cls.GetFields(BindingFlags.Public | BindingFlags.Static))
+                {
+                    if (field.FieldType != typeof(int))
+                        continue;
+                    string key = cls.Name.ToLowerInvariant() + "/" + field.Name;
+                    int id = (int)field.GetValue(null);
+                    _ids[key] = id;
+                    _names[id] = key;
+                }
+            }
+        }
+
+        // The file of a drawable/mipmap resource: ResourceDirectory/<type>*/<entry>.*, or null.
+        internal string FindFile(int id)
+        {
+            string type = GetResourceTypeName(id), entry = GetResourceEntryName(id);
+            if (!Directory.Exists(ResourceDirectory))
+                return null;
+            return Directory.GetDirectories(ResourceDirectory, type + "*")
+                .SelectMany(d => Directory.GetFiles(d, entry + ".*"))
+                .FirstOrDefault();
+        }
+
+        public class NotFoundException : Java.Lang.Exception
+        {
+            public NotFoundException(string message) : base(message) { }
+        }
+    }
+}
+
+namespace Android.Net
+{
+    // An RFC 3986 URI reference, parsed as Android does: opaque URIs (mailto:, tel:) have no
+    // host, path or query.
+    public class Uri : Java.Lang.Object
+    {
+        readonly string _text;
+
+        Uri(string text)
+        {
+            _text = text;
+            int end = text.IndexOfAny(new[] { '/', '?', '#' });
+            int colon = text.IndexOf(':');
+            string rest = text;
+            if (colon > 0 && (end < 0 || colon < end))
+            {
+                Scheme = text.Substring(0, colon);
+                rest = text.Substring(colon + 1);
+            }
+            int hash = rest.IndexOf('#');
+            if (hash >= 0)
+            {
+                Fragment = Decode(rest.Substring(hash + 1));
+                rest = rest.Substring(0, hash);
+            }
+            SchemeSpecificPart = Decode(rest);
+            if (Scheme != null && !rest.StartsWith("/"))
+                return;
+            int question = rest.IndexOf('?');
+            if (question >= 0)
+            {
+                EncodedQuery = rest.Substring(question + 1);
+                rest = rest.Substring(0, question);
+            }
+            if (rest.StartsWith("//"))
+            {
+                int slash = rest.IndexOf('/', 2);
+                string authority = slash < 0 ? rest.Substring(2) : rest.Substring(2, slash - 2);
+                rest = slash < 0 ? "" : rest.Substring(slash);
+                Authority = Decode(authority);
+                string host = authority.Substring(authority.LastIndexOf('@') + 1);
+                int port = host.LastIndexOf(':');
+                Host = Decode(port >= 0 ? host.Substring(0, port) : host);
+            }
+            Path = Decode(rest);
+        }
+
+        public static Uri Parse(string uriString) => new Uri(uriString ?? throw new ArgumentNullException(nameof(uriString)));
+
+        public string Scheme { get; }
+        public string SchemeSpecificPart { get; }
+        public string Authority { get; }
+        public string Host { get; }
+        public string Path { get; }
+        public string EncodedQuery { get; }
+        public string Query => EncodedQuery == null ? null : Decode(EncodedQuery);
+        public string Fragment { get; }
+
+        public string LastPathSegment =>
+            Path?.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+
+        public string GetQueryParameter(string key)
+        {
+            if (EncodedQuery == null)
+                return null;
+            foreach (var pair in EncodedQuery.Split('&'))
+            {
+                int eq = pair.IndexOf('=');
+                string name = eq < 0 ? pair : pair.Substring(0, eq);
+                if (Decode(name) == key)
+                    return eq < 0 ? "" : Decode(pair.Substring(eq + 1).Replace('+', ' '));
+            }
+            return null;
+        }
+
+        static string Decode(string s) => System.Uri.UnescapeDataString(s);
+
+        public override string ToString() => _text;
+        public override bool Equals(object obj) => obj is Uri other && other._text == _text;
+        public override int GetHashCode() => _text.GetHashCode();
+    }
+
+    public class MailTo : Java.Lang.Object
+    {
+        readonly Dictionary<string, string> _headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public static MailTo Parse(string url)
+        {
+            if (url == null || !url.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase))
+                throw new FormatException("Not a mailto scheme");
+            var result = new MailTo();
+            string rest = url.Substring("mailto:".Length);
+            int question = rest.IndexOf('?');
+            result._headers["to"] = System.Uri.UnescapeDataString(question < 0 ? rest : rest.Substring(0, question));
+            if (question >= 0)
+            {
+                foreach (var pair in rest.Substring(question + 1).Split('&'))
+                {
+                    int eq = pair.IndexOf('=');
+                    if (eq <= 0)
+                        continue;
+                    string name = System.Uri.UnescapeDataString(pair.Substring(0, eq));
+                    string value = System.Uri.UnescapeDataString(pair.Substring(eq + 1));
+                    result._headers[name] = name.Equals("to", StringComparison.OrdinalIgnoreCase) && result._headers["to"].Length > 0
+                        ? result._headers["to"] + ", " + value : value;
+                }
+            }
+            return result;
+        }
+
+        string Header(string name) => _headers.TryGetValue(name, out var v) ? v : null;
+
+        public string To => Header("to");
+        public string Cc => Header("cc");
+        public string Subject => Header("subject");
+        public string Body => Header("body");
+    }
+}
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
+
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            static readonly Dictionary<string, string> s_values = new Dictionary<string, string>
+            {
+                // Per device: derived from this machine and user, so it stays across restarts.
+                [AndroidId] = Convert.ToHexString(SHA256.HashData(
+                    Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName)))
+                    .Substring(0, 16).ToLowerInvariant(),
+            };
+
+            public static string GetString(Android.Content.ContentResolver resolver, string name)
+            {
+                lock (s_values)
+                    return s_values.TryGetValue(name, out var v) ? v : null;
+            }
+
+            public static bool PutString(Android.Content.ContentResolver resolver, string name, string value)
+            {
+                lock (s_values)
+                    s_values[name] = value;
+                return true;
+            }
+        }
+    }
+}
+
+namespace Android.Media
+{
+    public enum RingtoneType
+    {
+        Ringtone = 1,
+        Notification = 2,
+        Alarm = 4,
+    }
+
+    public static class RingtoneManager
+    {
+        public static Android.Net.Uri GetDefaultUri(RingtoneType type)
+        {
+            string name = type == RingtoneType.Notification ? "notification_sound"
+                : type == RingtoneType.Alarm ? "alarm_alert" : "ringtone";
+            return Android.Net.Uri.Parse("content://settings/system/" + name);
+        }
+    }
+
+    public class AudioAttributes : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Locations
+{
+    public class LocationManager : Java.Lang.Object
+    {
+        // Host hook: whether the device's location setting is on.
+        public bool IsLocationEnabled { get; set; } = true;
+    }
+}
+
+namespace Android
+{
+    public static class Manifest
+    {
+        public static class Permission
+        {
+            public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";
+            public const string ScheduleExactAlarm = "android.permission.SCHEDULE_EXACT_ALARM";
+            public const string BluetoothScan = "android.permission.BLUETOOTH_SCAN";
+            public const string BluetoothConnect = "android.permission.BLUETOOTH_CONNECT";
+        }
+    }
+}
+
+namespace Android.Icu.Text
+{
+    // Named by a `using static` in the head; nothing of it is called.
+    public class CaseMap : Java.Lang.Object
+    {
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using Fendenia.Models.Pref;
+using Fendenia.Services;
+using Fendenia.Utils;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Fendenia.Tests
+{
+    public class CoreRulesTests
+    {
+        [Fact]
+        public void CheckDigitIsRecomputedForEachLength()
+        {
+            Assert.Equal("4006381333931", BarcodeCheckDigitVerifier.CalcCheckDigit("4006381333931"));
+            Assert.Equal("4006381333931", BarcodeCheckDigitVerifier.CalcCheckDigit("4006381333939"));
+            Assert.Equal("96385074", BarcodeCheckDigitVerifier.CalcCheckDigit("96385074"));
+            Assert.Equal("036000291452", BarcodeCheckDigitVerifier.CalcCheckDigit("036000291450"));
+            Assert.Throws<Exception>(() => BarcodeCheckDigitVerifier.CalcCheckDigit("12345"));
+        }
+
+        [Fact]
+        public void TimeSignsMoveTheDayAndShortHoursArePadded()
+        {
+            DateTimeOffset day = CalendarDateUtils.ParseDay("2026-03-10");
+            Assert.Equal(new DateTime(2026, 3, 10), day.LocalDateTime);
+
+            DateTimeOffset before = CalendarDateUtils.ParseTime(day, "-7:30", "08:00");
+            Assert.Equal(new DateTime(2026, 3, 9, 7, 30, 0), before.DateTime);
+            DateTimeOffset after = CalendarDateUtils.ParseTime(day, "+21:05", "08:00");
+            Assert.Equal(new DateTime(2026, 3, 11, 21, 5, 0), after.DateTime);
+            Assert.Equal(new DateTime(2026, 3, 10, 8, 0, 0), CalendarDateUtils.ParseTime(day, " ", "08:00").DateTime);
+            Assert.Throws<FormatException>(() => CalendarDateUtils.ParseDay("10/03/2026"));
+        }
+
+        [Fact]
+        public void ExpiriesStartAtTheirLimit()
+        {
+            Preferences.Clear("jprfs");
+            Assert.True(PrefsHelper.HasConnectorExpired());
+            PrefsHelper.SetConnectorUpdateDate();
+            Assert.False(PrefsHelper.HasConnectorExpired());
+            Preferences.Set("connector_last_update", DateTime.UtcNow.AddDays(-7), "jprfs");
+            Assert.True(PrefsHelper.HasConnectorExpired());
+
+            PrefsHelper.SetCommunicationsUpdateDate();
+            Assert.False(PrefsHelper.HaveCommunicationsExpired());
+            Preferences.Set("communications_last_update", DateTime.UtcNow.AddMinutes(-10), "jprfs");
+            Assert.True(PrefsHelper.HaveCommunicationsExpired());
+
+            Preferences.Set("pois_last_update", DateTime.UtcNow.AddMinutes(-29), "jprfs");
+            Assert.False(PrefsHelper.HasPOIsCacheExpired());
+            Preferences.Set("pois_last_update", DateTime.UtcNow.AddMinutes(-30), "jprfs");
+            Assert.True(PrefsHelper.HasPOIsCacheExpired());
+        }
+
+        [Fact]
+        public void MessagesReachSubscribersWithTheArgumentTypeTheyExpect()
+        {
+            var got = new List<string>();
+            object me = new object();
+            MessagingCenter.Subscribe<string, int>(me, "CustomerUpdated", (s, a) => got.Add("int:" + a));
+            MessagingCenter.Subscribe<string, Dictionary<string, string>>(me, "Notification", (s, a) => got.Add("notif:" + a["notif-type"]));
+            MessagingCenter.Subscribe<string, string>(me, "NotifMsgBarcode", (s, a) => got.Add("barcode:" + a));
+            MessagingCenter.Subscribe<object>(me, "BackPressed", s => got.Add("back"));
+            try
+            {
+                Messaging.SendMessage("CustomerUpdated");
+                Messaging.SendNotifMsg(new Dictionary<string, string> { ["notif-type"] = "2", ["notif-param"] = "x" });
+                Messaging.SendBarcodeMsg("Messaging", "8001");
+                Messaging.SendBackPressedMsg(this);
+            }
+            finally
+            {
+                MessagingCenter.Unsubscribe<string, int>(me, "CustomerUpdated");
+                MessagingCenter.Unsubscribe<string, Dictionary<string, string>>(me, "Notification");
+                MessagingCenter.Unsubscribe<string, string>(me, "NotifMsgBarcode");
+                MessagingCenter.Unsubscribe<object>(me, "BackPressed");
+            }
+            Assert.Equal(new[] { "int:0", "notif:2", "barcode:8001", "back" }, got);
+        }
+    }
+}
