@@ -18,12 +18,10 @@ namespace Android.App
 
         public Intent Intent { get; set; }
         public Android.Views.View CurrentFocus { get; set; }
-        public bool IsFinishing { get; private set; }
 
-        // Host hook: set by the default back behaviour (Android moves the task to the background).
+        // Host hooks: set by the default back behaviour (Android moves the task to the
+        // background); the configuration last passed to ApplyOverrideConfiguration.
         public bool MovedToBackground { get; set; }
-
-        // Host hook: the configuration last passed to ApplyOverrideConfiguration.
         public Configuration OverrideConfiguration { get; private set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
@@ -35,18 +33,9 @@ namespace Android.App
         protected virtual void OnDestroy() { }
         protected virtual void OnNewIntent(Intent intent) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
-
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
-
-        public virtual void OnBackPressed()
-        {
-            MovedToBackground = true;
-        }
-
-        public virtual void ApplyOverrideConfiguration(Configuration overrideConfiguration)
-        {
-            OverrideConfiguration = overrideConfiguration;
-        }
+        public virtual void OnBackPressed() => MovedToBackground = true;
+        public virtual void ApplyOverrideConfiguration(Configuration overrideConfiguration) => OverrideConfiguration = overrideConfiguration;
 
         // Recorded for the phone host, which answers with PerformActivityResult.
         public void StartActivityForResult(Intent intent, int requestCode)
@@ -57,26 +46,8 @@ namespace Android.App
             ActivityForResultStarted?.Invoke(this, copy, requestCode);
         }
 
-        public void RunOnUiThread(Action action)
-        {
-            if (Looper.MainLooper.IsCurrentThread)
-                action();
-            else
-                new Handler(Looper.MainLooper).Post(action);
-        }
-
-        public void Finish()
-        {
-            IsFinishing = true;
-        }
-
-        // Host hook: every StartActivityForResult call, oldest first.
-        public IReadOnlyList<(Intent Intent, int RequestCode)> ActivityResultRequests
-        {
-            get { lock (_resultRequests) return _resultRequests.ToList(); }
-        }
-
-        // Host hook: raised by StartActivityForResult (activity, intent, request code).
+        // Host hooks: every StartActivityForResult call (oldest first), and an event for each.
+        public IReadOnlyList<(Intent Intent, int RequestCode)> ActivityResultRequests { get { lock (_resultRequests) return _resultRequests.ToList(); } }
         public static event Action<Activity, Intent, int> ActivityForResultStarted;
 
         // Host hooks: the lifecycle calls Android makes, in the order the host chooses.
@@ -98,29 +69,14 @@ namespace Android.App
         // The application context; the phone host may set its own before anything runs.
         public static Context Context
         {
-            get
-            {
-                lock (typeof(Application))
-                    return s_context ??= new Application();
-            }
-            set
-            {
-                lock (typeof(Application))
-                    s_context = value;
-            }
+            get { lock (typeof(Application)) return s_context ??= new Application(); }
+            set { lock (typeof(Application)) s_context = value; }
         }
     }
 
-    public class Service : Context
-    {
-    }
+    public class Service : Context { }
 
-    public enum Result
-    {
-        Canceled = 0,
-        Ok = -1,
-        FirstUser = 1,
-    }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -131,7 +87,6 @@ namespace Android.App
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
         public bool AlwaysRetainTaskState { get; set; }
-        public bool Exported { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public LaunchMode LaunchMode { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
@@ -140,57 +95,29 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ServiceAttribute : Attribute
     {
-        public bool Enabled { get; set; }
         public bool Exported { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        public IntentFilterAttribute(string[] actions)
-        {
-            Actions = actions;
-        }
+        public IntentFilterAttribute(string[] actions) { Actions = actions; }
 
         public string[] Actions { get; }
         public string[] Categories { get; set; }
         public string DataHost { get; set; }
         public string DataScheme { get; set; }
 
-        internal bool Matches(Intent intent)
-        {
-            if (intent.Action == null || !Actions.Contains(intent.Action))
-                return false;
-            if (DataScheme != null && DataScheme != intent.Data?.Scheme)
-                return false;
-            return DataHost == null || DataHost == intent.Data?.Host;
-        }
+        internal bool Matches(Intent intent) => intent.Action != null && Actions.Contains(intent.Action) &&
+            (DataScheme == null || DataScheme == intent.Data?.Scheme) && (DataHost == null || DataHost == intent.Data?.Host);
     }
 
-    public enum NotificationImportance
-    {
-        None = 0,
-        Min = 1,
-        Low = 2,
-        Default = 3,
-        High = 4,
-        Max = 5,
-    }
+    public enum NotificationImportance { None = 0, Low = 2, Default = 3, Max = 5 }
 
-    public enum NotificationVisibility
-    {
-        Secret = -1,
-        Private = 0,
-        Public = 1,
-    }
+    public enum NotificationVisibility { Public = 1 }
 
     [Flags]
-    public enum NotificationDefaults
-    {
-        Sound = 1,
-        Vibrate = 2,
-        Lights = 4,
-    }
+    public enum NotificationDefaults { Sound = 1, Vibrate = 2 }
 
     // What NotificationCompat.Builder.Build made.
     public class Notification : Java.Lang.Object
@@ -208,30 +135,24 @@ namespace Android.App
         public string Category { get; internal set; }
         public int Visibility { get; internal set; }
         public int Color { get; internal set; }
-        public long When { get; internal set; } = DateTimeOffset.Now.ToUnixTimeMilliseconds();
     }
 
     public class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance)
-        {
-            Id = id;
-            Name = name;
-            Importance = importance;
-        }
+        public NotificationChannel(string id, string name, NotificationImportance importance) =>
+            (Id, Name, Importance) = (id, name, importance);
 
         public string Id { get; }
         public string Name { get; set; }
         public string Description { get; set; }
         public NotificationImportance Importance { get; set; }
         public NotificationVisibility LockscreenVisibility { get; set; }
+        public bool Vibration { get; private set; }
+        public bool Lights { get; private set; }
         public Android.Net.Uri Sound { get; private set; }
-        bool _vibration, _lights;
 
-        public void EnableVibration(bool vibration) => _vibration = vibration;
-        public void EnableLights(bool lights) => _lights = lights;
-        public bool ShouldVibrate() => _vibration;
-        public bool ShouldShowLights() => _lights;
+        public void EnableVibration(bool vibration) => Vibration = vibration;
+        public void EnableLights(bool lights) => Lights = lights;
         public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) => Sound = sound;
     }
 
@@ -257,19 +178,10 @@ namespace Android.App
             {
                 var existing = _channels.FirstOrDefault(c => c.Id == channel.Id);
                 if (existing == null)
-                {
                     _channels.Add(channel);
-                    return;
-                }
-                existing.Name = channel.Name;
-                existing.Description = channel.Description;
+                else
+                    (existing.Name, existing.Description) = (channel.Name, channel.Description);
             }
-        }
-
-        public void CreateNotificationChannels(IList<NotificationChannel> channels)
-        {
-            foreach (var channel in channels)
-                CreateNotificationChannel(channel);
         }
 
         public NotificationChannel GetNotificationChannel(string channelId)
@@ -278,12 +190,7 @@ namespace Android.App
                 return _channels.FirstOrDefault(c => c.Id == channelId);
         }
 
-        public IList<NotificationChannel> NotificationChannels
-        {
-            get { lock (_lock) return _channels.ToList(); }
-        }
-
-        public void Notify(int id, Notification notification) => Notify(null, id, notification);
+        public IList<NotificationChannel> NotificationChannels { get { lock (_lock) return _channels.ToList(); } }
 
         // Replaces the one with the same tag and id. Android drops a notification whose channel
         // doesn't exist or is blocked; so does this.
@@ -317,13 +224,10 @@ namespace Android.App
         }
 
         // Host hook: the notifications on the status bar, oldest first.
-        public IReadOnlyList<PostedNotification> ActiveNotifications
-        {
-            get { lock (_lock) return _posted.ToList(); }
-        }
+        public IReadOnlyList<PostedNotification> ActiveNotifications { get { lock (_lock) return _posted.ToList(); } }
 
-        // Host hook: the user taps a notification: its content intent is sent, and an
-        // auto-cancel notification goes away.
+        // Host hook: the user taps a notification: an auto-cancel one goes away and its content
+        // intent is sent (on the calling thread).
         public void Open(PostedNotification posted)
         {
             if (posted.Notification.AutoCancel)
@@ -335,29 +239,22 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        Mutable = 0x02000000,
         Immutable = 0x04000000,
         UpdateCurrent = 0x08000000,
         CancelCurrent = 0x10000000,
         NoCreate = 0x20000000,
-        OneShot = 0x40000000,
     }
 
-    // One live PendingIntent per (kind, request code, intent filter key), as on Android, so a later
+    // One live PendingIntent per (kind, request code, intent filter), as on Android, so a later
     // lookup with an equal intent returns the same object.
     public sealed class PendingIntent : Java.Lang.Object
     {
         static readonly List<PendingIntent> s_live = new List<PendingIntent>();
 
-        PendingIntent(bool isActivity, int requestCode, Intent intent)
-        {
-            IsActivity = isActivity;
-            RequestCode = requestCode;
-            Intent = intent;
-        }
+        PendingIntent(bool isActivity, int requestCode, Intent intent) =>
+            (IsActivity, RequestCode, Intent) = (isActivity, requestCode, intent);
 
         public bool IsActivity { get; }
-        public bool IsBroadcast => !IsActivity;
         public int RequestCode { get; }
         public Intent Intent { get; }
         public bool IsCancelled { get; private set; }
@@ -380,15 +277,16 @@ namespace Android.App
                     existing.Cancel();
                     existing = null;
                 }
-                if (existing != null)
+                if (existing == null)
                 {
-                    if ((flags & PendingIntentFlags.UpdateCurrent) != 0)
-                        existing.Intent.ReplaceExtras(intent.Extras);
-                    return existing;
+                    existing = new PendingIntent(isActivity, requestCode, new Intent(intent));
+                    s_live.Add(existing);
                 }
-                var created = new PendingIntent(isActivity, requestCode, new Intent(intent));
-                s_live.Add(created);
-                return created;
+                else if ((flags & PendingIntentFlags.UpdateCurrent) != 0)
+                {
+                    existing.Intent.ReplaceExtras(intent.Extras);
+                }
+                return existing;
             }
         }
 
@@ -412,21 +310,12 @@ namespace Android.App
                 Application.Context.SendBroadcast(new Intent(Intent));
         }
 
-        public override string ToString() =>
-            $"PendingIntent {{ {(IsActivity ? "activity" : "broadcast")} req={RequestCode} {Intent} }}";
+        public override string ToString() => $"PendingIntent {{ {(IsActivity ? "activity" : "broadcast")} req={RequestCode} {Intent} }}";
 
-        public class CanceledException : Java.Lang.Exception
-        {
-        }
+        public class CanceledException : Java.Lang.Exception { }
     }
 
-    public enum AlarmType
-    {
-        RtcWakeup = 0,
-        Rtc = 1,
-        ElapsedRealtimeWakeup = 2,
-        ElapsedRealtime = 3,
-    }
+    public enum AlarmType { RtcWakeup = 0 }
 
     // Host hook: one alarm as AlarmManager keeps it.
     public class ScheduledAlarm
@@ -442,8 +331,6 @@ namespace Android.App
     {
         readonly List<ScheduledAlarm> _alarms = new List<ScheduledAlarm>();
 
-        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => Schedule(type, triggerAtMillis, operation, false);
-        public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation) => Schedule(type, triggerAtMillis, operation, true);
         public void SetAndAllowWhileIdle(AlarmType type, long triggerAtMillis, PendingIntent operation) => Schedule(type, triggerAtMillis, operation, false);
         public void SetExactAndAllowWhileIdle(AlarmType type, long triggerAtMillis, PendingIntent operation) => Schedule(type, triggerAtMillis, operation, true);
 
@@ -464,10 +351,7 @@ namespace Android.App
         }
 
         // Host hook: the scheduled alarms, earliest first.
-        public IReadOnlyList<ScheduledAlarm> Alarms
-        {
-            get { lock (_alarms) return _alarms.OrderBy(a => a.TriggerAtMillis).ToList(); }
-        }
+        public IReadOnlyList<ScheduledAlarm> Alarms { get { lock (_alarms) return _alarms.OrderBy(a => a.TriggerAtMillis).ToList(); } }
 
         // Host hook: the earliest alarm goes off now (its PendingIntent is sent on the calling
         // thread); returns it, or null when none is left. Alarms whose intent was cancelled are
@@ -505,16 +389,12 @@ namespace Plugin.CurrentActivity
     public static class CrossCurrentActivity
     {
         public static ICurrentActivity Current { get; } = new CurrentActivityImplementation();
-    }
 
-    class CurrentActivityImplementation : ICurrentActivity
-    {
-        public Android.App.Activity Activity { get; set; }
-        public Context AppContext => Android.App.Application.Context;
-
-        public void Init(Android.App.Activity activity, Bundle bundle)
+        sealed class CurrentActivityImplementation : ICurrentActivity
         {
-            Activity = activity;
+            public Android.App.Activity Activity { get; set; }
+            public Context AppContext => Android.App.Application.Context;
+            public void Init(Android.App.Activity activity, Bundle bundle) => Activity = activity;
         }
     }
 }

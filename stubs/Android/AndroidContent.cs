@@ -59,8 +59,6 @@ namespace Android.Content
         // Recorded for the phone host, which routes it (ActivityStarted) as Android would.
         public virtual void StartActivity(Intent intent)
         {
-            if (intent == null)
-                throw new ArgumentNullException(nameof(intent));
             var copy = new Intent(intent);
             lock (s_lock)
                 s_started.Add(copy);
@@ -78,10 +76,7 @@ namespace Android.Content
         }
 
         // Host hook: every intent passed to StartActivity, oldest first.
-        public static IReadOnlyList<Intent> StartedActivities
-        {
-            get { lock (s_lock) return s_started.ToList(); }
-        }
+        public static IReadOnlyList<Intent> StartedActivities { get { lock (s_lock) return s_started.ToList(); } }
 
         // Host hook: raised by StartActivity (sender context, copy of the intent).
         public static event Action<Context, Intent> ActivityStarted;
@@ -105,24 +100,13 @@ namespace Android.Content
 
         internal static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
-            try
-            {
-                return assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                return e.Types.Where(t => t != null);
-            }
+            try { return assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
         }
     }
 
     [Flags]
-    public enum ActivityFlags
-    {
-        ClearTop = 0x04000000,
-        NewTask = 0x10000000,
-        SingleTop = 0x20000000,
-    }
+    public enum ActivityFlags { ClearTop = 0x04000000, NewTask = 0x10000000, SingleTop = 0x20000000 }
 
     public class Intent : Java.Lang.Object
     {
@@ -149,12 +133,7 @@ namespace Android.Content
 
         public Intent(Intent o)
         {
-            Action = o.Action;
-            Data = o.Data;
-            Type = o.Type;
-            ComponentType = o.ComponentType;
-            Flags = o.Flags;
-            Categories = new List<string>(o.Categories);
+            (Action, Data, Type, ComponentType, Flags) = (o.Action, o.Data, o.Type, o.ComponentType, o.Flags);
             _extras = o._extras == null ? null : new Bundle(o._extras);
         }
 
@@ -162,7 +141,6 @@ namespace Android.Content
         public Android.Net.Uri Data { get; set; }
         public string Type { get; set; }
         public ActivityFlags Flags { get; set; }
-        public ICollection<string> Categories { get; private set; } = new List<string>();
 
         // The component class of an explicit intent (Android's ComponentName).
         public System.Type ComponentType { get; set; }
@@ -172,46 +150,28 @@ namespace Android.Content
 
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetType(string type) { Type = type; return this; }
-        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-        public Intent AddCategory(string category) { Categories.Add(category); return this; }
 
-        Intent Put(string name, object value)
-        {
-            (_extras ??= new Bundle()).Put(name, value);
-            return this;
-        }
+        Intent Put(string name, object value) { (_extras ??= new Bundle()).Put(name, value); return this; }
 
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, bool value) => Put(name, value);
         public Intent PutExtra(string name, int value) => Put(name, value);
-        public Intent PutExtra(string name, long value) => Put(name, value);
         public Intent PutExtra(string name, string[] value) => Put(name, value);
-        public Intent PutExtras(Bundle extras) { (_extras ??= new Bundle()).PutAll(extras); return this; }
         public Intent ReplaceExtras(Bundle extras) { _extras = extras == null ? null : new Bundle(extras); return this; }
-
         public string GetStringExtra(string name) => _extras?.GetString(name);
-        public string[] GetStringArrayExtra(string name) => _extras?.GetStringArray(name);
-        public int GetIntExtra(string name, int defaultValue) => _extras == null ? defaultValue : _extras.GetInt(name, defaultValue);
-        public bool GetBooleanExtra(string name, bool defaultValue) => _extras == null ? defaultValue : _extras.GetBoolean(name, defaultValue);
 
-        public static Intent CreateChooser(Intent target, string title)
-        {
-            return new Intent(ActionChooser).Put(ExtraIntent, new Intent(target)).Put(ExtraTitle, title);
-        }
+        public static Intent CreateChooser(Intent target, string title) =>
+            new Intent(ActionChooser).Put(ExtraIntent, new Intent(target)).Put(ExtraTitle, title);
 
-        // Same action, data, type, class and categories (extras and flags don't count).
-        public bool FilterEquals(Intent other) => other != null && FilterKey == other.FilterKey;
-
-        internal string FilterKey =>
-            $"{Action}|{Data}|{Type}|{ComponentType?.FullName}|{string.Join(",", Categories.OrderBy(c => c))}";
+        // Same action, data, type and class (extras and flags don't count).
+        public bool FilterEquals(Intent other) => other != null && Action == other.Action &&
+            Equals(Data, other.Data) && Type == other.Type && ComponentType == other.ComponentType;
 
         public override string ToString()
         {
             var parts = new List<string>();
             if (Action != null) parts.Add("act=" + Action);
-            if (Categories.Count > 0) parts.Add("cat=[" + string.Join(",", Categories) + "]");
             if (Data != null) parts.Add("dat=" + Data);
             if (Type != null) parts.Add("typ=" + Type);
             if (Flags != 0) parts.Add("flg=0x" + ((int)Flags).ToString("x"));
@@ -248,43 +208,19 @@ namespace Android.Content
 namespace Android.Content.PM
 {
     [Flags]
-    public enum ConfigChanges
-    {
-        Orientation = 0x80,
-        ScreenSize = 0x400,
-    }
+    public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum LaunchMode
-    {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3,
-    }
+    public enum LaunchMode { SingleInstance = 3 }
 
-    public enum ScreenOrientation
-    {
-        Unspecified = -1,
-        Landscape = 0,
-        Portrait = 1,
-    }
+    public enum ScreenOrientation { Portrait = 1 }
 
-    public enum Permission
-    {
-        Denied = -1,
-        Granted = 0,
-    }
+    public enum Permission { Denied = -1, Granted = 0 }
 }
 
 namespace Android.Content.Res
 {
     [Flags]
-    public enum UiMode
-    {
-        TypeNormal = 0x01,
-        NightNo = 0x10,
-        NightYes = 0x20,
-    }
+    public enum UiMode { TypeNormal = 0x01, NightNo = 0x10, NightYes = 0x20 }
 
     public class Configuration : Java.Lang.Object
     {
@@ -304,15 +240,14 @@ namespace Android.Content.Res
         public Configuration Configuration { get; } = new Configuration();
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 
-        // "[package:]type/entry"; the app's ids are those of its generated Resource class, the
-        // framework's ("android:...") get fixed numbers of their own.
+        // "[package:]type/entry": the app's ids are those of its generated Resource class, the
+        // framework's ("android:...") get numbers of their own.
         public int GetIdentifier(string name, string defType, string defPackage)
         {
             string package = defPackage, type = defType, entry = name;
-            int colon = entry.IndexOf(':');
-            if (colon >= 0) { package = entry.Substring(0, colon); entry = entry.Substring(colon + 1); }
-            int slash = entry.IndexOf('/');
-            if (slash >= 0) { type = entry.Substring(0, slash); entry = entry.Substring(slash + 1); }
+            int colon = entry.IndexOf(':'), slash;
+            if (colon >= 0) (package, entry) = (entry.Substring(0, colon), entry.Substring(colon + 1));
+            if ((slash = entry.IndexOf('/')) >= 0) (type, entry) = (entry.Substring(0, slash), entry.Substring(slash + 1));
             lock (_lock)
             {
                 if (package != "android")
@@ -323,8 +258,7 @@ namespace Android.Content.Res
                 string key = "android:" + type + "/" + entry;
                 if (!_ids.TryGetValue(key, out int id))
                 {
-                    id = _nextFrameworkId++;
-                    _ids[key] = id;
+                    _ids[key] = id = _nextFrameworkId++;
                     _names[id] = key;
                 }
                 return id;
@@ -340,8 +274,7 @@ namespace Android.Content.Res
             {
                 if (!_names.ContainsKey(id))
                     LoadAppTable();
-                return _names.TryGetValue(id, out var name) ? name
-                    : throw new Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
+                return _names.TryGetValue(id, out var name) ? name : throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
             }
         }
 
@@ -354,14 +287,10 @@ namespace Android.Content.Res
                 .Where(t => t.IsNested && t.DeclaringType.Name == "Resource");
             foreach (var cls in classes)
             {
-                foreach (var field in cls.GetFields(BindingFlags.Public | BindingFlags.Static))
+                foreach (var field in cls.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(int)))
                 {
-                    if (field.FieldType != typeof(int))
-                        continue;
-                    string key = cls.Name.ToLowerInvariant() + "/" + field.Name;
                     int id = (int)field.GetValue(null);
-                    _ids[key] = id;
-                    _names[id] = key;
+                    _ids[_names[id] = cls.Name.ToLowerInvariant() + "/" + field.Name] = id;
                 }
             }
         }
@@ -370,11 +299,8 @@ namespace Android.Content.Res
         internal string FindFile(int id)
         {
             string type = GetResourceTypeName(id), entry = GetResourceEntryName(id);
-            if (!Directory.Exists(ResourceDirectory))
-                return null;
-            return Directory.GetDirectories(ResourceDirectory, type + "*")
-                .SelectMany(d => Directory.GetFiles(d, entry + ".*"))
-                .FirstOrDefault();
+            return !Directory.Exists(ResourceDirectory) ? null : Directory.GetDirectories(ResourceDirectory, type + "*")
+                .SelectMany(d => Directory.GetFiles(d, entry + ".*")).FirstOrDefault();
         }
 
         public class NotFoundException : Java.Lang.Exception
@@ -395,38 +321,23 @@ namespace Android.Net
         Uri(string text)
         {
             _text = text;
-            int end = text.IndexOfAny(new[] { '/', '?', '#' });
-            int colon = text.IndexOf(':');
+            int end = text.IndexOfAny(new[] { '/', '?', '#' }), colon = text.IndexOf(':'), hash, question;
             string rest = text;
             if (colon > 0 && (end < 0 || colon < end))
-            {
-                Scheme = text.Substring(0, colon);
-                rest = text.Substring(colon + 1);
-            }
-            int hash = rest.IndexOf('#');
-            if (hash >= 0)
-            {
-                Fragment = Decode(rest.Substring(hash + 1));
+                (Scheme, rest) = (text.Substring(0, colon), text.Substring(colon + 1));
+            if ((hash = rest.IndexOf('#')) >= 0)
                 rest = rest.Substring(0, hash);
-            }
-            SchemeSpecificPart = Decode(rest);
             if (Scheme != null && !rest.StartsWith("/"))
                 return;
-            int question = rest.IndexOf('?');
-            if (question >= 0)
-            {
-                EncodedQuery = rest.Substring(question + 1);
-                rest = rest.Substring(0, question);
-            }
+            if ((question = rest.IndexOf('?')) >= 0)
+                (EncodedQuery, rest) = (rest.Substring(question + 1), rest.Substring(0, question));
             if (rest.StartsWith("//"))
             {
                 int slash = rest.IndexOf('/', 2);
-                string authority = slash < 0 ? rest.Substring(2) : rest.Substring(2, slash - 2);
+                string host = slash < 0 ? rest.Substring(2) : rest.Substring(2, slash - 2);
                 rest = slash < 0 ? "" : rest.Substring(slash);
-                Authority = Decode(authority);
-                string host = authority.Substring(authority.LastIndexOf('@') + 1);
-                int port = host.LastIndexOf(':');
-                Host = Decode(port >= 0 ? host.Substring(0, port) : host);
+                host = host.Substring(host.LastIndexOf('@') + 1);
+                Host = Decode(host.Contains(':') ? host.Substring(0, host.LastIndexOf(':')) : host);
             }
             Path = Decode(rest);
         }
@@ -434,26 +345,18 @@ namespace Android.Net
         public static Uri Parse(string uriString) => new Uri(uriString ?? throw new ArgumentNullException(nameof(uriString)));
 
         public string Scheme { get; }
-        public string SchemeSpecificPart { get; }
-        public string Authority { get; }
         public string Host { get; }
         public string Path { get; }
         public string EncodedQuery { get; }
         public string Query => EncodedQuery == null ? null : Decode(EncodedQuery);
-        public string Fragment { get; }
-
-        public string LastPathSegment =>
-            Path?.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+        public string LastPathSegment => Path?.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
 
         public string GetQueryParameter(string key)
         {
-            if (EncodedQuery == null)
-                return null;
-            foreach (var pair in EncodedQuery.Split('&'))
+            foreach (var pair in EncodedQuery?.Split('&') ?? new string[0])
             {
                 int eq = pair.IndexOf('=');
-                string name = eq < 0 ? pair : pair.Substring(0, eq);
-                if (Decode(name) == key)
+                if (Decode(eq < 0 ? pair : pair.Substring(0, eq)) == key)
                     return eq < 0 ? "" : Decode(pair.Substring(eq + 1).Replace('+', ' '));
             }
             return null;
@@ -470,26 +373,21 @@ namespace Android.Net
     {
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
+        // mailto:to?header=value&... (a "to" header adds to the address list).
         public static MailTo Parse(string url)
         {
             if (url == null || !url.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase))
                 throw new FormatException("Not a mailto scheme");
             var result = new MailTo();
-            string rest = url.Substring("mailto:".Length);
-            int question = rest.IndexOf('?');
-            result._headers["to"] = System.Uri.UnescapeDataString(question < 0 ? rest : rest.Substring(0, question));
-            if (question >= 0)
+            var parts = url.Substring("mailto:".Length).Split(new[] { '?' }, 2);
+            result._headers["to"] = System.Uri.UnescapeDataString(parts[0]);
+            foreach (var pair in parts.Length > 1 ? parts[1].Split('&') : new string[0])
             {
-                foreach (var pair in rest.Substring(question + 1).Split('&'))
-                {
-                    int eq = pair.IndexOf('=');
-                    if (eq <= 0)
-                        continue;
-                    string name = System.Uri.UnescapeDataString(pair.Substring(0, eq));
-                    string value = System.Uri.UnescapeDataString(pair.Substring(eq + 1));
-                    result._headers[name] = name.Equals("to", StringComparison.OrdinalIgnoreCase) && result._headers["to"].Length > 0
-                        ? result._headers["to"] + ", " + value : value;
-                }
+                var kv = pair.Split(new[] { '=' }, 2);
+                if (kv.Length < 2 || kv[0].Length == 0)
+                    continue;
+                string name = System.Uri.UnescapeDataString(kv[0]), value = System.Uri.UnescapeDataString(kv[1]);
+                result._headers[name] = name.ToLowerInvariant() == "to" && result._headers["to"].Length > 0 ? result._headers["to"] + ", " + value : value;
             }
             return result;
         }
@@ -513,12 +411,11 @@ namespace Android.Provider
         {
             public const string AndroidId = "android_id";
 
+            // The device id is derived from this machine and user, so it stays across restarts.
             static readonly Dictionary<string, string> s_values = new Dictionary<string, string>
             {
-                // Per device: derived from this machine and user, so it stays across restarts.
-                [AndroidId] = Convert.ToHexString(SHA256.HashData(
-                    Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName)))
-                    .Substring(0, 16).ToLowerInvariant(),
+                [AndroidId] = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(
+                    Environment.MachineName + "/" + Environment.UserName))).Substring(0, 16).ToLowerInvariant(),
             };
 
             public static string GetString(Android.Content.ContentResolver resolver, string name)
@@ -527,6 +424,7 @@ namespace Android.Provider
                     return s_values.TryGetValue(name, out var v) ? v : null;
             }
 
+            // Also a host hook (e.g. another android_id).
             public static bool PutString(Android.Content.ContentResolver resolver, string name, string value)
             {
                 lock (s_values)
@@ -539,26 +437,15 @@ namespace Android.Provider
 
 namespace Android.Media
 {
-    public enum RingtoneType
-    {
-        Ringtone = 1,
-        Notification = 2,
-        Alarm = 4,
-    }
+    public enum RingtoneType { Notification = 2 }
 
     public static class RingtoneManager
     {
-        public static Android.Net.Uri GetDefaultUri(RingtoneType type)
-        {
-            string name = type == RingtoneType.Notification ? "notification_sound"
-                : type == RingtoneType.Alarm ? "alarm_alert" : "ringtone";
-            return Android.Net.Uri.Parse("content://settings/system/" + name);
-        }
+        public static Android.Net.Uri GetDefaultUri(RingtoneType type) =>
+            Android.Net.Uri.Parse("content://settings/system/notification_sound");
     }
 
-    public class AudioAttributes : Java.Lang.Object
-    {
-    }
+    public class AudioAttributes : Java.Lang.Object { }
 }
 
 namespace Android.Locations
@@ -587,7 +474,5 @@ namespace Android
 namespace Android.Icu.Text
 {
     // Named by a `using static` in the head; nothing of it is called.
-    public class CaseMap : Java.Lang.Object
-    {
-    }
+    public class CaseMap : Java.Lang.Object { }
 }

@@ -17,7 +17,6 @@ namespace Android.Graphics
 
         public static Color Transparent => new Color(0);
         public static Color Black => new Color(unchecked((int)0xFF000000));
-        public static Color White => new Color(unchecked((int)0xFFFFFFFF));
 
         public byte A => (byte)(_argb >> 24);
         public byte R => (byte)(_argb >> 16);
@@ -31,19 +30,6 @@ namespace Android.Graphics
 
         static int Clamp(int v) => Math.Max(0, Math.Min(255, v));
 
-        // "#RRGGBB" or "#AARRGGBB".
-        public static Color ParseColor(string colorString)
-        {
-            if (colorString == null || colorString.Length < 7 || colorString[0] != '#')
-                throw new ArgumentException("Unknown color", nameof(colorString));
-            uint v = Convert.ToUInt32(colorString.Substring(1), 16);
-            if (colorString.Length == 7)
-                v |= 0xFF000000;
-            return new Color(unchecked((int)v));
-        }
-
-        public static implicit operator int(Color color) => color._argb;
-
         internal SKColor ToSK() => new SKColor(unchecked((uint)_argb));
 
         public override string ToString() => "#" + unchecked((uint)_argb).ToString("X8");
@@ -51,17 +37,13 @@ namespace Android.Graphics
 
     public sealed class Bitmap : Java.Lang.Object
     {
-        internal Bitmap(SKBitmap bitmap)
-        {
-            SKBitmap = bitmap;
-        }
+        internal Bitmap(SKBitmap bitmap) { SKBitmap = bitmap; }
 
         // Host hook: the pixels.
         public SKBitmap SKBitmap { get; private set; }
 
         public int Width => SKBitmap.Width;
         public int Height => SKBitmap.Height;
-        public bool IsRecycled => SKBitmap == null;
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
@@ -105,7 +87,6 @@ namespace Android.Graphics
         {
             public static readonly CompressFormat Jpeg = new CompressFormat(SKEncodedImageFormat.Jpeg);
             public static readonly CompressFormat Png = new CompressFormat(SKEncodedImageFormat.Png);
-            public static readonly CompressFormat Webp = new CompressFormat(SKEncodedImageFormat.Webp);
 
             internal SKEncodedImageFormat Format { get; }
             CompressFormat(SKEncodedImageFormat format) { Format = format; }
@@ -139,11 +120,7 @@ namespace Android.Graphics
     }
 
     [Flags]
-    public enum PaintFlags
-    {
-        AntiAlias = 1,
-        FilterBitmap = 2,
-    }
+    public enum PaintFlags { AntiAlias = 1 }
 
     public class Paint : Java.Lang.Object
     {
@@ -152,15 +129,8 @@ namespace Android.Graphics
 
         public Color Color { get; set; } = Color.Black;
         public bool AntiAlias { get; set; }
-        public ColorFilter ColorFilter { get; set; }
 
-        internal SKPaint ToSK()
-        {
-            var paint = new SKPaint { Color = Color.ToSK(), IsAntialias = AntiAlias };
-            if (ColorFilter is PorterDuffColorFilter f)
-                paint.ColorFilter = SKColorFilter.CreateBlendMode(f.Color.ToSK(), f.Mode.Blend);
-            return paint;
-        }
+        internal SKPaint ToSK() => new SKPaint { Color = Color.ToSK(), IsAntialias = AntiAlias };
     }
 
     public class Canvas : Java.Lang.Object
@@ -170,12 +140,6 @@ namespace Android.Graphics
         public Canvas(Bitmap bitmap)
         {
             _canvas = new SKCanvas(bitmap.SKBitmap);
-        }
-
-        public void DrawColor(Color color)
-        {
-            _canvas.Clear(color.ToSK());
-            _canvas.Flush();
         }
 
         public void DrawCircle(float cx, float cy, float radius, Paint paint)
@@ -199,17 +163,11 @@ namespace Android.Graphics
         }
     }
 
-    public class ColorFilter : Java.Lang.Object
-    {
-    }
+    public class ColorFilter : Java.Lang.Object { }
 
     public class PorterDuffColorFilter : ColorFilter
     {
-        public PorterDuffColorFilter(Color color, PorterDuff.Mode mode)
-        {
-            Color = color;
-            Mode = mode;
-        }
+        public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) => (Color, Mode) = (color, mode);
 
         public Color Color { get; }
         public PorterDuff.Mode Mode { get; }
@@ -219,12 +177,10 @@ namespace Android.Graphics
     {
         public sealed class Mode : Java.Lang.Object
         {
-            public static readonly Mode SrcIn = new Mode(SKBlendMode.SrcIn, "SRC_IN");
-            public static readonly Mode SrcOver = new Mode(SKBlendMode.SrcOver, "SRC_OVER");
+            public static readonly Mode SrcIn = new Mode("SRC_IN");
 
             readonly string _name;
-            internal SKBlendMode Blend { get; }
-            Mode(SKBlendMode blend, string name) { Blend = blend; _name = name; }
+            Mode(string name) { _name = name; }
             public override string ToString() => _name;
         }
     }
@@ -232,9 +188,7 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    public class Drawable : Java.Lang.Object
-    {
-    }
+    public class Drawable : Java.Lang.Object { }
 
     public class ColorDrawable : Drawable
     {

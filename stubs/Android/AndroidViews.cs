@@ -12,19 +12,11 @@ using Android.OS;
 
 namespace Android.Views
 {
-    public enum LayerType
-    {
-        None = 0,
-        Software = 1,
-        Hardware = 2,
-    }
+    public enum LayerType { None = 0, Software = 1, Hardware = 2 }
 
     public class View : Java.Lang.Object
     {
-        public View(Context context)
-        {
-            Context = context;
-        }
+        public View(Context context) { Context = context; }
 
         public Context Context { get; }
         public Android.Content.Res.Resources Resources => Context.Resources;
@@ -32,33 +24,17 @@ namespace Android.Views
         public Drawable Background { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public LayerType LayerType { get; private set; }
+        public (int Left, int Top, int Right, int Bottom) Padding { get; private set; }
         public IBinder WindowToken { get; } = new Android.OS.Binder();
-        public int PaddingLeft { get; private set; }
-        public int PaddingTop { get; private set; }
-        public int PaddingRight { get; private set; }
-        public int PaddingBottom { get; private set; }
-        public int Width { get; private set; }
         public int Height { get; private set; }
         public int MeasuredHeight => Height;
 
-        public void SetPadding(int left, int top, int right, int bottom)
-        {
-            PaddingLeft = left;
-            PaddingTop = top;
-            PaddingRight = right;
-            PaddingBottom = bottom;
-        }
-
+        public void SetPadding(int left, int top, int right, int bottom) => Padding = (left, top, right, bottom);
         public void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
-
         public void SetLayerType(LayerType layerType, Paint paint) => LayerType = layerType;
 
-        // Host hook (Android's layout pass): gives the view its size.
-        public void Layout(int l, int t, int r, int b)
-        {
-            Width = r - l;
-            Height = b - t;
-        }
+        // Host hook (Android's layout pass): gives the view its height.
+        public void Layout(int l, int t, int r, int b) => Height = b - t;
 
         public virtual View FindViewById(int id) => Id == id ? this : null;
     }
@@ -72,6 +48,7 @@ namespace Android.Views
 
         public int ChildCount => _children.Count;
         public View GetChildAt(int index) => _children[index];
+        public void RemoveView(View child) => _children.Remove(child);
 
         public void AddView(View child)
         {
@@ -79,56 +56,33 @@ namespace Android.Views
             _children.Add(child);
         }
 
-        public void RemoveView(View child) => _children.Remove(child);
-
         public override View FindViewById(int id) =>
             base.FindViewById(id) ?? _children.Select(c => c.FindViewById(id)).FirstOrDefault(v => v != null);
 
         public class LayoutParams : Java.Lang.Object
         {
-            public LayoutParams(int width, int height)
-            {
-                Width = width;
-                Height = height;
-            }
-
+            public LayoutParams(int width, int height) => (Width, Height) = (width, height);
             public int Width { get; set; }
             public int Height { get; set; }
         }
 
         public class MarginLayoutParams : LayoutParams
         {
-            public MarginLayoutParams(LayoutParams source)
-                : base(source?.Width ?? MatchParent, source?.Height ?? MatchParent)
+            public MarginLayoutParams(LayoutParams source) : base(source?.Width ?? MatchParent, source?.Height ?? MatchParent)
             {
                 if (source is MarginLayoutParams m)
-                    SetMargins(m.LeftMargin, m.TopMargin, m.RightMargin, m.BottomMargin);
+                    Margins = m.Margins;
             }
 
-            public int LeftMargin { get; set; }
-            public int TopMargin { get; set; }
-            public int RightMargin { get; set; }
-            public int BottomMargin { get; set; }
-
-            public void SetMargins(int left, int top, int right, int bottom)
-            {
-                LeftMargin = left;
-                TopMargin = top;
-                RightMargin = right;
-                BottomMargin = bottom;
-            }
+            public (int Left, int Top, int Right, int Bottom) Margins { get; private set; }
+            public void SetMargins(int left, int top, int right, int bottom) => Margins = (left, top, right, bottom);
         }
     }
 }
 
 namespace Android.Views.InputMethods
 {
-    public enum HideSoftInputFlags
-    {
-        None = 0,
-        ImplicitOnly = 1,
-        NotAlways = 2,
-    }
+    public enum HideSoftInputFlags { None = 0 }
 
     public class InputMethodManager : Java.Lang.Object
     {
@@ -152,57 +106,30 @@ namespace Android.Widget
 
         // Host hook: the filter last set (the tint the effect applied).
         public ColorFilter ColorFilter { get; private set; }
-
         public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
     }
 
-    public class TextView : Android.Views.View
-    {
-        public TextView(Context context) : base(context) { }
-        public string Text { get; set; }
-    }
-
-    public class EditText : TextView
+    public class EditText : Android.Views.View
     {
         public EditText(Context context) : base(context) { }
     }
 
-    // The platform search box: its query text and the "search_plate" frame under it.
+    // The platform search box, with the "search_plate" frame under its text.
     public class SearchView : Android.Views.ViewGroup
     {
-        public SearchView(Context context) : base(context)
-        {
-            var plate = new Android.Views.View(context)
-            {
-                Id = context.Resources.GetIdentifier("android:id/search_plate", null, null),
-            };
-            AddView(plate);
-        }
-
-        public string Query { get; private set; }
-
-        public void SetQuery(string query, bool submit) => Query = query;
+        public SearchView(Context context) : base(context) =>
+            AddView(new Android.Views.View(context) { Id = context.Resources.GetIdentifier("android:id/search_plate", null, null) });
     }
 }
 
 namespace Android.Webkit
 {
-    public enum CacheModes
-    {
-        Default = -1,
-        NoCache = 2,
-    }
+    public enum CacheModes { Default = -1, NoCache = 2 }
 
-    public enum MixedContentHandling
-    {
-        AlwaysAllow = 0,
-        NeverAllow = 1,
-    }
+    public enum MixedContentHandling { AlwaysAllow = 0, NeverAllow = 1 }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class JavascriptInterfaceAttribute : Attribute
-    {
-    }
+    public sealed class JavascriptInterfaceAttribute : Attribute { }
 
     public class WebSettings : Java.Lang.Object
     {
@@ -239,15 +166,14 @@ namespace Android.Webkit
 
     public class WebViewClient : Java.Lang.Object
     {
+        [Obsolete("deprecated")]
         public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
         public virtual void OnPageStarted(WebView view, string url, Bitmap favicon) { }
         public virtual void OnPageFinished(WebView view, string url) { }
         public virtual void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error) { }
     }
 
-    public class WebChromeClient : Java.Lang.Object
-    {
-    }
+    public class WebChromeClient : Java.Lang.Object { }
 
     public class WebView : Android.Views.ViewGroup
     {
@@ -262,7 +188,8 @@ namespace Android.Webkit
         public WebViewClient WebViewClient { get; private set; } = new WebViewClient();
         public WebChromeClient WebChromeClient { get; private set; }
 
-        // Host hooks: what the view was last asked to show.
+        // Host hooks: what the view was last asked to show, its history, the scripts it was
+        // asked to run, its JavaScript interfaces by name.
         public string Url { get; private set; }
         public string Html { get; private set; }
         public string BaseUrl { get; private set; }
@@ -281,11 +208,9 @@ namespace Android.Webkit
         public void LoadUrl(string url)
         {
             if (url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
-            {
                 _scripts.Add(url.Substring("javascript:".Length));
-                return;
-            }
-            Navigate(url, null, null);
+            else
+                Navigate(url, null, null);
         }
 
         public virtual void LoadData(string data, string mimeType, string encoding) =>
@@ -299,40 +224,24 @@ namespace Android.Webkit
             _history.RemoveRange(_current + 1, _history.Count - _current - 1);
             _history.Add(url);
             _current = _history.Count - 1;
-            Url = url;
-            Html = html;
-            BaseUrl = baseUrl;
+            (Url, Html, BaseUrl) = (url, html, baseUrl);
         }
 
         public bool CanGoBack() => _current > 0;
-        public bool CanGoForward() => _current < _history.Count - 1;
 
         public void GoBack()
         {
-            if (!CanGoBack())
-                return;
-            _current--;
-            Url = _history[_current];
+            if (CanGoBack())
+                Url = _history[--_current];
         }
-
-        public void GoForward()
-        {
-            if (!CanGoForward())
-                return;
-            _current++;
-            Url = _history[_current];
-        }
-
-        public void Reload() { }
 
         public void ClearHistory()
         {
-            if (_current < 0)
-                return;
-            var url = _history[_current];
-            _history.Clear();
-            _history.Add(url);
-            _current = 0;
+            if (_current > 0)
+            {
+                _history.RemoveRange(0, _current);
+                _current = 0;
+            }
         }
 
         public void ClearCache(bool includeDiskFiles) { }
@@ -345,16 +254,18 @@ namespace Android.Webkit
                 new Handler(Looper.MainLooper).Post(() => resultCallback.OnReceiveValue(null));
         }
 
-        // Host hooks: the page's side. The page starts/finishes loading, the user taps a link
-        // (the client may take it; else the view navigates), the page calls a JavaScript interface
-        // method (Android calls it on a background thread: call this off the main thread).
+        // Host hooks: the page's side. The page starts/finishes loading; the user taps a link (the
+        // client may take it, else the view navigates; true when taken); the page calls a
+        // [JavascriptInterface] method (Android calls it on a background thread: so should the host).
         public void FirePageStarted(string url) => WebViewClient?.OnPageStarted(this, url, null);
         public void FirePageFinished(string url) => WebViewClient?.OnPageFinished(this, url);
 
         public bool ClickLink(string url)
         {
+#pragma warning disable CS0618 // the head overrides the deprecated overload
             if (WebViewClient != null && WebViewClient.ShouldOverrideUrlLoading(this, url))
                 return true;
+#pragma warning restore CS0618
             Navigate(url, null, null);
             return false;
         }
@@ -363,9 +274,8 @@ namespace Android.Webkit
         {
             if (!_interfaces.TryGetValue(name, out var target))
                 throw new InvalidOperationException($"No JavaScript interface '{name}'");
-            var m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length &&
-                    x.GetCustomAttribute<JavascriptInterfaceAttribute>() != null)
+            var m = target.GetType().GetMethods().FirstOrDefault(x => x.Name == method &&
+                x.GetParameters().Length == args.Length && x.GetCustomAttribute<JavascriptInterfaceAttribute>() != null)
                 ?? throw new MissingMethodException(target.GetType().FullName, method);
             return m.Invoke(target, args);
         }
@@ -378,39 +288,33 @@ namespace Android.Webkit
 
         public static CookieManager Instance { get; } = new CookieManager();
 
-        public bool AcceptCookie() => true;
-
         // value: "name=value[; Path=/][; Domain=host]..."; url: an address or a bare host.
         public void SetCookie(string url, string value)
         {
             var parts = value.Split(';');
-            int eq = parts[0].IndexOf('=');
-            if (eq <= 0)
+            var nv = parts[0].Split(new[] { '=' }, 2);
+            if (nv.Length < 2 || nv[0].Trim().Length == 0)
                 return;
-            string name = parts[0].Substring(0, eq).Trim(), val = parts[0].Substring(eq + 1).Trim();
-            string domain = HostOf(url), path = "/";
-            foreach (var attr in parts.Skip(1))
+            string host = HostAndPath(url).Host, path = "/";
+            foreach (var attr in parts.Skip(1).Select(a => a.Split(new[] { '=' }, 2)).Where(a => a.Length == 2 && a[1].Trim().Length > 0))
             {
-                int aeq = attr.IndexOf('=');
-                if (aeq < 0)
-                    continue;
-                string key = attr.Substring(0, aeq).Trim().ToLowerInvariant(), v = attr.Substring(aeq + 1).Trim();
-                if (key == "domain" && v.Length > 0)
-                    domain = v.TrimStart('.').ToLowerInvariant();
-                else if (key == "path" && v.Length > 0)
+                string key = attr[0].Trim().ToLowerInvariant(), v = attr[1].Trim();
+                if (key == "domain")
+                    host = v.TrimStart('.').ToLowerInvariant();
+                else if (key == "path")
                     path = v;
             }
             lock (_cookies)
             {
-                _cookies.RemoveAll(c => c.Domain == domain && c.Path == path && c.Name == name);
-                _cookies.Add((domain, path, name, val));
+                _cookies.RemoveAll(c => c.Domain == host && c.Path == path && c.Name == nv[0].Trim());
+                _cookies.Add((host, path, nv[0].Trim(), nv[1].Trim()));
             }
         }
 
         // "a=1; b=2" for the cookies that go to url, or null.
         public string GetCookie(string url)
         {
-            string host = HostOf(url), path = PathOf(url);
+            var (host, path) = HostAndPath(url);
             lock (_cookies)
             {
                 var matching = _cookies.Where(c => (host == c.Domain || host.EndsWith("." + c.Domain)) && path.StartsWith(c.Path))
@@ -419,27 +323,12 @@ namespace Android.Webkit
             }
         }
 
-        public void RemoveAllCookie()
-        {
-            lock (_cookies)
-                _cookies.Clear();
-        }
-
         public void Flush() { }
 
-        static string HostOf(string url)
+        static (string Host, string Path) HostAndPath(string url)
         {
-            if (!url.Contains("://"))
-                url = "http://" + url;
-            return (Android.Net.Uri.Parse(url).Host ?? "").ToLowerInvariant();
-        }
-
-        static string PathOf(string url)
-        {
-            if (!url.Contains("://"))
-                url = "http://" + url;
-            var path = Android.Net.Uri.Parse(url).Path;
-            return string.IsNullOrEmpty(path) ? "/" : path;
+            var uri = Android.Net.Uri.Parse(url.Contains("://") ? url : "http://" + url);
+            return ((uri.Host ?? "").ToLowerInvariant(), string.IsNullOrEmpty(uri.Path) ? "/" : uri.Path);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for AndroidX (core: notifications, context and location helpers, splash screen;
+// Stand-in for AndroidX (core: notifications, location helper, splash screen;
 // appcompat; work) and Google.Common.Util.Concurrent. WorkManager keeps the work it is given and
 // runs due workers when the phone host asks (RunDueWork).
 using System;
@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Content.PM;
 using Android.Graphics;
 using Android.Runtime;
 
@@ -15,7 +14,6 @@ namespace AndroidX.Core.App
     public static class NotificationCompat
     {
         public const int PriorityLow = -1;
-        public const int PriorityDefault = 0;
         public const int PriorityMax = 2;
         public const int VisibilityPublic = 1;
 
@@ -67,15 +65,6 @@ namespace AndroidX.Core.App
     }
 }
 
-namespace AndroidX.Core.Content
-{
-    public static class ContextCompat
-    {
-        public static Permission CheckSelfPermission(Context context, string permission) =>
-            context.CheckSelfPermission(permission);
-    }
-}
-
 namespace AndroidX.Core.Location
 {
     public static class LocationManagerCompat
@@ -110,11 +99,7 @@ namespace AndroidX.Work
 
     public abstract class ListenableWorker : Java.Lang.Object
     {
-        protected ListenableWorker(Context appContext, WorkerParameters workerParams)
-        {
-            ApplicationContext = appContext;
-            Id = workerParams.Id;
-        }
+        protected ListenableWorker(Context appContext, WorkerParameters workerParams) => (ApplicationContext, Id) = (appContext, workerParams.Id);
 
         public Context ApplicationContext { get; }
         public Guid Id { get; }
@@ -123,12 +108,8 @@ namespace AndroidX.Work
 
         public class Result : Java.Lang.Object
         {
-            Result(string name) { Name = name; }
-            internal string Name { get; }
-            public static Result InvokeSuccess() => new Result("SUCCESS");
-            public static Result InvokeFailure() => new Result("FAILURE");
-            public static Result InvokeRetry() => new Result("RETRY");
-            public override string ToString() => Name;
+            Result() { }
+            public static Result InvokeSuccess() => new Result();
         }
     }
 
@@ -139,36 +120,22 @@ namespace AndroidX.Work
         public abstract Result DoWork();
     }
 
-    public abstract class WorkRequest : Java.Lang.Object
+    public class PeriodicWorkRequest : Java.Lang.Object
     {
-        internal WorkRequest(Type workerType, long repeatIntervalMillis)
-        {
-            WorkerType = workerType;
-            RepeatIntervalMillis = repeatIntervalMillis;
-        }
+        PeriodicWorkRequest(Type workerType, long repeatIntervalMillis) => (WorkerType, RepeatIntervalMillis) = (workerType, repeatIntervalMillis);
 
         public Guid Id { get; } = Guid.NewGuid();
         public Type WorkerType { get; }
-
-        // 0 for one-time work.
         public long RepeatIntervalMillis { get; }
-    }
-
-    public class PeriodicWorkRequest : WorkRequest
-    {
-        PeriodicWorkRequest(Type workerType, long repeatIntervalMillis) : base(workerType, repeatIntervalMillis) { }
 
         public class Builder : Java.Lang.Object
         {
             readonly Type _workerType;
             readonly long _intervalMillis;
 
-            public Builder(Type workerClass, long repeatInterval, Java.Util.Concurrent.TimeUnit repeatIntervalTimeUnit)
-            {
-                _workerType = workerClass;
-                // WorkManager's minimum period is 15 minutes.
-                _intervalMillis = Math.Max(repeatIntervalTimeUnit.ToMillis(repeatInterval), 15 * 60 * 1000);
-            }
+            // WorkManager's shortest period is 15 minutes.
+            public Builder(Type workerClass, long repeatInterval, Java.Util.Concurrent.TimeUnit repeatIntervalTimeUnit) =>
+                (_workerType, _intervalMillis) = (workerClass, Math.Max(repeatIntervalTimeUnit.ToMillis(repeatInterval), 15 * 60 * 1000));
 
             public PeriodicWorkRequest Build() => new PeriodicWorkRequest(_workerType, _intervalMillis);
         }
@@ -176,7 +143,6 @@ namespace AndroidX.Work
 
     public sealed class ExistingPeriodicWorkPolicy : Java.Lang.Object
     {
-        public static readonly ExistingPeriodicWorkPolicy Keep = new ExistingPeriodicWorkPolicy();
         public static readonly ExistingPeriodicWorkPolicy Replace = new ExistingPeriodicWorkPolicy();
         ExistingPeriodicWorkPolicy() { }
     }
@@ -186,15 +152,11 @@ namespace AndroidX.Work
     {
         State _state = State.Enqueued;
 
-        internal WorkInfo(string uniqueName, WorkRequest request)
-        {
-            UniqueName = uniqueName;
-            Request = request;
-        }
+        internal WorkInfo(string uniqueName, PeriodicWorkRequest request) => (UniqueName, Request) = (uniqueName, request);
 
         public Guid Id => Request.Id;
         public string UniqueName { get; }
-        public WorkRequest Request { get; }
+        public PeriodicWorkRequest Request { get; }
 
         // Host hooks: when it is next due (UTC) and how often it ran.
         public DateTime NextRunUtc { get; internal set; } = DateTime.UtcNow;
@@ -205,15 +167,12 @@ namespace AndroidX.Work
 
         public sealed class State : Java.Lang.Object
         {
-            public static readonly State Enqueued = new State("ENQUEUED", false);
-            public static readonly State Running = new State("RUNNING", false);
-            public static readonly State Succeeded = new State("SUCCEEDED", true);
-            public static readonly State Failed = new State("FAILED", true);
-            public static readonly State Cancelled = new State("CANCELLED", true);
+            public static readonly State Enqueued = new State("ENQUEUED");
+            public static readonly State Running = new State("RUNNING");
+            public static readonly State Cancelled = new State("CANCELLED");
 
             readonly string _name;
-            State(string name, bool finished) { _name = name; IsFinished = finished; }
-            public bool IsFinished { get; }
+            State(string name) { _name = name; }
             public override string ToString() => _name;
         }
     }
@@ -227,33 +186,22 @@ namespace AndroidX.Work
 
         public static WorkManager GetInstance(Context context) => s_instance;
 
+        // Replace: the work under that name is dropped for the new one.
         public void EnqueueUniquePeriodicWork(string uniqueWorkName, ExistingPeriodicWorkPolicy existingPeriodicWorkPolicy, PeriodicWorkRequest periodicWork)
         {
             lock (_work)
             {
-                var existing = _work.Where(w => w.UniqueName == uniqueWorkName).ToList();
-                if (existingPeriodicWorkPolicy == ExistingPeriodicWorkPolicy.Keep && existing.Any(w => !w.GetState().IsFinished))
-                    return;
-                foreach (var w in existing)
-                {
+                foreach (var w in _work.Where(w => w.UniqueName == uniqueWorkName))
                     w.SetState(WorkInfo.State.Cancelled);
-                    _work.Remove(w);
-                }
+                _work.RemoveAll(w => w.UniqueName == uniqueWorkName);
                 _work.Add(new WorkInfo(uniqueWorkName, periodicWork));
             }
         }
 
-        public void CancelUniqueWork(string uniqueWorkName) => Cancel(w => w.UniqueName == uniqueWorkName);
-
-        public void CancelAllWork() => Cancel(w => true);
-
-        void Cancel(Func<WorkInfo, bool> which)
+        public void CancelAllWork()
         {
             lock (_work)
-            {
-                foreach (var w in _work.Where(which).Where(w => !w.GetState().IsFinished))
-                    w.SetState(WorkInfo.State.Cancelled);
-            }
+                _work.ForEach(w => w.SetState(WorkInfo.State.Cancelled));
         }
 
         // The future is already complete: its Get() returns a JavaList<WorkInfo>.
@@ -264,51 +212,36 @@ namespace AndroidX.Work
         }
 
         // Host hook: all work kept, in the order it was enqueued.
-        public IReadOnlyList<WorkInfo> AllWork
-        {
-            get { lock (_work) return _work.ToList(); }
-        }
+        public IReadOnlyList<WorkInfo> AllWork { get { lock (_work) return _work.ToList(); } }
 
         // Host hook: runs, on the calling thread, each enqueued work that is due (or all enqueued
-        // work when `all`): a new worker(Context, WorkerParameters) and its DoWork(). Periodic
-        // work is due again one interval later. Returns the work that ran.
+        // work when `all`): a new worker(Context, WorkerParameters) and its DoWork(). It is due
+        // again one period later (also when it failed, as Android does). Returns the work that ran.
         public IReadOnlyList<WorkInfo> RunDueWork(bool all = false)
         {
             List<WorkInfo> due;
             lock (_work)
             {
                 due = _work.Where(w => w.GetState() == WorkInfo.State.Enqueued && (all || w.NextRunUtc <= DateTime.UtcNow)).ToList();
-                foreach (var w in due)
-                    w.SetState(WorkInfo.State.Running);
+                due.ForEach(w => w.SetState(WorkInfo.State.Running));
             }
             foreach (var w in due)
             {
-                ListenableWorker.Result result;
                 try
                 {
-                    var worker = (Worker)Activator.CreateInstance(w.Request.WorkerType,
-                        Android.App.Application.Context, new WorkerParameters(w.Id));
-                    result = worker.DoWork();
+                    var worker = (Worker)Activator.CreateInstance(w.Request.WorkerType, Android.App.Application.Context, new WorkerParameters(w.Id));
+                    worker.DoWork();
                 }
                 catch (Exception e)
                 {
                     Console.Error.WriteLine($"[device] worker {w.Request.WorkerType.Name} failed: {e}");
-                    result = ListenableWorker.Result.InvokeFailure();
                 }
                 lock (_work)
                 {
                     w.RunCount++;
-                    if (w.GetState() != WorkInfo.State.Running)
-                        continue;
-                    if (w.Request.RepeatIntervalMillis > 0)
-                    {
+                    w.NextRunUtc = DateTime.UtcNow.AddMilliseconds(w.Request.RepeatIntervalMillis);
+                    if (w.GetState() == WorkInfo.State.Running)
                         w.SetState(WorkInfo.State.Enqueued);
-                        w.NextRunUtc = DateTime.UtcNow.AddMilliseconds(w.Request.RepeatIntervalMillis);
-                    }
-                    else
-                    {
-                        w.SetState(result.Name == "SUCCESS" ? WorkInfo.State.Succeeded : WorkInfo.State.Failed);
-                    }
                 }
             }
             return due;

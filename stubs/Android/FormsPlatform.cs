@@ -36,11 +36,7 @@ namespace Xamarin.Forms
         public static Context Context { get; private set; }
 
         // Host hooks: addresses the app asked the system to open, and whether it asked to quit.
-        public static IReadOnlyList<Uri> OpenedUris
-        {
-            get { lock (s_openedUris) return s_openedUris.ToList(); }
-        }
-
+        public static IReadOnlyList<Uri> OpenedUris { get { lock (s_openedUris) return s_openedUris.ToList(); } }
         public static bool QuitRequested { get; internal set; }
 
         internal static void RecordOpenUri(Uri uri)
@@ -62,7 +58,6 @@ namespace Xamarin.Forms
             Device.Info = new AndroidDeviceInfo(activity.Resources.DisplayMetrics);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new ResourcesProvider());
-            DependencyService.RegisterSingleton<IDeserializer>(new Deserializer());
             // Scans the loaded assemblies for [assembly: ExportRenderer], ExportEffect (under its
             // ResolutionGroupName) and Dependency.
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
@@ -74,13 +69,8 @@ namespace Xamarin.Forms
         {
             foreach (var name in assembly.GetReferencedAssemblies())
             {
-                try
-                {
-                    Assembly.Load(name);
-                }
-                catch (Exception e) when (e is FileNotFoundException || e is FileLoadException || e is BadImageFormatException)
-                {
-                }
+                try { Assembly.Load(name); }
+                catch (Exception e) when (e is FileNotFoundException || e is FileLoadException || e is BadImageFormatException) { }
             }
         }
     }
@@ -89,9 +79,7 @@ namespace Xamarin.Forms
     // default ones.
     public static class FormsMaterial
     {
-        public static void Init(Context context, Bundle bundle)
-        {
-        }
+        public static void Init(Context context, Bundle bundle) { }
     }
 }
 
@@ -107,14 +95,8 @@ namespace Xamarin.Forms.Platform.Android
 
         public void BeginInvokeOnMainThread(Action action) => new Handler(Looper.MainLooper).Post(action);
 
-        public void StartTimer(TimeSpan interval, Func<bool> callback)
-        {
-            new Handler(Looper.MainLooper).PostDelayed(() =>
-            {
-                if (callback())
-                    StartTimer(interval, callback);
-            }, (long)interval.TotalMilliseconds);
-        }
+        public void StartTimer(TimeSpan interval, Func<bool> callback) =>
+            new Handler(Looper.MainLooper).PostDelayed(() => { if (callback()) StartTimer(interval, callback); }, (long)interval.TotalMilliseconds);
 
         public Ticker CreateTicker() => new LooperTicker();
 
@@ -122,40 +104,20 @@ namespace Xamarin.Forms.Platform.Android
 
         public string GetHash(string input) => GetMD5Hash(input);
 
-        public string GetMD5Hash(string input)
-        {
-            using (var md5 = MD5.Create())
-                return Convert.ToHexString(md5.ComputeHash(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
-        }
+        public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
 
         // Android's sizes in dp.
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
-        {
-            switch (size)
-            {
-                case NamedSize.Micro: return 10;
-                case NamedSize.Small: return 14;
-                case NamedSize.Medium: return 17;
-                case NamedSize.Large: return 22;
-                case NamedSize.Body: return 16;
-                case NamedSize.Caption: return 12;
-                case NamedSize.Header: return 96;
-                case NamedSize.Subtitle: return 16;
-                case NamedSize.Title: return 24;
-                default:
-                    return typeof(Entry).IsAssignableFrom(targetElementType) || typeof(Editor).IsAssignableFrom(targetElementType) ||
-                        typeof(SearchBar).IsAssignableFrom(targetElementType) ? 18 : 14;
-            }
-        }
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) =>
+            size == NamedSize.Micro ? 10 : size == NamedSize.Small ? 14 : size == NamedSize.Medium ? 17 : size == NamedSize.Large ? 22
+            : size == NamedSize.Body || size == NamedSize.Subtitle ? 16 : size == NamedSize.Caption ? 12 : size == NamedSize.Header ? 96
+            : size == NamedSize.Title ? 24 : typeof(InputView).IsAssignableFrom(targetElementType) || typeof(SearchBar).IsAssignableFrom(targetElementType) ? 18 : 14;
 
         public Color GetNamedColor(string name) => Color.Default;
 
         public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
         {
             var response = await s_http.GetAsync(uri, cancellationToken).ConfigureAwait(false);
-            if (!response.IsSuccessStatusCode)
-                return null;
-            return await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
+            return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync().ConfigureAwait(false) : null;
         }
 
         public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
@@ -221,43 +183,11 @@ namespace Xamarin.Forms.Platform.Android
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
     }
 
-    // Application.Properties, kept in the app's data folder.
-    sealed class Deserializer : IDeserializer
-    {
-        const string FileName = "PropertyStore.json";
-
-        public Task<IDictionary<string, object>> DeserializePropertiesAsync()
-        {
-            string path = Path.Combine(IsolatedStorage.Root, FileName);
-            IDictionary<string, object> result = new Dictionary<string, object>();
-            if (File.Exists(path))
-            {
-                foreach (var kv in System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, System.Text.Json.JsonElement>>(File.ReadAllText(path)))
-                    result[kv.Key] = kv.Value.ValueKind == System.Text.Json.JsonValueKind.String ? kv.Value.GetString() : (object)kv.Value.ToString();
-            }
-            return Task.FromResult(result);
-        }
-
-        public Task SerializePropertiesAsync(IDictionary<string, object> properties)
-        {
-            File.WriteAllText(Path.Combine(IsolatedStorage.Root, FileName), System.Text.Json.JsonSerializer.Serialize(properties));
-            return Task.CompletedTask;
-        }
-    }
-
     sealed class IsolatedStorage : IIsolatedStorageFile
     {
-        internal static string Root
-        {
-            get
-            {
-                string dir = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "forms");
-                Directory.CreateDirectory(dir);
-                return dir;
-            }
-        }
-
-        static string P(string path) => Path.Combine(Root, path.TrimStart('/'));
+        // Under the app's data folder.
+        static string P(string path) =>
+            Path.Combine(Directory.CreateDirectory(Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "forms")).FullName, path.TrimStart('/'));
 
         public Task CreateDirectoryAsync(string path)
         {
@@ -333,11 +263,7 @@ namespace Xamarin.Forms.Platform.Android
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
-        {
-            OldElement = oldElement;
-            NewElement = newElement;
-        }
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement) => (OldElement, NewElement) = (oldElement, newElement);
 
         public TElement OldElement { get; }
         public TElement NewElement { get; }
@@ -398,18 +324,8 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
         {
             base.OnElementChanged(e);
-            if (e.NewElement == null)
-                return;
-            if (Control == null)
+            if (e.NewElement != null && Control == null)
                 SetNativeControl(new FormsEditText(Context));
-            Control.Text = e.NewElement.Text;
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == Entry.TextProperty.PropertyName)
-                Control.Text = Element.Text;
         }
     }
 
@@ -420,23 +336,13 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<SearchBar> e)
         {
             base.OnElementChanged(e);
-            if (e.NewElement == null)
-                return;
-            if (Control == null)
+            if (e.NewElement != null && Control == null)
                 SetNativeControl(new global::Android.Widget.SearchView(Context));
-            Control.SetQuery(e.NewElement.Text, false);
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == SearchBar.TextProperty.PropertyName)
-                Control.SetQuery(Element.Text, false);
         }
     }
 
-    // Shows the element's Source in the Android web view and carries out its Eval / GoBack /
-    // GoForward / Reload requests.
+    // Shows the element's Source in the Android web view and carries out its Eval and GoBack
+    // requests.
     public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>, IWebViewDelegate
     {
         const string AssetBaseUrl = "file:///android_asset/";
@@ -459,15 +365,11 @@ namespace Xamarin.Forms.Platform.Android
             {
                 oldController.EvalRequested -= OnEvalRequested;
                 oldController.GoBackRequested -= OnGoBackRequested;
-                oldController.GoForwardRequested -= OnGoForwardRequested;
-                oldController.ReloadRequested -= OnReloadRequested;
             }
             if (e.NewElement is IWebViewController newController)
             {
                 newController.EvalRequested += OnEvalRequested;
                 newController.GoBackRequested += OnGoBackRequested;
-                newController.GoForwardRequested += OnGoForwardRequested;
-                newController.ReloadRequested += OnReloadRequested;
             }
             Load();
         }
@@ -482,7 +384,7 @@ namespace Xamarin.Forms.Platform.Android
         void Load()
         {
             Element?.Source?.Load(this);
-            UpdateCanGoBackForward();
+            UpdateCanGoBack();
         }
 
         public void LoadHtml(string html, string baseUrl) =>
@@ -495,24 +397,13 @@ namespace Xamarin.Forms.Platform.Android
         void OnGoBackRequested(object sender, EventArgs e)
         {
             Control.GoBack();
-            UpdateCanGoBackForward();
+            UpdateCanGoBack();
         }
 
-        void OnGoForwardRequested(object sender, EventArgs e)
-        {
-            Control.GoForward();
-            UpdateCanGoBackForward();
-        }
-
-        void OnReloadRequested(object sender, EventArgs e) => Control.Reload();
-
-        void UpdateCanGoBackForward()
+        void UpdateCanGoBack()
         {
             if (Element is IWebViewController controller && Control != null)
-            {
                 controller.CanGoBack = Control.CanGoBack();
-                controller.CanGoForward = Control.CanGoForward();
-            }
         }
     }
 

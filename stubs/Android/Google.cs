@@ -12,10 +12,7 @@ namespace Firebase.Messaging
     public class RemoteMessage : Java.Lang.Object
     {
         // Host hook: a message carrying this data payload.
-        public RemoteMessage(IDictionary<string, string> data)
-        {
-            Data = new Dictionary<string, string>(data);
-        }
+        public RemoteMessage(IDictionary<string, string> data) { Data = new Dictionary<string, string>(data); }
 
         public IDictionary<string, string> Data { get; }
     }
@@ -52,15 +49,8 @@ namespace Firebase.Analytics
         }
 
         // Host hooks: events logged so far (oldest first) and the current user properties.
-        public static IReadOnlyList<(string Name, Bundle Parameters)> LoggedEvents
-        {
-            get { lock (s_events) return s_events.ToList(); }
-        }
-
-        public static IReadOnlyDictionary<string, string> UserProperties
-        {
-            get { lock (s_events) return new Dictionary<string, string>(s_userProperties); }
-        }
+        public static IReadOnlyList<(string Name, Bundle Parameters)> LoggedEvents { get { lock (s_events) return s_events.ToList(); } }
+        public static IReadOnlyDictionary<string, string> UserProperties { get { lock (s_events) return new Dictionary<string, string>(s_userProperties); } }
     }
 }
 
@@ -100,11 +90,7 @@ namespace Android.Gms.Maps.Model
     // A marker image: a bitmap, or an asset name for bundle images.
     public sealed class BitmapDescriptor : Java.Lang.Object
     {
-        internal BitmapDescriptor(Android.Graphics.Bitmap bitmap, string assetName)
-        {
-            Bitmap = bitmap;
-            AssetName = assetName;
-        }
+        internal BitmapDescriptor(Android.Graphics.Bitmap bitmap, string assetName) => (Bitmap, AssetName) = (bitmap, assetName);
 
         public Android.Graphics.Bitmap Bitmap { get; }
         public string AssetName { get; }

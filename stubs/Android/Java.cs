@@ -20,30 +20,22 @@ namespace Java.Lang
             GC.SuppressFinalize(this);
         }
 
-        protected virtual void Dispose(bool disposing)
-        {
-        }
+        protected virtual void Dispose(bool disposing) { }
     }
 
     public class Throwable : System.Exception
     {
         public Throwable() { }
-        public Throwable(string message) : base(message) { }
-        public Throwable(string message, System.Exception inner) : base(message, inner) { }
+        public Throwable(string message, System.Exception inner = null) : base(message, inner) { }
     }
 
     public class Exception : Throwable
     {
         public Exception() { }
-        public Exception(string message) : base(message) { }
-        public Exception(string message, System.Exception inner) : base(message, inner) { }
+        public Exception(string message, System.Exception inner = null) : base(message, inner) { }
     }
 
-    public class InterruptedException : Exception
-    {
-        public InterruptedException() { }
-        public InterruptedException(string message) : base(message) { }
-    }
+    public class InterruptedException : Exception { }
 }
 
 namespace Java.Util.Concurrent
@@ -61,18 +53,10 @@ namespace Java.Util.Concurrent
 
     public sealed class TimeUnit : Java.Lang.Object
     {
-        public static readonly TimeUnit Milliseconds = new TimeUnit(1);
-        public static readonly TimeUnit Seconds = new TimeUnit(1000);
         public static readonly TimeUnit Minutes = new TimeUnit(60 * 1000);
-        public static readonly TimeUnit Hours = new TimeUnit(60 * 60 * 1000);
 
         readonly long _millis;
-
-        TimeUnit(long millis)
-        {
-            _millis = millis;
-        }
-
+        TimeUnit(long millis) { _millis = millis; }
         public long ToMillis(long duration) => duration * _millis;
     }
 }
@@ -87,12 +71,11 @@ namespace Java.Net
 
 namespace Java.Interop
 {
-    // Marks a method callable from Java (JavaScript bridges use it with JavascriptInterface).
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor)]
+    // Names a method callable from Java (JavaScript bridges use it with JavascriptInterface).
+    [AttributeUsage(AttributeTargets.Method)]
     public sealed class ExportAttribute : Attribute
     {
-        public ExportAttribute() { }
-        public ExportAttribute(string name) { Name = name; }
+        public ExportAttribute(string name = null) { Name = name; }
         public string Name { get; }
     }
 }
@@ -104,59 +87,29 @@ namespace Android.Runtime
         IntPtr Handle { get; }
     }
 
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method |
-        AttributeTargets.Constructor | AttributeTargets.Property | AttributeTargets.Field)]
-    public sealed class RegisterAttribute : Attribute
-    {
-        public RegisterAttribute(string name) { Name = name; }
-        public RegisterAttribute(string name, string signature, string connector) : this(name) { }
-        public string Name { get; }
-        public bool DoNotGenerateAcw { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
-    public sealed class GeneratedEnumAttribute : Attribute
-    {
-    }
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public sealed class GeneratedEnumAttribute : Attribute { }
 
     public static class Extensions
     {
-        public static TResult JavaCast<TResult>(this IJavaObject instance) where TResult : class, IJavaObject
-        {
-            if (instance == null)
-                return null;
-            return instance as TResult ?? throw new InvalidCastException(
+        public static TResult JavaCast<TResult>(this IJavaObject instance) where TResult : class, IJavaObject =>
+            instance == null ? null : instance as TResult ?? throw new InvalidCastException(
                 $"{instance.GetType().FullName} is not a {typeof(TResult).FullName}");
-        }
     }
 
-    public class JavaList<T> : Java.Lang.Object, IList<T>
+    public class JavaList<T> : Java.Lang.Object, IEnumerable<T>
     {
-        readonly List<T> _items = new List<T>();
-
-        public JavaList() { }
-        public JavaList(IEnumerable<T> items) { _items.AddRange(items); }
-
-        public T this[int index] { get => _items[index]; set => _items[index] = value; }
+        readonly List<T> _items;
+        public JavaList(IEnumerable<T> items) { _items = new List<T>(items); }
         public int Count => _items.Count;
-        public bool IsReadOnly => false;
-        public void Add(T item) => _items.Add(item);
-        public void Clear() => _items.Clear();
-        public bool Contains(T item) => _items.Contains(item);
-        public void CopyTo(T[] array, int arrayIndex) => _items.CopyTo(array, arrayIndex);
+        public T this[int index] => _items[index];
         public IEnumerator<T> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => _items.GetEnumerator();
-        public int IndexOf(T item) => _items.IndexOf(item);
-        public void Insert(int index, T item) => _items.Insert(index, item);
-        public bool Remove(T item) => _items.Remove(item);
-        public void RemoveAt(int index) => _items.RemoveAt(index);
     }
 
     // The generated Resource class calls this from its static constructor; ids here are fixed.
     public static class ResourceIdManager
     {
-        public static void UpdateIdValues()
-        {
-        }
+        public static void UpdateIdValues() { }
     }
 }

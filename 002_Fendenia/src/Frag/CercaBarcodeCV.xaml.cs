@@ -1,4 +1,3 @@
-using Fendenia.Components.MyRefresh;
 using Fendenia.Models;
 using Fendenia.Models.Db;
 using Fendenia.Services;

@@ -12,7 +12,6 @@ using static Fendenia.Utils.Logger;
 
 namespace Fendenia.Frag
 {
-    [XamlFilePath("Frag/Cerca/Monocolo/CercaMonocoloCV.xaml")]
     public partial class CercaMonocoloCV : BaseCV
     {
         private CercaMonocoloVM bc;

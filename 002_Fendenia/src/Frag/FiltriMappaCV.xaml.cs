@@ -1,4 +1,3 @@
-using Fendenia.Dependency;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

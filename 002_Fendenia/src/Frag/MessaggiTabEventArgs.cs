@@ -1,5 +1,5 @@
 using System;
-using Fendenia.Views.MessaggiHome;
+using static Fendenia.Views.MessaggiHome;
 
 namespace Fendenia.Frag
 {

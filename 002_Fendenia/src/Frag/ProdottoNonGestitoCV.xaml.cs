@@ -1,6 +1,4 @@
 using Fendenia.Utils;
-using Fendenia.View;
-using Fendenia.Model;
 using System.Runtime.Serialization.Json;
 using Realms;
 using Xamarin.Forms;

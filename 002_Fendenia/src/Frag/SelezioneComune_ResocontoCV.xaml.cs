@@ -1,11 +1,8 @@
-using Fendenia.Controls;
 using Fendenia.Utils;
 using Fendenia.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Fendenia.Api.Output;
-using Fendenia.Services.Api;
-using Fendenia.Utils.Rest;
 using Fendenia.Api.Input;
 using Fendenia.Services;
 using Fendenia.Models.Db;

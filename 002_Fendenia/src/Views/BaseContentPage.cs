@@ -20,7 +20,7 @@ namespace Fendenia.Views
 
             // On iOS this keeps content inside the safe area, clear of the notch and home
             // indicator.
-            Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
         }
 
         protected override void OnAppearing()

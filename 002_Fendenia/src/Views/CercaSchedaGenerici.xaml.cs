@@ -11,7 +11,6 @@ using Fendenia.Services;
 using Fendenia.Utils;
 using Fendenia.Utils.Command;
 using Xamarin.Forms.Xaml;
-using Fendenia.Utils.FirebaseAnalyticsUtils;
 using Fendenia.ViewModel;
 using Plugin.Media;
 using Xamarin.Forms;
@@ -103,8 +102,8 @@ namespace Fendenia.Views {
             }
             catch (Exception ex)
             {
-                Fendenia.Utils.Logger.Log(severity: LogSeverity.ERROR, TAG, nameof(GoBack), ex.ToString());
-                FirebaseExceptionLogger.LogException(exception: ex);
+                Fendenia.Utils.Logger.Log(type: LogSeverity.ERROR, TAG, nameof(GoBack), ex.ToString());
+                FirebaseExceptionLogger.LogException(ex: ex);
             }
             
             // IsBusy is reset even when PopAsync throws, because the exception is caught above;
@@ -123,7 +122,7 @@ namespace Fendenia.Views {
             }
 
             apiInput.genericId = genId;
-            apiInput.Execute<ApiGenericDetailsOutput>(apiCallback: this);
+            apiInput.Execute<ApiGenericDetailsOutput>(cb: this);
         }
 
         public void OnApiCallComplete(ApiInput input, HttpStatusCode result, ApiOutput output){
@@ -156,17 +155,17 @@ namespace Fendenia.Views {
                 try {
                     await Shell.Current.Navigation.PopAsync(animated: false);
                 } catch (Exception exc) {
-                    Log (severity: LogSeverity.ERROR, TAG, nameof(ShowError), exc.ToString ());
+                    Log (type: LogSeverity.ERROR, TAG, nameof(ShowError), exc.ToString ());
                 }
             }
-            await ErroreGenerico.DisplayErrorModal(message: Resx.AppResources.ErroreDati);
+            await ErroreGenerico.DisplayErrorModal(msg: Resx.AppResources.ErroreDati);
         }   
 
         private void OnApiCallCompleteInfoPage(ApiInfoPageInput input, HttpStatusCode result, ApiInfoPageOutput output){
             if ( result != HttpStatusCode.OK ) {
                 // The error modal is started without awaiting, so the failure is logged right
                 // after it appears.
-                ErroreGenerico.DisplayErrorModal(message: Resx.AppResources.ErroreInfoPage);
+                ErroreGenerico.DisplayErrorModal(msg: Resx.AppResources.ErroreInfoPage);
                 Logger.Log(LogSeverity.ERROR, TAG, "OnApiCallCompleteInfoPage", "http error : " + result);
                 return;
             }
@@ -291,11 +290,11 @@ namespace Fendenia.Views {
             // POI opens the map on collection points; PLAST_ECONOMY, the only other type routed
             // here, opens it on circular-economy points.
             if ( details.Type == PartDetailsType.POI ) {
-                MappaPoi page = new MappaPoi(type: MappeHome.TabMappeType.PUNTI_RACCOLTA, mapFilter: details.MapFilter);
+                MappaPoi page = new MappaPoi(poisType: MappeHome.TabMappeType.PUNTI_RACCOLTA, preSelFilterBins: details.MapFilter);
                 Shell.SetTabBarIsVisible(page, false );
                 await Shell.Current.Navigation.PushAsync(page: page, animated: true);
             } else {
-                MappaPoi page = new MappaPoi(type: MappeHome.TabMappeType.PUNTI_ECONOMIA_CIRCOLARE, mapFilter: details.MapFilter);
+                MappaPoi page = new MappaPoi(poisType: MappeHome.TabMappeType.PUNTI_ECONOMIA_CIRCOLARE, preSelFilterBins: details.MapFilter);
                 Shell.SetTabBarIsVisible(page, false );
                 await Shell.Current.Navigation.PushAsync(page: page, animated: true);
             }

@@ -305,7 +305,7 @@ namespace Fendenia.Views
         private void SetupBindingsParts()
         {
             // converto il parts in un formato diverso e lo aggiungo al binding
-            var partsConverted = BindingUtils.ConvertApiParts(product.parts, product.vBins, addFooter: false, openInfoModal: this.OpenInfoModalView, openDetails: this.OpenDetailsView);
+            var partsConverted = BindingUtils.ConvertApiParts(product.parts, product.vBins, IsOpenInUI: false, OpenInfoModalView: this.OpenInfoModalView, OpenDetailsView: this.OpenDetailsView);
             this.currentBC!.Parts = partsConverted;
         }
 

@@ -14,9 +14,7 @@ using Fendenia.Utils;
 using Fendenia.Utils.Command;
 using Fendenia.Utils.Localization;
 using Fendenia.Services;
-using Fendenia.Database;
 using Xamarin.Forms;
-using static Fendenia.Database.FendeniaDBManager;
 
 namespace Fendenia.Views {
   public partial class CercaSimboliDettaglio : BaseContentPage, IApiCallback {

@@ -131,7 +131,7 @@ namespace Fendenia.Views
             // can-execute check reads the same flag.
             if (this.currentBC.IsBusy) return;
             this.currentBC.IsBusy = true;
-            SelezioneComune vw = new SelezioneComune(modo: true);
+            SelezioneComune vw = new SelezioneComune(isCambia: true);
             Xamarin.Forms.Shell.SetTabBarIsVisible(vw, false);
             await Shell.Current.Navigation.PushAsync(vw);
             this.currentBC.IsBusy = false;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Fendenia.Views {
-    [XamlFilePathAttribute("Views/ErroreGenerico.xaml")]
     public partial class ErroreGenerico : BaseContentPage {
         const string TAG = nameof(ErroreGenerico);
         ErroreGenericoVM bc;

@@ -11,13 +11,11 @@ using System.Threading.Tasks;
 using Fendenia.Api;
 using Fendenia.Api.Input;
 using Fendenia.Api.Output;
-using Fendenia.Api.Url;
 using Fendenia.Frag;
 using Fendenia.Models.Db;
 using Fendenia.Services;
 using Fendenia.Utils;
 using Fendenia.Utils.Command;
-using Fendenia.Utils.FirebaseAnalyticsUtils;
 using Fendenia.Utils.GeoLocation;
 using Fendenia.Utils.MapUtils.DistanceCalculation;
 using Fendenia.Utils.PoiUtils;
@@ -95,10 +93,8 @@ namespace Fendenia.Views
 
             this.CenterMap().SafeFireAndForget();
 
-            var webviewVM = new WebViewVM()
-            {
-                CloseCmd = new AsyncCommand(CloseInfoModalViewAsync, (_) => !webviewVM.IsBusy)
-            };
+            var webviewVM = new WebViewVM();
+            webviewVM.CloseCmd = new AsyncCommand(CloseInfoModalViewAsync, (_) => !webviewVM.IsBusy);
             this.webview.BindingContext = webviewVM;
 
             this.SetupMap().SafeFireAndForget();

@@ -9,7 +9,7 @@ using Fendenia.Resx;
 using Fendenia.Services;
 using Fendenia.Utils;
 using Fendenia.Utils.Command;
-using Fendenia.Utils.FirebaseAnalyticsUtils;
+using static Fendenia.Utils.FirebaseAnalyticsUtils;
 using Fendenia.Utils.GeoLocation;
 using Fendenia.Utils.Localization;
 using Fendenia.Utils.MapUtils.DistanceCalculation;

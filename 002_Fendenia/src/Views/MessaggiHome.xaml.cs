@@ -31,7 +31,7 @@ namespace Fendenia.Views
             BindingContext = currentBC;
 
             currentBC.VaiImpostazioni = new AsyncCommand(
-                attivita: VaiImpostazioni,
+                execute: VaiImpostazioni,
                 canExecute: _ => { return !currentBC.IsBusy; }
             );
 

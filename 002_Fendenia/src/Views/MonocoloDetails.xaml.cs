@@ -3,7 +3,6 @@ using Fendenia.Api.Input;
 using Fendenia.Api.Output;
 using Fendenia.Utils;
 using Fendenia.Utils.Command;
-using Fendenia.Utils.Extension;
 using Fendenia.ViewModel;
 using System.Collections;
 using System.Collections.Generic;

@@ -106,7 +106,7 @@ namespace Fendenia.Views
             input.correct = false;
             input.photoId = photo_id;
             input.genericId = generic_id;
-            input.Execute<ApiMonocoloValidationOutput>();
+            input.Execute<ApiMonocoloValidationOutput>(null);
         }
     }
 }

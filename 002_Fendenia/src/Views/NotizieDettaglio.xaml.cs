@@ -1,7 +1,7 @@
 using Fendenia.Renderers;
 using Fendenia.Utils;
 using Fendenia.Utils.Command;
-using Fendenia.Utils.FirebaseAnalyticsUtils;
+using static Fendenia.Utils.FirebaseAnalyticsUtils;
 using Fendenia.Utils.Localization;
 using Fendenia.ViewModel;
 using System;

@@ -220,7 +220,7 @@ namespace Fendenia.Views
             reportInput.userPosition.lat = lat;
             reportInput.userPosition.lon = lon;
             reportInput.userPosition.acc = acc;
-            reportInput.type = (int)ReportType.Foto_Poi;
+            reportInput.type = (int)ApiPhotoReportType.SEGNALAZIONE_POI;
             reportInput.msg = msg;
             reportInput.image = bc.Image;
 

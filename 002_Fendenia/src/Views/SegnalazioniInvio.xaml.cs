@@ -10,7 +10,6 @@ using Fendenia.ViewModel;
 using Fendenia.Api.Input;
 using Fendenia.Api.Output;
 using Fendenia.Utils.Command;
-using Fendenia.Utils.Settings;
 using Fendenia.Utils.GeoLocation;
 
 using Plugin.Media;

@@ -4,7 +4,6 @@ using Fendenia.Api;
 using Fendenia.Api.Input;
 using Fendenia.Api.Output;
 using Fendenia.Frag;
-using Fendenia.Models.Data;
 using Fendenia.Models.Db;
 using Fendenia.Resx;
 using Fendenia.Services;

@@ -16,7 +16,6 @@ using Fendenia.ViewModel;
 
 namespace Fendenia.Views
 {
-    [XamlFilePath("Views/WebViewDetailPage.xaml")]
     public partial class WebViewDetailPage : BaseContentPage
     {
         #region Utils
