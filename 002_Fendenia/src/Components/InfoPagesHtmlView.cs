@@ -57,7 +57,7 @@ namespace Fendenia.Components
             ieyWeb.Source = htmlSource;
             ieyWeb.BindingContextChanged += (sender, args) =>
             {
-                htmlSource.BindingContext = htmlSource.BindingContext;
+                htmlSource.BindingContext = ieyWeb.BindingContext;
             };
         }
     }

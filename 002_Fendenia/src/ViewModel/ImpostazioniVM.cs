@@ -70,6 +70,7 @@ namespace Fendenia.ViewModel
 		string _deviceUid;
 		string _connectorUpdateDate;
 		string _nextAlarmDate;
+		string _currentLanguage;
 
 		bool _isBusy;
 
@@ -100,6 +101,11 @@ namespace Fendenia.ViewModel
 
 		public string NextAlarmDate { get => _nextAlarmDate; set {
 				_nextAlarmDate = value; OnPropertyChanged(nameof(NextAlarmDate));
+			}
+		}
+
+		public string CurrentLanguage { get => _currentLanguage; set {
+				_currentLanguage = value; OnPropertyChanged(nameof(CurrentLanguage));
 			}
 		}
 

@@ -58,6 +58,8 @@ namespace Fendenia.Views
             currentBC.ConnectorUpdateDate = "Last update: " + connectorUpdateDate.ToLocalTime().ToString() + " - " + connectorStatus;
 
             currentBC.NextAlarmDate = PrefsHelper.GetCalendarAlarmsNext();
+            Utils.Localization.LangUtils.GetSupportedLangs().TryGetValue(PrefsHelper.GetSelectedLang() ?? "", out string langDesc);
+            currentBC.CurrentLanguage = langDesc;
         }
         protected override void OnAppearing()
         {

@@ -812,7 +812,7 @@ namespace Fendenia.Views
             }
 
             // se c'e' il pannello dei filtri chiudilo
-            if (filtriMappa.IsVisible)
+            if (filtriMappaContainer.IsVisible)
                 CloseFilterView();
 
             // visualizza i dettagli del poi
@@ -889,7 +889,7 @@ namespace Fendenia.Views
 
         private void CloseFilterView()
         {
-            if (!filtriMappa.IsVisible)
+            if (!filtriMappaContainer.IsVisible)
             {
                 mapBC.IsBusy = false;
             }
@@ -1256,10 +1256,8 @@ namespace Fendenia.Views
 
         private async Task CloseDetailsViewAsync()
         {
-            // The branch dereferences the same PoiDetailsBC it has just found to be null.
             if (null == mapBC.PoiDetailsBC)
             {
-                mapBC.PoiDetailsBC.IsBusy = false;
                 return;
             }
 

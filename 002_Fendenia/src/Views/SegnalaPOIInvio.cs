@@ -152,8 +152,8 @@ namespace Fendenia.Views
         {
             loc = e.loc;
 
-            // The cast drops the fraction, so 12.7 becomes 12. Any real fix is therefore at least
-            // 0 and never equals the -1 marker.
+            // acc is the precision level of the fix (1 low, 2 medium, 3 high), never the -1
+            // marker.
             bc.GpsPrecision = (int)e.acc;
             bc.GpsRunning = false;
         }
