@@ -88,7 +88,7 @@ namespace Fendenia.Droid
         {
             // Back presses go to the shared app, which can call SendAppToBackground to get the
             // default behavior.
-            Services.Messaging.SendBackPressedMsg(this);
+            Fendenia.Services.Messaging.SendBackPressedMsg(this);
         }
 
         public void SendAppToBackground()
@@ -161,7 +161,7 @@ namespace Fendenia.Droid
 
 						if (string.IsNullOrWhiteSpace(destination)) return;
 
-						Services.Messaging.SendMessage("AppNavigationRequested", destination);
+						Fendenia.Services.Messaging.SendMessage("AppNavigationRequested", destination);
 					}
 
 					// The intent is cleared so that a later resume does not repeat the same
@@ -241,7 +241,7 @@ namespace Fendenia.Droid
                 var handler = new Handler();
                 var runnable = new Action(() =>
                 {
-                    Services.Messaging.SendNotifMsg(prms);
+                    Fendenia.Services.Messaging.SendNotifMsg(prms);
                 });
                 // With a one second delay the message is posted 1000 ms later on this thread's
                 // looper. This also covers the call made right after LoadApplication in OnCreate.
@@ -249,7 +249,7 @@ namespace Fendenia.Droid
             }
             else
             {
-                Services.Messaging.SendNotifMsg(prms);
+                Fendenia.Services.Messaging.SendNotifMsg(prms);
             }
         }
     }

@@ -11,6 +11,36 @@ namespace Fendenia.Droid {
 		static Resource() {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+		
+		public partial class Drawable {
+			
+			// aapt resource value: 0x7F020000
+			public const int fendenia_calendar_big = 2130837504;
+			
+			// aapt resource value: 0x7F020001
+			public const int fendenia_icon_auguri = 2130837505;
+			
+			// aapt resource value: 0x7F020002
+			public const int fendenia_login = 2130837506;
+			
+			// aapt resource value: 0x7F020003
+			public const int ic_notification = 2130837507;
+			
+			private Drawable() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7F040000
+			public const int tabbar = 2130968576;
+			
+			// aapt resource value: 0x7F040001
+			public const int Toolbar = 2130968577;
+			
+			private Layout() {
+			}
+		}
 	}
 }
 #pragma warning restore 1591

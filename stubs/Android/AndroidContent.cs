@@ -33,6 +33,7 @@ namespace Android.Content
         public virtual string PackageName => "it.qualetor.fendenia";
         public virtual Resources Resources => s_resources;
         public virtual ContentResolver ContentResolver => s_resolver;
+        public PackageManager PackageManager { get; } = new PackageManager();
 
         // One instance of each system service per process.
         public Java.Lang.Object GetSystemService(string name)
@@ -215,6 +216,41 @@ namespace Android.Content.PM
     public enum ScreenOrientation { Portrait = 1 }
 
     public enum Permission { Denied = -1, Granted = 0 }
+
+    [Flags]
+    public enum PackageInfoFlags { None = 0 }
+
+    public class PackageInfo : Java.Lang.Object
+    {
+        public string PackageName { get; internal set; }
+        public string VersionName { get; internal set; }
+        public long LongVersionCode { get; internal set; }
+    }
+
+    // The one installed package is the app whose AndroidManifest.xml sits in the program's folder.
+    public class PackageManager : Java.Lang.Object
+    {
+        const string AndroidNs = "{http://schemas.android.com/apk/res/android}";
+
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            var file = Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
+            var manifest = File.Exists(file) ? System.Xml.Linq.XDocument.Load(file).Root : null;
+            if (manifest == null || (string)manifest.Attribute("package") != packageName)
+                throw new NameNotFoundException(packageName);
+            return new PackageInfo
+            {
+                PackageName = packageName,
+                VersionName = (string)manifest.Attribute(AndroidNs + "versionName"),
+                LongVersionCode = long.Parse((string)manifest.Attribute(AndroidNs + "versionCode") ?? "0"),
+            };
+        }
+
+        public class NameNotFoundException : Java.Lang.Exception
+        {
+            public NameNotFoundException(string name) : base(name) { }
+        }
+    }
 }
 
 namespace Android.Content.Res

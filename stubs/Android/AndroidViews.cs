@@ -274,7 +274,8 @@ namespace Android.Webkit
         {
             if (!_interfaces.TryGetValue(name, out var target))
                 throw new InvalidOperationException($"No JavaScript interface '{name}'");
-            var m = target.GetType().GetMethods().FirstOrDefault(x => x.Name == method &&
+            // The page sees a method under its [Export] name, else under its own.
+            var m = target.GetType().GetMethods().FirstOrDefault(x => (x.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name ?? x.Name) == method &&
                 x.GetParameters().Length == args.Length && x.GetCustomAttribute<JavascriptInterfaceAttribute>() != null)
                 ?? throw new MissingMethodException(target.GetType().FullName, method);
             return m.Invoke(target, args);

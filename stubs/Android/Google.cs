@@ -1,6 +1,7 @@
-// Stand-in for Firebase Cloud Messaging and Analytics, Play services ads and maps model, and the
-// Android part of Xamarin.Forms.GoogleMaps. Analytics events are kept for the phone host; push
-// messages come from the host, which creates the messaging service and calls it.
+// Stand-in for Firebase Cloud Messaging, Analytics and Crashlytics, Play services ads and maps
+// model, and the Android part of Xamarin.Forms.GoogleMaps. Analytics events and reported
+// exceptions are kept for the phone host; push messages come from the host, which creates the
+// messaging service and calls it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,6 +52,27 @@ namespace Firebase.Analytics
         // Host hooks: events logged so far (oldest first) and the current user properties.
         public static IReadOnlyList<(string Name, Bundle Parameters)> LoggedEvents { get { lock (s_events) return s_events.ToList(); } }
         public static IReadOnlyDictionary<string, string> UserProperties { get { lock (s_events) return new Dictionary<string, string>(s_userProperties); } }
+    }
+}
+
+namespace Firebase.Crashlytics
+{
+    public class FirebaseCrashlytics : Java.Lang.Object
+    {
+        static readonly List<Java.Lang.Throwable> s_recorded = new List<Java.Lang.Throwable>();
+
+        FirebaseCrashlytics() { }
+
+        public static FirebaseCrashlytics Instance { get; } = new FirebaseCrashlytics();
+
+        public void RecordException(Java.Lang.Throwable throwable)
+        {
+            lock (s_recorded)
+                s_recorded.Add(throwable);
+        }
+
+        // Host hook: the exceptions reported so far, oldest first.
+        public static IReadOnlyList<Java.Lang.Throwable> RecordedExceptions { get { lock (s_recorded) return s_recorded.ToList(); } }
     }
 }
 

@@ -27,6 +27,8 @@ namespace Java.Lang
     {
         public Throwable() { }
         public Throwable(string message, System.Exception inner = null) : base(message, inner) { }
+
+        public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e.ToString(), e);
     }
 
     public class Exception : Throwable

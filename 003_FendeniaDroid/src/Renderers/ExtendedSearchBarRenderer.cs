@@ -4,6 +4,7 @@ using Fendenia.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.SearchBar), typeof(Fendenia.Droid.Renderers.ExtendedSearchBarRenderer))]
 namespace Fendenia.Droid.Renderers
 {
     public class ExtendedSearchBarRenderer : SearchBarRenderer

@@ -10,6 +10,7 @@ using Fendenia.Utils;
 using Environment = System.Environment;
 using static Fendenia.Utils.Logger;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Fendenia.Renderers.ExtraInfoWebView), typeof(Fendenia.Droid.Renderers.ExtraInfoWebViewRenderer))]
 namespace Fendenia.Droid.Renderers
 {
     public class ExtraInfoWebViewRenderer : WebViewRenderer

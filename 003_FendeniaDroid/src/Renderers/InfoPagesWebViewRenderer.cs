@@ -5,6 +5,7 @@ using Android.Webkit;
 using Fendenia.Renderers;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Fendenia.Renderers.InfoPagesWebView), typeof(Fendenia.Droid.Renderers.InfoPagesWebViewRenderer))]
 namespace Fendenia.Droid.Renderers
 {
     public class InfoPagesWebViewRenderer : WebViewRenderer

@@ -10,6 +10,7 @@ using Fendenia.Renderers;
 using Xamarin.Forms.Platform.Android;
 using Environment = System.Environment;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Fendenia.Renderers.InteractiveWebView), typeof(Fendenia.Droid.Renderers.InteractiveWebViewRenderer))]
 namespace Fendenia.Droid.Renderers
 {
     public class InteractiveWebViewRenderer : WebViewRenderer

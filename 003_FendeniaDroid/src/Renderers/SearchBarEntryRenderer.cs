@@ -4,6 +4,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Fendenia.Renderers.SearchBarEntry), typeof(Fendenia.Droid.Renderers.SearchBarEntryRenderer))]
 namespace Fendenia.Droid.Renderers
 {
     class SearchBarEntryRenderer : Xamarin.Forms.Platform.Android.EntryRenderer

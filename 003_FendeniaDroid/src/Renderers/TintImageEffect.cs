@@ -5,6 +5,8 @@ using Fendenia.Utils;
 using Xamarin.Forms.Platform.Android;
 using static Fendenia.Utils.Logger;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("Fendenia")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(Fendenia.Droid.Renderers.TintImageEffect), "TintImageEffect")]
 namespace Fendenia.Droid.Renderers
 {
     public class TintImageEffect : PlatformEffect

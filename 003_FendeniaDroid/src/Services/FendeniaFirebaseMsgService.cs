@@ -98,6 +98,8 @@ namespace Fendenia.Droid.Services
     public class FendeniaAlarmReceiver : BroadcastReceiver
     {
         private const string TAG = "FendeniaAlarmReceiver";
+        public const string FENDENIA_ALARM_ID = "it.qualetor.fendenia.CALENDAR_ALARM";
+        public const string FENDENIA_EXTRAS_ALARMS_CALENDARS_ID = "extras_calendar_alarm_ids";
         public override void OnReceive(Context context, Intent intent)
         {
             string ids = intent.GetStringExtra("extras_calendar_alarm_ids");

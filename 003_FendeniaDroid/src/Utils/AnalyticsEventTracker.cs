@@ -4,6 +4,7 @@ using Fendenia.Models.Db;
 using Fendenia.Utils;
 using Fendenia.Utils.Localization;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Fendenia.Droid.Utils.AnalyticsEventTracker))]
 namespace Fendenia.Droid.Utils
 {
     public class AnalyticsEventTracker : IAnalyticsEventTracker

@@ -1,6 +1,7 @@
 using Fendenia.Models.Db;
 using Fendenia.Utils;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Fendenia.Droid.Utils.CalendarAlarmUtilsImpl))]
 namespace Fendenia.Droid.Utils
 { 
     /// <summary>

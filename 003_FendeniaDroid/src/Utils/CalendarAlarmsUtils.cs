@@ -5,7 +5,6 @@ using Android.App;
 using Android.Content;
 using AndroidX.Core.App;
 using Fendenia.Models.Db;
-using Fendenia.Models.Enums;
 using Fendenia.Models.Pref;
 using Fendenia.Utils;
 using Fendenia.Droid.Services;
@@ -173,7 +172,7 @@ namespace Fendenia.Droid.Utils
                         // of shown. The notification id is the entry id.
                         if (now > alarm.end)
                         {
-                            manager.Cancel(alarmId);
+                            manager.Cancel("cal", alarmId);
                         }       
                         else
                         {

@@ -3,6 +3,7 @@ using Android.Locations;
 using AndroidX.Core.Location;
 using Fendenia.Utils.GeoLocation;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Fendenia.Droid.Utils.GeoLocationUtils))]
 namespace Fendenia.Droid.Utils
 {
     public class GeoLocationUtils : IGeoLocationUtils

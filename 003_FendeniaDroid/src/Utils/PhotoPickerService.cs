@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Android.Content;
 using Fendenia.Utils;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Fendenia.Droid.Utils.PhotoPickerService))]
 namespace Fendenia.Droid.Utils
 {
     public class PhotoPickerService : IPhotoPickerService
