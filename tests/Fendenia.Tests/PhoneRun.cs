@@ -21,6 +21,9 @@ namespace Fendenia.Tests
         static readonly string Root = Bin.Parent.Parent.Parent.Parent.Parent.FullName;
         static readonly Lazy<int> ServerPort = new Lazy<int>(StartServer);
 
+        /// <summary>The server replacement's address (started on first use).</summary>
+        public static string ServerUrl => "http://127.0.0.1:" + ServerPort.Value;
+
         readonly Process _phone;
         readonly BlockingCollection<string> _lines = new BlockingCollection<string>();
 
@@ -111,7 +114,7 @@ namespace Fendenia.Tests
             server.OutputDataReceived += (s, e) => { };
             server.BeginOutputReadLine();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(true); } catch (Exception) { } };
-            var deadline = DateTime.UtcNow.AddSeconds(30);
+            var deadline = DateTime.UtcNow.AddSeconds(120);
             while (true)
             {
                 try
