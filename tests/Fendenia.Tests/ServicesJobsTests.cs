@@ -294,6 +294,16 @@ namespace Fendenia.Tests
             Android.Webkit.CookieManager.Instance.SetCookie("svc.test", "P_TOKEN=abc; Path=/app");
             renderer.Control.FirePageFinished("http://svc.test/app/c.html");
             Assert.Equal("abc", realm.Find<RlmWebviewService>("p").tokenCookieValue);
+
+            // Opened on the activation page, the view gets its cookie name only after activation.
+            Xamarin.Essentials.Preferences.Set("webviewServicesActivationPage", "http://svc.test/app/start.html", "jprfs");
+            var start = new ServiziWebview(true, "p");
+            var startView = start.FindByName<InteractiveWebView>("webview");
+            var startRenderer = (InteractiveWebViewRenderer)Platform.CreateRendererWithContext(startView, AndroidHead.Activity);
+            startView.SetTokenCookieName("P_TOKEN");
+            Android.Webkit.CookieManager.Instance.SetCookie("svc.test", "P_TOKEN=xyz; Path=/app");
+            startRenderer.Control.FirePageFinished("http://svc.test/app/p.html");
+            Assert.Equal("xyz", realm.Find<RlmWebviewService>("p").tokenCookieValue);
         }
 
         // Roccalta has no zones: found by GPS and saved by Procedi; the Shell opens.

@@ -43,6 +43,8 @@ namespace Fendenia.Droid.Renderers
                     cookie_manager.Flush();
                     var found = false;
 
+                    // The page may have been given its token cookie name after the renderer was created.
+                    webview.token_cookie_name = webview.interactive_webview?.GetTokenCookieName();
                     string cookies = cookie_manager.GetCookie(url);
 
                     if (!string.IsNullOrWhiteSpace(cookies))
