@@ -147,9 +147,15 @@ namespace Fendenia.Tests
             var alarms = (AlarmManager)context.GetSystemService(Context.AlarmService);
             var notifications = (NotificationManager)context.GetSystemService(Context.NotificationService);
 
+            // Reminders are exact only when the user chose precise ones.
+            Fendenia.Models.Pref.PrefsHelper.SetCalendarAlarmsPrecise(false);
+            DependencyService.Get<ICalendarAlarmUtils>().ScheduleAllAlarms();
+            Assert.False(Assert.Single(alarms.Alarms).Exact);
+            Fendenia.Models.Pref.PrefsHelper.SetCalendarAlarmsPrecise(true);
             DependencyService.Get<ICalendarAlarmUtils>().ScheduleAllAlarms();
 
             ScheduledAlarm alarm = Assert.Single(alarms.Alarms);
+            Assert.True(alarm.Exact);
             Assert.Equal(DateTime.Today.AddDays(3).AddHours(19), alarm.TriggerTime.LocalDateTime);
             Assert.Equal(entry.calendarEntryId.ToString(), alarm.Operation.Intent.GetStringExtra(FendeniaAlarmReceiver.FENDENIA_EXTRAS_ALARMS_CALENDARS_ID));
 

@@ -54,8 +54,17 @@ namespace Fendenia.Droid.Utils
             string setExact;
             try
             {
-                alarmManager.SetExactAndAllowWhileIdle(AlarmType.RtcWakeup, mExtAlarmTime, pending);
-                setExact = "E";
+                if (PrefsHelper.GetCalendarAlarmsPrecise())
+                {
+                    alarmManager.SetExactAndAllowWhileIdle(AlarmType.RtcWakeup, mExtAlarmTime, pending);
+                    setExact = "E";
+                }
+                else
+                {
+                    // Inexact unless the user chose precise reminders.
+                    alarmManager.SetAndAllowWhileIdle(AlarmType.RtcWakeup, mExtAlarmTime, pending);
+                    setExact = "A";
+                }
             }
             catch
             {
