@@ -354,7 +354,7 @@ public class Answers(Data db, string baseUrl, string dataDir)
                 return new ApiPoi
                 {
                     id = p.Id, desc = p.Desc, lat = p.Lat, lon = p.Lon, vBinId = p.Bins[0], vBinIdMain = p.Bins[0], vBinIds = p.Bins,
-                    extendedInfo = p.Info, hasInfoPage = p.HasInfoPage, areaId = p.Area, isGreenEcoPoint = p.Green,
+                    extendedInfo = Url(p.Info), hasInfoPage = p.HasInfoPage, areaId = p.Area, isGreenEcoPoint = p.Green,
                     dist = (float)(Data.DistanceKm(lat, lon, p.Lat, p.Lon) * 1000), markerIconKey = p.Icon,
                     customerId = customer?.Id ?? 0, customerDesc = customer?.Name, ownerId = p.Area, ownerDesc = p.Owner,
                 };

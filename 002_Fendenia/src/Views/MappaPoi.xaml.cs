@@ -999,7 +999,6 @@ namespace Fendenia.Views
         {
             if (this.currentBC.PoiDetailsBC == null)
             {
-                this.currentBC.PoiDetailsBC.IsBusy = false;
                 return;
             }
 

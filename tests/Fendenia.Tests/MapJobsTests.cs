@@ -1,0 +1,251 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Fendenia.Models.Pref;
+using Fendenia.Utils.GeoLocation;
+using Fendenia.Utils.MapUtils.DistanceCalculation;
+using Fendenia.Utils.PoiUtils;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Fendenia.Tests
+{
+    /// <summary>
+    /// Maps of collection points (J13), report of a new point (J14), the POI map from a detail
+    /// (J15) on the phone host; the rules they rest on in-process.
+    /// </summary>
+    public class MapJobsTests
+    {
+        // The request's protocol values are read once per process (ApiTask's static fields), so
+        // they are set before any test runs; without FENDENIA_API_URL no request can be built.
+        [ModuleInitializer]
+        internal static void ApiSettings()
+        {
+            foreach (var (name, value) in new[] { ("PROTO_TYPE", "application/x-protobuf"), ("JSON_TYPE", "application/json"),
+                ("GZIP", "gzip"), ("DEFLATE", "deflate"), ("HEADER_NAME", "X-Fendenia-App"), ("HEADER_VALUE", "fendenia-local") })
+                Environment.SetEnvironmentVariable("FENDENIA_API_" + name, value);
+        }
+
+        [Fact]
+        public void MapsTabShowsDownloadedPointsByTabNarrowsThemByBinAndOpensTheirCard()
+        {
+            using var phone = Valfiorita();
+            phone.Send("tab Mappe");
+            phone.Send("wait");
+            string map = phone.Send("screen");
+            Assert.Contains("pin \"Vetro\"", map);
+            Assert.Contains("pin \"Centro di raccolta\"", map);
+            Assert.DoesNotContain("Olio vegetale", map);
+
+            // A pin stays when any of its bins is selected; the map refilters when the panel closes.
+            Filter(phone, "\"Ingombranti\"");
+            map = phone.Send("screen");
+            Assert.DoesNotContain("pin \"Vetro\"", map);
+            Assert.Contains("pin \"Centro di raccolta\"", map);
+            Filter(phone, "\"Vetro\"");
+            Assert.Contains("pin \"Vetro\"", phone.Send("screen"));
+
+            Do(phone, "pin", "pin \"Centro di raccolta\"");
+            phone.Send("wait");
+            string card = phone.Send("screen");
+            Assert.Contains("\"Centro di raccolta Valfiorita\"", card);
+            Assert.Contains("\"Ingombranti\"", card);
+            Assert.Contains("Punto di raccolta nel comune di Valfiorita", card);
+            phone.Tap("\"Indicazioni stradali\"");
+            phone.Send("wait");
+            phone.Tap("\"Più informazioni\"");
+            phone.Send("wait");
+            string opened = phone.Send("opened");
+            Assert.Contains("https://www.google.com/maps/dir/?api=1&destination=45.43520,10.98110", opened);
+            Assert.Contains("/static/punti/valfiorita-centro.html", opened);
+            phone.Tap("area_info_green");
+            phone.Send("wait");
+            Assert.Contains("Come conferire: Centro di raccolta", phone.Send("screen"));
+            phone.Tap("\"Chiudi\"");
+            phone.Send("wait");
+            phone.Tap("fre_su_verde");
+            phone.Tap("fre_giu_verde");
+            phone.Send("wait");
+            Assert.DoesNotContain("Centro di raccolta Valfiorita", phone.Send("screen"));
+
+            phone.Tap("\"Economia circolare\"");
+            phone.Send("wait");
+            map = phone.Send("screen");
+            Assert.Contains("pin \"Olio vegetale esausto\"", map);
+            Assert.DoesNotContain("pin \"Centro di raccolta\"", map);
+
+            phone.Send("location 45.45 11.0");
+            phone.Tap("map_curr_loc");
+            phone.Send("wait");
+            Assert.Contains("map centre 45.45,11", phone.Send("screen"));
+        }
+
+        [Fact]
+        public void ReportOfANewPointNeedsLocationPhotoAndTextThenSendsAPoiReport()
+        {
+            using var phone = Roccalta();
+            phone.Send("tab Mappe");
+            phone.Send("wait");
+            phone.Tap("map_poi_report");
+            phone.Send("wait");
+            Assert.Contains("Segnala un punto di raccolta che manca sulla mappa di Roccalta", phone.Send("screen"));
+            phone.Send("location off");
+            phone.Tap("\"Procedi\"");
+            Assert.Contains("LOCATION_SOURCE_SETTINGS", phone.Tap("\"Sì\""));
+
+            phone.Send("location 45.409 11.145 50");
+            phone.Tap("\"Procedi\"");
+            phone.Send("wait");
+            Assert.Contains("\"Media\"", phone.Send("screen"));
+            Do(phone, "type", "entry \"Descrivi", "Manca la campana del vetro");
+            phone.Tap("\"Invia\"");
+            Assert.Contains("aggiungi una foto e una descrizione", phone.Send("screen"));
+
+            // No fix: the send stays blocked; the camera button takes a photo and locates again.
+            phone.Send("location off");
+            phone.Tap("\"Riprova\"");
+            phone.Tap("\"Invia\"");
+            phone.Send("wait");
+            Assert.Contains("Rilevamento della posizione in corso", phone.Send("screen"));
+            phone.Send("location 45.409 11.145 10");
+            phone.Send("photo " + Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "FendeniaServer", "photos", "can.jpg"));
+            phone.Tap("upload");
+            phone.Send("wait");
+            Assert.Contains("\"Alta\"", phone.Send("screen"));
+            phone.Tap("\"Invia\"");
+            phone.Send("wait");
+            Assert.Contains("page: SchermataGrazie", phone.Send("screen"));
+            // The server replacement keeps what it receives in the data folder PhoneRun gives it.
+            string report = File.ReadLines(Path.Combine(Path.GetTempPath(), "fendenia-server-" + Environment.ProcessId, "reports.jsonl"))
+                .Last(l => l.Contains("Manca la campana del vetro"));
+            Assert.Contains("\"type\":20", report);
+            Assert.Contains("\"lat\":45.409", report);
+        }
+
+        [Fact]
+        public void PoiMapFromAProductDetailShowsThePointsOfItsPreselectedBins()
+        {
+            using var phone = Valfiorita();
+            phone.Send("tab Cerca");
+            phone.Send("scan 8001234500016");
+            phone.Send("wait");
+            phone.Tap("acc_arr");
+            phone.Tap("Vedi i punti di raccolta sulla mappa");
+            phone.Send("wait");
+            string map = phone.Send("screen");
+            Assert.Contains("page: MappaPoi", map);
+            Assert.Contains("pin \"Centro di raccolta\"", map);
+            Assert.DoesNotContain("pin \"Vetro\"", map);
+
+            phone.Send("back");
+            phone.Send("wait");
+            phone.Send("back");
+            phone.Send("wait");
+            phone.Send("scan 8001234500030");
+            phone.Send("wait");
+            Do(phone, "tap", "acc_arr", nth: 1);
+            phone.Tap("Vedi i punti di raccolta sulla mappa");
+            phone.Send("wait");
+            map = phone.Send("screen");
+            Assert.Contains("page: MappaPoi", map);
+            Assert.Contains("pin \"Olio vegetale esausto\"", map);
+            Assert.DoesNotContain("pin \"Centro di raccolta\"", map);
+        }
+
+        [Fact]
+        public void PoisAreNotUpdatedWhileTheCacheIsFreshOrTheConnectorIsOff()
+        {
+            _ = AndroidHead.Activity; // Forms started, as the request's device info needs
+            int notUpdated = 0;
+            object me = new object();
+            MessagingCenter.Subscribe<string, int>(me, "PoisNotUpdated", (s, a) => notUpdated++);
+            Environment.SetEnvironmentVariable("FENDENIA_API_URL", "http://127.0.0.1:9");
+            try
+            {
+                PrefsHelper.SetConnectorStatus(true);
+                PrefsHelper.SetPOIsUpdateDate();
+                PoiCacheManager.GetInstance().UpdateIfExpired();
+                Assert.Equal(1, notUpdated);
+
+                Preferences.Set("pois_last_update", DateTime.UtcNow.AddMinutes(-30), "jprfs");
+                PrefsHelper.SetConnectorStatus(false);
+                PoiCacheManager.GetInstance().UpdateIfExpired();
+                Assert.Equal(2, notUpdated);
+
+                // Expired with the connector on: the download starts instead.
+                PrefsHelper.SetConnectorStatus(true);
+                PoiCacheManager.GetInstance().UpdateIfExpired();
+                Assert.Equal(2, notUpdated);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("FENDENIA_API_URL", null);
+                MessagingCenter.Unsubscribe<string, int>(me, "PoisNotUpdated");
+            }
+        }
+
+        [Fact]
+        public void MapCentresOnTheCurrentLocationOnlyWithinFiveKmOfTheMunicipality()
+        {
+            // Valfiorita's centre: a fix 1.4 km away counts, San Martino's centre 6 km away does not.
+            Assert.True(GeoCodeCalc.CalcDistanceKm(45.44, 10.99, 45.45, 11.0) <= 5);
+            Assert.True(GeoCodeCalc.CalcDistanceKm(45.44, 10.99, 45.47, 11.06) > 5);
+            Assert.Equal(0, GeoCodeCalc.CalcDistanceKm(45.41, 11.15, 45.41, 11.15), 6);
+        }
+
+        [Fact]
+        public void FixAccuracyGivesThePrecisionLevelShown()
+        {
+            Assert.Equal(3, GeoLocator.PrecisionLevel(20));
+            Assert.Equal(2, GeoLocator.PrecisionLevel(20.5));
+            Assert.Equal(2, GeoLocator.PrecisionLevel(100));
+            Assert.Equal(1, GeoLocator.PrecisionLevel(100.5));
+            Assert.Equal(1, GeoLocator.PrecisionLevel(null));
+        }
+
+        static void Filter(PhoneRun phone, string bin)
+        {
+            phone.Tap("map_filters");
+            phone.Send("wait");
+            phone.Tap(bin);
+            phone.Tap("Chiudi i filtri");
+            phone.Send("wait");
+        }
+
+        // Runs COMMAND on the nth numbered screen line containing the text.
+        static string Do(PhoneRun phone, string command, string text, string arg = "", int nth = 0)
+        {
+            string screen = phone.Send("screen");
+            var line = screen.Split('\n').Where(l => l.Contains(text) && char.IsDigit(l.TrimStart().FirstOrDefault())).Skip(nth).FirstOrDefault()
+                ?? throw new InvalidOperationException($"no {text} on screen:\n{screen}");
+            return phone.Send($"{command} {line.Trim().Split(' ')[0]} {arg}".TrimEnd());
+        }
+
+        // Valfiorita has zones: found by GPS, then a street of Borgo Nord.
+        static PhoneRun Valfiorita()
+        {
+            var phone = Start("45.44 10.99");
+            Do(phone, "select", "Via dei Tigli");
+            phone.Tap("\"Procedi\"");
+            phone.Send("wait");
+            return phone;
+        }
+
+        // Roccalta has no zones: found by GPS, saved by Procedi.
+        static PhoneRun Roccalta() => Start("45.41 11.15");
+
+        static PhoneRun Start(string location)
+        {
+            var phone = new PhoneRun();
+            phone.Tap("\"Salta\"");
+            phone.Send("location " + location);
+            phone.Tap("zebra_white");
+            phone.Send("wait");
+            phone.Tap("\"Procedi\"");
+            phone.Send("wait");
+            return phone;
+        }
+    }
+}
