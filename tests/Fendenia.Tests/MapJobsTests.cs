@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Fendenia.Models.Pref;
 using Fendenia.Utils.GeoLocation;
 using Fendenia.Utils.MapUtils.DistanceCalculation;
@@ -18,16 +17,6 @@ namespace Fendenia.Tests
     /// </summary>
     public class MapJobsTests
     {
-        // The request's protocol values are read once per process (ApiTask's static fields), so
-        // they are set before any test runs; without FENDENIA_API_URL no request can be built.
-        [ModuleInitializer]
-        internal static void ApiSettings()
-        {
-            foreach (var (name, value) in new[] { ("PROTO_TYPE", "application/x-protobuf"), ("JSON_TYPE", "application/json"),
-                ("GZIP", "gzip"), ("DEFLATE", "deflate"), ("HEADER_NAME", "X-Fendenia-App"), ("HEADER_VALUE", "fendenia-local") })
-                Environment.SetEnvironmentVariable("FENDENIA_API_" + name, value);
-        }
-
         [Fact]
         public void MapsTabShowsDownloadedPointsByTabNarrowsThemByBinAndOpensTheirCard()
         {
