@@ -71,7 +71,8 @@ public class Data
         return (null, null);
     }
 
-    public Customer CustomerOf(Town t) => Customers.First(c => c.Id == t.Customer);
+    // A municipality without a customer ("customer" left out: 0) is not registered: an empty one.
+    public Customer CustomerOf(Town t) => Customers.FirstOrDefault(c => c.Id == t.Customer) ?? new Customer { Langs = ["it"] };
 
     // True if something tagged with areaId (0 = everywhere) belongs to the area asked for:
     // the municipality's own items apply to every zone, a zone's items only to that zone.

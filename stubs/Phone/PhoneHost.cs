@@ -108,7 +108,9 @@ namespace Phone
             var idle = quiet ?? TimeSpan.FromMilliseconds(100);
             while (DateTime.UtcNow < deadline)
             {
-                if (RunPending() > 0 | Sync() || busy?.Invoke() == true)
+                // The platform's pass first, as Android lays out a page the app just put up
+                // before the callbacks that arrived meanwhile run.
+                if (Sync() | RunPending() > 0 || busy?.Invoke() == true)
                     lastBusy = DateTime.UtcNow;
                 else if (DateTime.UtcNow - lastBusy >= idle)
                     return true;

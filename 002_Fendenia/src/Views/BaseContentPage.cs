@@ -44,10 +44,11 @@ namespace Fendenia.Views
                         BaseContentPage basePage;
                         if (Shell.Current == null)
                         {
+                            // A modal page on top (the error page) gets the press first, as with the Shell.
                             // This cast throws if MainPage isn't a BaseContentPage; the catch
                             // below logs the exception instead of letting it escape the messaging
                             // callback.
-                            basePage = (BaseContentPage)App.Current.MainPage;
+                            basePage = (BaseContentPage)(App.Current.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.Current.MainPage);
                             if (basePage != null)
                             {
                                 basePage.OnBackPressed();
