@@ -66,11 +66,18 @@ namespace Fendenia.Tests
             PrefsHelper.SetLocalizationStatus(true);
             PrefsHelper.SetConnectorStatus(false);
 
-            DataUpdater.GetInstance().Start();
-            var deadline = DateTime.UtcNow.AddSeconds(60);
-            while (!PrefsHelper.GetConnectorStatus() && DateTime.UtcNow < deadline)
-                Thread.Sleep(100);
-            DataUpdater.GetInstance().Stop();
+            try
+            {
+                DataUpdater.GetInstance().Start();
+                var deadline = DateTime.UtcNow.AddSeconds(60);
+                while (!PrefsHelper.GetConnectorStatus() && DateTime.UtcNow < deadline)
+                    Thread.Sleep(100);
+            }
+            finally
+            {
+                DataUpdater.GetInstance().Stop();
+                PrefsHelper.SetLocalizationStatus(false);
+            }
 
             Assert.True(PrefsHelper.GetConnectorStatus());
             var realm = RlmDb.getInstance();

@@ -38,7 +38,7 @@ namespace Fendenia.Tests
         [Fact]
         public void ExpiriesStartAtTheirLimit()
         {
-            Preferences.Clear("jprfs");
+            Preferences.Set("connector_last_update", DateTime.MinValue, "jprfs");
             Assert.True(PrefsHelper.HasConnectorExpired());
             PrefsHelper.SetConnectorUpdateDate();
             Assert.False(PrefsHelper.HasConnectorExpired());
