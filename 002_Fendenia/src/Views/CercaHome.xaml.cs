@@ -244,6 +244,12 @@ namespace Fendenia.Views
         {
             set
             {
+                // Shell applies the query again when a page above this one is popped (the same
+                // barcode) or when popping to this page (an empty one): neither opens a product.
+                if (string.IsNullOrEmpty(value) || Navigation.NavigationStack.Count > 1)
+                {
+                    return;
+                }
                 string param = value;
                 ShowBarcode(param, false).SafeFireAndForget(false, null);
             }
