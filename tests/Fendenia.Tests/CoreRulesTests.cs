@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Fendenia.Models.Db;
 using Fendenia.Models.Pref;
+using Fendenia.Resx;
 using Fendenia.Services;
 using Fendenia.Utils;
 using Xamarin.Essentials;
@@ -33,6 +35,24 @@ namespace Fendenia.Tests
             Assert.Equal(new DateTime(2026, 3, 11, 21, 5, 0), after.DateTime);
             Assert.Equal(new DateTime(2026, 3, 10, 8, 0, 0), CalendarDateUtils.ParseTime(day, " ", "08:00").DateTime);
             Assert.Throws<FormatException>(() => CalendarDateUtils.ParseDay("10/03/2026"));
+        }
+
+        [Fact]
+        public void EventTimingTellsTheDayBeforeOrAfterAndUsesTheSpecialBinsWording()
+        {
+            DateTimeOffset day = CalendarDateUtils.ParseDay("2026-03-10");
+            RlmCalendarEntry Entry(bool special, string start, string end) => new RlmCalendarEntry
+            {
+                bin = new RlmBin { isSpecial = special }, day = day,
+                startStr = start, start = start == null ? day : CalendarDateUtils.ParseTime(day, start, "08:00"),
+                endStr = end, end = end == null ? day : CalendarDateUtils.ParseTime(day, end, "22:00"),
+            };
+
+            Assert.Equal($"{AppResources.CalendarioEsposizione_1} 20:00 {AppResources.CalendarioEsposizione_4} {AppResources.CalendarioEsposizione_3} 06:00 ",
+                CalendarDateUtils.GetEventTiming(Entry(false, "-20:00", "06:00")));
+            string until = AppResources.CalendarioEsposizione_7;
+            Assert.Equal($"{char.ToUpper(until[0])}{until.Substring(1)} 06:00 {AppResources.CalendarioEsposizione_5}",
+                CalendarDateUtils.GetEventTiming(Entry(true, null, "+06:00")));
         }
 
         [Fact]

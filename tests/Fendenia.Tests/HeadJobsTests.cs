@@ -256,17 +256,7 @@ namespace Fendenia.Tests
         }
 
         // Roccalta (no zones) found by GPS and saved: the Shell on the Comune tab.
-        static PhoneRun Roccalta()
-        {
-            var phone = new PhoneRun();
-            phone.Tap("\"Salta\"");
-            phone.Send("location 45.41 11.15");
-            phone.Tap("zebra_white");
-            phone.Send("wait");
-            phone.Tap("\"Procedi\"");
-            phone.Send("wait");
-            return phone;
-        }
+        static PhoneRun Roccalta() => PhoneRun.Saved("45.41 11.15");
 
         static string Pref(PhoneRun phone, string key) =>
             JsonDocument.Parse(File.ReadAllText(Path.Combine(phone.DataDir, "prefs_jprfs.json"))).RootElement.GetProperty(key).GetString();

@@ -36,7 +36,7 @@ namespace Fendenia.Tests
             Filter(phone, "\"Vetro\"");
             Assert.Contains("pin \"Vetro\"", phone.Send("screen"));
 
-            Do(phone, "pin", "pin \"Centro di raccolta\"");
+            phone.Do("pin", "pin \"Centro di raccolta\"");
             phone.Send("wait");
             string card = phone.Send("screen");
             Assert.Contains("\"Centro di raccolta Valfiorita\"", card);
@@ -88,7 +88,7 @@ namespace Fendenia.Tests
             phone.Tap("\"Procedi\"");
             phone.Send("wait");
             Assert.Contains("\"Media\"", phone.Send("screen"));
-            Do(phone, "type", "entry \"Descrivi", "Manca la campana del vetro");
+            phone.Do("type", "entry \"Descrivi", "Manca la campana del vetro");
             phone.Tap("\"Invia\"");
             Assert.Contains("aggiungi una foto e una descrizione", phone.Send("screen"));
 
@@ -134,7 +134,7 @@ namespace Fendenia.Tests
             phone.Send("wait");
             phone.Send("scan 8001234500030");
             phone.Send("wait");
-            Do(phone, "tap", "acc_arr", nth: 1);
+            phone.Do("tap", "acc_arr", nth: 1);
             phone.Tap("Vedi i punti di raccolta sulla mappa");
             phone.Send("wait");
             map = phone.Send("screen");
@@ -203,38 +203,17 @@ namespace Fendenia.Tests
             phone.Send("wait");
         }
 
-        // Runs COMMAND on the nth numbered screen line containing the text.
-        static string Do(PhoneRun phone, string command, string text, string arg = "", int nth = 0)
-        {
-            string screen = phone.Send("screen");
-            var line = screen.Split('\n').Where(l => l.Contains(text) && char.IsDigit(l.TrimStart().FirstOrDefault())).Skip(nth).FirstOrDefault()
-                ?? throw new InvalidOperationException($"no {text} on screen:\n{screen}");
-            return phone.Send($"{command} {line.Trim().Split(' ')[0]} {arg}".TrimEnd());
-        }
-
         // Valfiorita has zones: found by GPS, then a street of Borgo Nord.
         static PhoneRun Valfiorita()
         {
-            var phone = Start("45.44 10.99");
-            Do(phone, "select", "Via dei Tigli");
+            var phone = PhoneRun.Saved("45.44 10.99");
+            phone.Do("select", "Via dei Tigli");
             phone.Tap("\"Procedi\"");
             phone.Send("wait");
             return phone;
         }
 
         // Roccalta has no zones: found by GPS, saved by Procedi.
-        static PhoneRun Roccalta() => Start("45.41 11.15");
-
-        static PhoneRun Start(string location)
-        {
-            var phone = new PhoneRun();
-            phone.Tap("\"Salta\"");
-            phone.Send("location " + location);
-            phone.Tap("zebra_white");
-            phone.Send("wait");
-            phone.Tap("\"Procedi\"");
-            phone.Send("wait");
-            return phone;
-        }
+        static PhoneRun Roccalta() => PhoneRun.Saved("45.41 11.15");
     }
 }

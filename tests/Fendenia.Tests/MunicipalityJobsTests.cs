@@ -245,15 +245,7 @@ namespace Fendenia.Tests
         }
 
         // Past the tutorial to the municipality search, with the GPS at the position (or off).
-        static PhoneRun Chosen(string position)
-        {
-            var phone = new PhoneRun();
-            phone.Tap("\"Salta\"");
-            phone.Send("location " + (position ?? "off"));
-            phone.Tap("zebra_white");
-            phone.Send("wait");
-            return phone;
-        }
+        static PhoneRun Chosen(string position) => PhoneRun.Found(position ?? "off");
 
         static string Line(string screen, string text) =>
             screen.Split('\n').First(l => l.Contains(text)).Trim().Split(' ')[0];

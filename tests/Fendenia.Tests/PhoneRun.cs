@@ -47,13 +47,38 @@ namespace Fendenia.Tests
             return ReadToPrompt();
         }
 
-        /// <summary>Taps the first item on screen whose line contains the text.</summary>
-        public string Tap(string text)
+        /// <summary>Runs the command on the nth numbered screen line holding the text (then the argument).</summary>
+        public string Do(string command, string text, string arg = "", int nth = 0)
         {
             string screen = Send("screen");
-            var line = screen.Split('\n').FirstOrDefault(l => l.Contains(text) && char.IsDigit(l.TrimStart().FirstOrDefault()))
+            var line = screen.Split('\n').Where(l => l.Contains(text) && char.IsDigit(l.TrimStart().FirstOrDefault())).Skip(nth).FirstOrDefault()
                 ?? throw new InvalidOperationException($"no {text} on screen:\n{screen}");
-            return Send("tap " + line.Trim().Split(' ')[0]);
+            return Send($"{command} {line.Trim().Split(' ')[0]} {arg}".TrimEnd());
+        }
+
+        /// <summary>Taps the first item on screen whose line contains the text.</summary>
+        public string Tap(string text) => Do("tap", text);
+
+        /// <summary>A fresh phone past the tutorial, with the municipality found by GPS at the
+        /// position ("off": no location).</summary>
+        public static PhoneRun Found(string position)
+        {
+            var phone = new PhoneRun();
+            phone.Tap("\"Salta\"");
+            phone.Send("location " + position);
+            phone.Tap("zebra_white");
+            phone.Send("wait");
+            return phone;
+        }
+
+        /// <summary>Found, then Procedi: a municipality with neither zones nor addresses is saved
+        /// and the Shell opens.</summary>
+        public static PhoneRun Saved(string position)
+        {
+            var phone = Found(position);
+            phone.Tap("\"Procedi\"");
+            phone.Send("wait");
+            return phone;
         }
 
         string ReadToPrompt()

@@ -267,13 +267,7 @@ namespace Fendenia.Tests
         // and house number when given), on the search tab.
         static PhoneRun OnSearchTab(string position, string street = null, string number = null)
         {
-            var phone = new PhoneRun();
-            phone.Tap("\"Salta\"");
-            phone.Send("location " + position);
-            phone.Tap("zebra_white");
-            phone.Send("wait");
-            phone.Tap("\"Procedi\"");
-            phone.Send("wait");
+            var phone = PhoneRun.Saved(position);
             foreach (string text in new[] { street, number }.Where(t => t != null))
             {
                 phone.Send($"type {Number(phone.Send("screen"), "entry ")} {text}");

@@ -33,11 +33,11 @@ namespace Fendenia.Tests
         {
             using var phone = Roccalta();
             phone.Send("tab Messaggi");
-            Do(phone, "select", "Nuovo orario dell'ecocentro");
+            phone.Do("select", "Nuovo orario dell'ecocentro");
             Assert.Contains("page: AvvisiDettaglio", phone.Send("screen"));
             phone.Send("back");
             phone.Tap("\"Notizia\"");
-            Do(phone, "select", "Apre la Bottega del riuso");
+            phone.Do("select", "Apre la Bottega del riuso");
             Assert.Contains("page: NotizieDettaglio", phone.Send("screen"));
             phone.Send("back");
 
@@ -134,9 +134,9 @@ namespace Fendenia.Tests
             phone.Tap("\"Notifiche\"");
             string settings = phone.Send("screen");
             Assert.DoesNotContain("Vetro", settings);
-            Do(phone, "toggle", "switch on");
+            phone.Do("toggle", "switch on");
             Assert.Contains("no alarms", phone.Send("alarms"));
-            Do(phone, "toggle", "switch off");
+            phone.Do("toggle", "switch off");
             Assert.Contains("CALENDAR_ALARM", phone.Send("alarms"));
 
             foreach (string bin in new[] { "Organico", "Plastica e metalli", "Secco residuo" })
@@ -157,7 +157,7 @@ namespace Fendenia.Tests
             phone.Tap("Cassonetto danneggiato");
             phone.Send("photo " + Photo);
             phone.Tap("image upload");
-            Do(phone, "type", "Descrivi il problema", " Cassonetto rotto");
+            phone.Do("type", "Descrivi il problema", "Cassonetto rotto");
             phone.Tap("\"Invia\"");
             phone.Send("wait");
             Assert.Contains("page: SchermataGrazie", phone.Send("screen"));
@@ -307,29 +307,13 @@ namespace Fendenia.Tests
         }
 
         // Roccalta has no zones: found by GPS and saved by Procedi; the Shell opens.
-        static PhoneRun Roccalta()
-        {
-            var phone = new PhoneRun();
-            phone.Tap("\"Salta\"");
-            phone.Send("location 45.41 11.15");
-            phone.Tap("zebra_white");
-            phone.Send("wait");
-            phone.Tap("\"Procedi\"");
-            phone.Send("wait");
-            return phone;
-        }
+        static PhoneRun Roccalta() => PhoneRun.Saved("45.41 11.15");
 
         // Valfiorita has zones: Via Roma (Centro), whose info page shows once before saving.
         static PhoneRun Valfiorita()
         {
-            var phone = new PhoneRun();
-            phone.Tap("\"Salta\"");
-            phone.Send("location 45.44 10.99");
-            phone.Tap("zebra_white");
-            phone.Send("wait");
-            phone.Tap("\"Procedi\"");
-            phone.Send("wait");
-            Do(phone, "select", "\"Via Roma\"");
+            var phone = PhoneRun.Saved("45.44 10.99");
+            phone.Do("select", "\"Via Roma\"");
             phone.Tap("\"Procedi\"");
             phone.Send("wait");
             phone.Tap("\"Chiudi\"");
@@ -340,9 +324,5 @@ namespace Fendenia.Tests
 
         static string Line(string screen, string text) =>
             screen.Split('\n').First(l => l.Contains(text) && char.IsDigit(l.TrimStart().FirstOrDefault())).Trim();
-
-        // Runs a command on the first numbered screen item whose line holds the text.
-        static string Do(PhoneRun phone, string command, string text, string rest = "") =>
-            phone.Send(command + " " + Line(phone.Send("screen"), text).Split(' ')[0] + rest);
     }
 }

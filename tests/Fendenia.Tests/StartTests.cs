@@ -43,13 +43,7 @@ namespace Fendenia.Tests
         // Roccalta has no zones: found by GPS, saved by Procedi; then the app starts again.
         static PhoneRun WithMunicipality()
         {
-            var phone = new PhoneRun();
-            phone.Tap("\"Salta\"");
-            phone.Send("location 45.41 11.15");
-            phone.Tap("zebra_white");
-            phone.Send("wait");
-            phone.Tap("\"Procedi\"");
-            phone.Send("wait");
+            var phone = PhoneRun.Saved("45.41 11.15");
             phone.Send("restart");
             return phone;
         }
