@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net;
 using Fendenia.Api;
 using Fendenia.Api.Input;
@@ -46,13 +47,22 @@ namespace Fendenia.Services
                 Logger.Log(Logger.LogSeverity.ERROR, TAG, "OnApiCallComplete", "http error : " + result.ToString());
                 return;
             }
-            if ((ulong)PrefsHelper.GetCommunicationsRowversion() < comms.maxRowversion
-                && RlmCommunication.SaveCommunications(comms.communications))
+            Save(comms.maxRowversion, comms.communications);
+            Messaging.SendMessage("CommunicationsUpdated");
+        }
+
+        /// <summary>
+        /// Stores communications newer than the stored row version (equal or older: nothing) and
+        /// stamps the update time.
+        /// </summary>
+        internal static void Save(ulong maxRowversion, List<ApiCommunication> communications)
+        {
+            if ((ulong)PrefsHelper.GetCommunicationsRowversion() < maxRowversion
+                && RlmCommunication.SaveCommunications(communications))
             {
-                PrefsHelper.SetCommunicationsRowversion((long)comms.maxRowversion);
+                PrefsHelper.SetCommunicationsRowversion((long)maxRowversion);
             }
             PrefsHelper.SetCommunicationsUpdateDate();
-            Messaging.SendMessage("CommunicationsUpdated");
         }
     }
 }

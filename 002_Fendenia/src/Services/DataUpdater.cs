@@ -101,12 +101,7 @@ namespace Fendenia.Services
                 PrefsHelper.SetGenericsRowversion((long)connector.genericsMaxRowversion);
             }
 
-            if ((ulong)PrefsHelper.GetCommunicationsRowversion() < connector.communicationsMaxRowversion
-                && RlmCommunication.SaveCommunications(connector.communications))
-            {
-                PrefsHelper.SetCommunicationsRowversion((long)connector.communicationsMaxRowversion);
-            }
-            PrefsHelper.SetCommunicationsUpdateDate();
+            CommunicationsDownload.Save(connector.communicationsMaxRowversion, connector.communications);
 
             PrefsHelper.SetWebviewServicesActivationPage(connector.webviewServicesActivationPage);
             if (RlmWebviewService.SaveWebviewServices(connector.webviewServices ?? new List<ApiWebviewService>()))

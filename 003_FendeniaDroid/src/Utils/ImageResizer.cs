@@ -23,11 +23,8 @@ namespace Fendenia.Droid.Utils
         public byte[] ResizeImage(byte[] imageData, double ratio)
         {
             var original = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
-            int width = Math.Max(1, (int)Math.Round(original.Width * ratio));
-            int height = Math.Max(1, (int)Math.Round(original.Height * ratio));
-            var resized = Bitmap.CreateScaledBitmap(original, width, height, true);
 
-            return Encode(resized, Bitmap.CompressFormat.Png, 100);
+            return Encode(Scale(original, ratio), Bitmap.CompressFormat.Png, 100);
         }
 
         /// <summary>
@@ -42,11 +39,16 @@ namespace Fendenia.Droid.Utils
                 return null;
 
             double ratio = Math.Min(1.0, Math.Min((double)maxWidth / original.Width, (double)maxHeight / original.Height));
-            int width = Math.Max(1, (int)Math.Round(original.Width * ratio));
-            int height = Math.Max(1, (int)Math.Round(original.Height * ratio));
-            var resized = ratio < 1.0 ? Bitmap.CreateScaledBitmap(original, width, height, true) : original;
+            var resized = ratio < 1.0 ? Scale(original, ratio) : original;
 
             return Encode(resized, Bitmap.CompressFormat.Jpeg, quality);
+        }
+
+        private static Bitmap Scale(Bitmap original, double ratio)
+        {
+            int width = Math.Max(1, (int)Math.Round(original.Width * ratio));
+            int height = Math.Max(1, (int)Math.Round(original.Height * ratio));
+            return Bitmap.CreateScaledBitmap(original, width, height, true);
         }
 
         private static byte[] Encode(Bitmap bitmap, Bitmap.CompressFormat format, int quality)
