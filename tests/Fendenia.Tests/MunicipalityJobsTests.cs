@@ -146,6 +146,10 @@ namespace Fendenia.Tests
             Assert.Contains("text \"Pratolungo\"", comune);
             Assert.Contains("\"Partecipa al sondaggio\"", comune);
             Assert.Contains("no alarms", phone.Send("alarms"));
+            // Messages keep none of the old area's notices, and the area chosen again gets its own.
+            phone.Send("tab Messaggi");
+            Assert.DoesNotContain("Nuovo orario dell'ecocentro", phone.Send("screen"));
+            phone.Send("tab Comune");
             phone.Tap("\"Cambia\"");
             phone.Send("wait");
             Type(phone, "\"Cerca comune", "Rocc");
@@ -154,6 +158,8 @@ namespace Fendenia.Tests
             phone.Tap("\"Procedi\"");
             phone.Send("wait");
             Assert.Contains("item \"Chi siamo\"", phone.Send("screen"));
+            phone.Send("tab Messaggi");
+            Assert.Contains("Nuovo orario dell'ecocentro", phone.Send("screen"));
         }
 
         [Fact]

@@ -49,6 +49,21 @@ namespace Fendenia.Tests
         }
 
         [Fact]
+        public void Job7_AfterANotifiedBarcodeTheModeTheSearchWasOnCanBeChosenAgain()
+        {
+            using var phone = OnSearchTab("45.41 11.15");
+            phone.Tap("tap \"Cerca\"");
+            phone.Send("push type=1 barcode=8001234500016");
+            phone.Send("open-notification 1");
+            phone.Send("wait");
+            phone.Send("back");
+            phone.Send("wait");
+            Assert.Contains("scanner camera scanning", phone.Send("screen"));
+            phone.Tap("tap \"Cerca\"");
+            Assert.Contains("item \"Cartone della pizza\"", phone.Send("screen"));
+        }
+
+        [Fact]
         public void Job8_AScannedBarcodeShowsItsPartsAndBinInfoAndACalendarDetailOpensTheCalendar()
         {
             using var phone = OnSearchTab("45.41 11.15");
@@ -196,6 +211,20 @@ namespace Fendenia.Tests
             string reports = Reports();
             Assert.Contains("\"correct\":true,\"genericId\":0,\"sha256\":\"b0bf03c9", reports);
             Assert.Contains("\"correct\":false,\"genericId\":7,", reports);
+        }
+
+        [Fact]
+        public void Job12_LeavingThePhotoProcessingBeforeItsResultIgnoresTheLateAnswers()
+        {
+            using var phone = OnSearchTab("45.41 11.15");
+            phone.Tap("tap \"Foto\"");
+            phone.Send("photo " + Path.Combine(Root, "stubs", "FendeniaServer", "photos", "bottle.jpg"));
+            phone.Tap("\"Procedi\"");
+            phone.Tap("\"Torna indietro\"");
+            // The answers would end the polling after two 3 s rounds.
+            string late = string.Concat(Enumerable.Range(0, 4).Select(_ => phone.Send("wait"))) + phone.Send("screen");
+            Assert.DoesNotContain("[exception]", late);
+            Assert.Contains("Riconoscimento foto", late);
         }
 
         [Fact]

@@ -251,7 +251,7 @@ namespace Fendenia.Views
                     return;
                 }
                 string param = value;
-                ShowBarcode(param, false).SafeFireAndForget(false, null);
+                ShowBarcode(param).SafeFireAndForget(false, null);
             }
         }
 
@@ -260,22 +260,18 @@ namespace Fendenia.Views
             set
             {
                 string param = value;
-                ShowBarcode(param, true).SafeFireAndForget(false, null);
+                ShowBarcode(param).SafeFireAndForget(false, null);
             }
         }
 
-        private async Task ShowBarcode(string barcode, bool switchTab)
+        private async Task ShowBarcode(string barcode)
         {
             // The delay gives the page time to finish loading before the tab switch and product
             // open run.
             await Task.Delay(500);
-            if (switchTab)
-            {
-                // Only the message path moves the switch highlight; a barcode from navigation goes
-                // through NotifBarcode, which reaches this page when it is built with the barcode
-                // tab already active.
-                switch_cerca.SetActive(TabPageType.BARCODE);
-            }
+            // The switch moves to barcode as on back, whichever tab the page was on.
+            switch_cerca.SwitchButtonsEnbale(TabPageType.BARCODE);
+            switch_cerca.SetActive(TabPageType.BARCODE);
             SwitchTab(TabPageType.BARCODE);
             // After SwitchTab(BARCODE), currTab is always a CercaBarcodeCV, so this cast holds.
             await ((CercaBarcodeCV)currTab).OpenDettProdotto(barcode);

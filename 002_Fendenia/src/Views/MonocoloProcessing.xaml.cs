@@ -68,6 +68,10 @@ namespace Fendenia.Views {
         /// non-OK status, from upload or from polling, shows the error and pops this page.
         /// </summary>
         public async void OnApiCallComplete(ApiInput input, HttpStatusCode result, ApiOutput output) {
+            // Once this page has been left, its late answers do nothing.
+            if (!Navigation.NavigationStack.Contains(this)) {
+                return;
+            }
             if (result != HttpStatusCode.OK) {
 				await ErroreGenerico.DisplayErrorModal (AppResources.ErroreDati);
 				GoBack ().SafeFireAndForget ();

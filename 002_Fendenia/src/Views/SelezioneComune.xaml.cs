@@ -914,8 +914,8 @@ namespace Fendenia.Views
         }
 
         /// <summary>
-        /// The data updater is stopped before the municipality, POI cache, connector status, alarms
-        /// and calendar are reset, and started again afterwards, so it only runs against the new
+        /// The data updater is stopped before the municipality, POI cache, connector status, alarms,
+        /// calendar and communications are reset, and started again afterwards, so it only runs against the new
         /// state. Replacing MainPage discards this page.
         /// </summary>
         public void Nav_Procedi_Pagina_Principale()
@@ -936,6 +936,8 @@ namespace Fendenia.Views
             DependencyService.Get<ICalendarAlarmUtils>().ClearAllAlarms();
 
             RlmCalendarEntry.DeleteCalendar();
+
+            RlmCommunication.DeleteCommunications();
 
             DataUpdater.GetInstance().Start();
 

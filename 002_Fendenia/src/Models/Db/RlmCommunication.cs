@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Fendenia.Api.Output;
+using Fendenia.Models.Pref;
 using Fendenia.Utils;
 using Realms;
 
@@ -74,6 +75,25 @@ namespace Fendenia.Models.Db
             catch (Exception ex)
             {
                 Logger.Log(Logger.LogSeverity.ERROR, TAG, "SetCommReadState", ex.ToString());
+                FirebaseExceptionLogger.LogException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Removes the stored communications and their row version, so the next sync downloads
+        /// those of the current area.
+        /// </summary>
+        public static void DeleteCommunications()
+        {
+            try
+            {
+                Realm realm = RlmDb.getInstance();
+                realm.Write(() => realm.RemoveAll<RlmCommunication>());
+                PrefsHelper.SetCommunicationsRowversion(0);
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(Logger.LogSeverity.ERROR, TAG, "DeleteCommunications", ex.ToString());
                 FirebaseExceptionLogger.LogException(ex);
             }
         }
