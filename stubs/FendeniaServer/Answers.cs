@@ -13,7 +13,7 @@ public class Answers(Data db, string baseUrl, string dataDir)
     readonly Dictionary<int, string> photos = [];       // photoId -> SHA-256 of the uploaded photo
     readonly Dictionary<int, int> polls = [];           // photoId -> status polls so far
     readonly Dictionary<string, string> hubs = [];      // gcmId -> msgHubRegId
-    int lastPhotoId, lastRequestId;
+    int lastPhotoId;
 
     // ---- helpers
 
@@ -342,7 +342,6 @@ public class Answers(Data db, string baseUrl, string dataDir)
         if (lat == 0 && lon == 0 && town != null) (lat, lon) = (town.Lat, town.Lon);
         var pois = db.Pois
             .Where(p => town != null ? db.Find(p.Area).town == town : Data.DistanceKm(lat, lon, p.Lat, p.Lon) <= 20)
-            .Where(p => i.vBinIds == null || i.vBinIds.Length == 0 || p.Bins.Intersect(i.vBinIds).Any())
             .ToList();
         var keys = pois.Select(p => p.Icon).ToHashSet();
         return new ApiPoisOutput
@@ -391,11 +390,6 @@ public class Answers(Data db, string baseUrl, string dataDir)
         };
     }
 
-    public object CalendarAnswer(ApiCalendarInput i) => new ApiCalendarOutput
-    {
-        vBins = db.Bins.Select(VBin).ToList(), calendar = CalendarOut(AreaOf(i)),
-    };
-
     public object Communications(ApiCommunicationsInput i)
     {
         var comms = CommsOf(AreaOf(i));
@@ -417,29 +411,4 @@ public class Answers(Data db, string baseUrl, string dataDir)
             return new ApiRegisterDeviceOutput { msgHubRegId = hub };
         }
     }
-
-    public object? RegisterApp(ApiRegisterAppConnectionInput i)
-    {
-        Keep("registerapp", i, new { i.appName, i.appUserUid, i.fendeniaUserUid });
-        return null;
-    }
-
-    public object Otoc(ApiOtocInput i)
-    {
-        var (town, _) = db.Find(i.municipalityId != 0 ? i.municipalityId : AreaOf(i));
-        bool active = town != null && town.OtocProject > 0;
-        return new ApiOtocOutput
-        {
-            otoc_active = active, otoc_project_id = active ? town!.OtocProject : 0,
-            token_valid = active && i.token == db.OtocToken, request_id = Interlocked.Increment(ref lastRequestId),
-            start_url = active ? Url("/static/otoc.html") : null,
-        };
-    }
-
-    public object ExtraInfo(ApiExtraInfoInput i) => new ApiExtraInfoOutput { infos = Infos([i.id]) };
-
-    public object VirtualBins(ApiVirtualBinsInput i) => new ApiVirtualBinsOutput
-    {
-        vBins = i.vBinIds == null || i.vBinIds.Length == 0 ? db.Bins.Select(VBin).ToList() : VBins(i.vBinIds),
-    };
 }

@@ -37,7 +37,7 @@ public class InfoPage { public int Area, Type, Template, Bin, Poi; public string
 
 public class Data
 {
-    public string Png = "", ActivationPage = "", OtocToken = "";
+    public string Png = "", ActivationPage = "";
     public List<Customer> Customers = []; public List<Town> Municipalities = []; public List<Bin> Bins = [];
     public List<Rule> Rules = []; public List<Info> Infos = []; public List<Product> Products = [];
     public List<Generic> Generics = []; public List<Symbol> Symbols = []; public List<Marker> Markers = [];

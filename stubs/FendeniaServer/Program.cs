@@ -2,13 +2,9 @@
 // a small ASP.NET Core server on 127.0.0.1 that reads the app's protobuf requests and answers with the app's
 // own Api/Output contracts. Port: --port N, else FENDENIA_SERVER_PORT, else 5080.
 using System.IO.Compression;
-using System.Net.Http.Headers;
-using System.Runtime.CompilerServices;
 using Fendenia.Api.Input;
 using FendeniaServer;
-using Newtonsoft.Json.Serialization;
 using ProtoBuf.Meta;
-using NJ = Newtonsoft.Json;
 using SJ = System.Text.Json;
 
 static string Env(string name, string def) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } v ? v : def;
@@ -19,9 +15,7 @@ if (portArg >= 0 && portArg + 1 < args.Length) port = int.Parse(args[portArg + 1
 
 // The protocol values the app sends (PLAN.md 6); the same settings the app reads.
 string protoType = Env("FENDENIA_API_PROTO_TYPE", "application/x-protobuf");
-string jsonType = Env("FENDENIA_API_JSON_TYPE", "application/json");
 string gzip = Env("FENDENIA_API_GZIP", "gzip");
-string deflate = Env("FENDENIA_API_DEFLATE", "deflate");
 string headerName = Env("FENDENIA_API_HEADER_NAME", "X-Fendenia-App");
 string headerValue = Env("FENDENIA_API_HEADER_VALUE", "fendenia-local");
 
@@ -55,22 +49,15 @@ var routes = new Dictionary<string, (Type type, Func<ApiInput, object?> run)>
     ["webviewservices"] = R<ApiServicesInput>(a.WebviewServices),
     ["getpois"] = R<ApiPoisInput>(a.Pois),
     ["getconnectornew"] = R<ApiConnectorNewInput>(a.ConnectorNew),
-    ["getcalendar"] = R<ApiCalendarInput>(a.CalendarAnswer),
     ["getcommunications"] = R<ApiCommunicationsInput>(a.Communications),
     ["registerdevice"] = R<ApiRegisterDeviceInput>(a.RegisterDevice),
-    ["registerapp"] = R<ApiRegisterAppConnectionInput>(a.RegisterApp),
-    ["otoc"] = R<ApiOtocInput>(a.Otoc),
-    ["getextrainfo"] = R<ApiExtraInfoInput>(a.ExtraInfo),
-    ["getvirtualbins"] = R<ApiVirtualBinsInput>(a.VirtualBins),
 };
 
 // The app's input constructors run app code (HttpClient, device info), so requests are read
-// without calling them: a protobuf model with UseConstructor = false, and a JSON resolver that
-// creates uninitialized objects.
+// without calling them: a protobuf model with UseConstructor = false.
 var model = RuntimeTypeModel.Create();
 foreach (var t in new[] { typeof(ApiDeviceInfo), typeof(ApiFendeniaInfo), typeof(ApiPosition) }.Concat(routes.Values.Select(r => r.type)))
     model.Add(t, true).UseConstructor = false;
-var jsonIn = new NJ.JsonSerializerSettings { ContractResolver = new NoConstructorResolver() };
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Logging.ClearProviders();
@@ -92,19 +79,13 @@ app.MapPost("/{**path}", async (HttpContext ctx, string? path) =>
 
     var raw = new MemoryStream();
     await ctx.Request.Body.CopyToAsync(raw);
-    string encoding = ctx.Request.Headers.ContentEncoding.ToString().Trim();
-    bool isGzip = encoding.Equals(gzip, StringComparison.OrdinalIgnoreCase);
-    if (encoding != "" && encoding != "identity" && !isGzip && !encoding.Equals(deflate, StringComparison.OrdinalIgnoreCase))
-    { ctx.Response.StatusCode = 415; return; }
+    raw.Position = 0;
+    bool isGzip = ctx.Request.Headers.ContentEncoding.ToString().Trim().Equals(gzip, StringComparison.OrdinalIgnoreCase);
 
     ApiInput input;
     try
     {
-        byte[] body = encoding == "" || encoding == "identity" ? raw.ToArray() : Decompress(raw.ToArray(), isGzip);
-        if (MediaType(ctx.Request.ContentType) == jsonType)
-            input = (ApiInput)NJ.JsonConvert.DeserializeObject(System.Text.Encoding.UTF8.GetString(body), route.type, jsonIn)!;
-        else
-            input = (ApiInput)model.Deserialize(route.type, new MemoryStream(body));
+        input = (ApiInput)model.Deserialize(route.type, isGzip ? new GZipStream(raw, CompressionMode.Decompress) : raw);
     }
     catch (Exception e) { Console.WriteLine($"[server] bad {endpoint} body: {e.Message}"); ctx.Response.StatusCode = 400; return; }
 
@@ -114,19 +95,12 @@ app.MapPost("/{**path}", async (HttpContext ctx, string? path) =>
 
     if (result is int status) { ctx.Response.StatusCode = status; return; }
     ctx.Response.StatusCode = 200;
-    if (result == null) return; // photoreport, errorreport, registerapp: empty, no Content-Type
+    if (result == null) return; // photoreport, errorreport: empty, no Content-Type
 
-    bool json = ctx.Request.Headers.Accept.Any(v => v != null && v.Split(',').Any(m => MediaType(m) == jsonType));
-    byte[] bytes;
-    if (json) bytes = System.Text.Encoding.UTF8.GetBytes(NJ.JsonConvert.SerializeObject(result));
-    else
-    {
-        var ms = new MemoryStream();
-        RuntimeTypeModel.Default.Serialize(ms, result);
-        bytes = ms.ToArray();
-    }
-    ctx.Response.ContentType = json ? jsonType : protoType;
-    await ctx.Response.Body.WriteAsync(bytes);
+    var ms = new MemoryStream();
+    RuntimeTypeModel.Default.Serialize(ms, result);
+    ctx.Response.ContentType = protoType;
+    await ctx.Response.Body.WriteAsync(ms.ToArray());
 });
 
 // Small pages for web services, info links and the activation page; any .png is a blank icon.
@@ -164,28 +138,3 @@ app.MapGet("/places/details/json", (string? placeid, string? place_id) =>
 
 Console.WriteLine($"[server] Fendenia API stand-in on {baseUrl} (data dir {dataDir})");
 app.Run();
-
-static string MediaType(string? value) =>
-    MediaTypeHeaderValue.TryParse(value?.Trim(), out var m) ? m.MediaType ?? "" : "";
-
-// gzip, or deflate as raw or zlib-wrapped data.
-static byte[] Decompress(byte[] data, bool isGzip)
-{
-    var input = new MemoryStream(data);
-    bool zlib = data.Length > 1 && (data[0] & 0x0F) == 8 && (data[0] * 256 + data[1]) % 31 == 0;
-    using Stream s = isGzip ? new GZipStream(input, CompressionMode.Decompress)
-        : zlib ? new ZLibStream(input, CompressionMode.Decompress) : new DeflateStream(input, CompressionMode.Decompress);
-    var output = new MemoryStream();
-    s.CopyTo(output);
-    return output.ToArray();
-}
-
-class NoConstructorResolver : DefaultContractResolver
-{
-    protected override JsonObjectContract CreateObjectContract(Type objectType)
-    {
-        var contract = base.CreateObjectContract(objectType);
-        contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
-        return contract;
-    }
-}
