@@ -190,8 +190,6 @@ namespace Android.App
                 return _channels.FirstOrDefault(c => c.Id == channelId);
         }
 
-        public IList<NotificationChannel> NotificationChannels { get { lock (_lock) return _channels.ToList(); } }
-
         // Replaces the one with the same tag and id. Android drops a notification whose channel
         // doesn't exist or is blocked; so does this.
         public void Notify(string tag, int id, Notification notification)

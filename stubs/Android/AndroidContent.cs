@@ -1,6 +1,6 @@
 // Stand-in for Android.Content (+ .PM, .Res), Android.Net, Android.Provider, Android.Media,
 // Android.Locations, Android.Manifest and Android.Icu.Text: contexts, intents and their
-// delivery, resources, URIs, settings. Started activities are recorded for the phone host;
+// delivery, resources, URIs, settings. Started activities are handed to the phone host;
 // broadcasts reach the receivers whose [IntentFilter] or explicit class they name.
 using System;
 using System.Collections.Generic;
@@ -27,7 +27,6 @@ namespace Android.Content
         static readonly Dictionary<string, Java.Lang.Object> s_services = new Dictionary<string, Java.Lang.Object>();
         static readonly Resources s_resources = new Resources();
         static readonly ContentResolver s_resolver = new ContentResolver();
-        static readonly List<Intent> s_started = new List<Intent>();
 
         public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual string PackageName => "it.qualetor.fendenia";
@@ -57,13 +56,10 @@ namespace Android.Content
 
         public Permission CheckSelfPermission(string permission) => Permission.Granted;
 
-        // Recorded for the phone host, which routes it (ActivityStarted) as Android would.
+        // Handed to the phone host, which routes it (ActivityStarted) as Android would.
         public virtual void StartActivity(Intent intent)
         {
-            var copy = new Intent(intent);
-            lock (s_lock)
-                s_started.Add(copy);
-            ActivityStarted?.Invoke(this, copy);
+            ActivityStarted?.Invoke(this, new Intent(intent));
         }
 
         // Delivered at once, on the calling thread, to each receiver the intent names.
@@ -75,9 +71,6 @@ namespace Android.Content
                 receiver.OnReceive(Android.App.Application.Context, new Intent(intent));
             }
         }
-
-        // Host hook: every intent passed to StartActivity, oldest first.
-        public static IReadOnlyList<Intent> StartedActivities { get { lock (s_lock) return s_started.ToList(); } }
 
         // Host hook: raised by StartActivity (sender context, copy of the intent).
         public static event Action<Context, Intent> ActivityStarted;
@@ -387,17 +380,6 @@ namespace Android.Net
         public string Query => EncodedQuery == null ? null : Decode(EncodedQuery);
         public string LastPathSegment => Path?.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
 
-        public string GetQueryParameter(string key)
-        {
-            foreach (var pair in EncodedQuery?.Split('&') ?? new string[0])
-            {
-                int eq = pair.IndexOf('=');
-                if (Decode(eq < 0 ? pair : pair.Substring(0, eq)) == key)
-                    return eq < 0 ? "" : Decode(pair.Substring(eq + 1).Replace('+', ' '));
-            }
-            return null;
-        }
-
         static string Decode(string s) => System.Uri.UnescapeDataString(s);
 
         public override string ToString() => _text;
@@ -458,14 +440,6 @@ namespace Android.Provider
             {
                 lock (s_values)
                     return s_values.TryGetValue(name, out var v) ? v : null;
-            }
-
-            // Also a host hook (e.g. another android_id).
-            public static bool PutString(Android.Content.ContentResolver resolver, string name, string value)
-            {
-                lock (s_values)
-                    s_values[name] = value;
-                return true;
             }
         }
     }

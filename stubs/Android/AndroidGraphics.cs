@@ -23,8 +23,6 @@ namespace Android.Graphics
         public byte G => (byte)(_argb >> 8);
         public byte B => (byte)_argb;
 
-        public int ToArgb() => _argb;
-
         public static int Argb(int alpha, int red, int green, int blue) =>
             (Clamp(alpha) << 24) | (Clamp(red) << 16) | (Clamp(green) << 8) | Clamp(blue);
 
@@ -69,12 +67,6 @@ namespace Android.Graphics
                 data.SaveTo(stream);
                 return true;
             }
-        }
-
-        public void Recycle()
-        {
-            SKBitmap?.Dispose();
-            SKBitmap = null;
         }
 
         public sealed class Config : Java.Lang.Object

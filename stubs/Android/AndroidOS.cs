@@ -15,14 +15,12 @@ namespace Android.OS
         public Bundle(Bundle other) { if (other != null) PutAll(other); }
 
         public bool ContainsKey(string key) => _values.ContainsKey(key);
-        public ICollection<string> KeySet() => _values.Keys.ToList();
         public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
         public void PutAll(Bundle other) { foreach (var kv in other._values) _values[kv.Key] = kv.Value; }
         internal void Put(string key, object value) => _values[key] = value;
 
         public void PutString(string key, string value) => _values[key] = value;
         public void PutInt(string key, int value) => _values[key] = value;
-        public void PutBoolean(string key, bool value) => _values[key] = value;
         public string GetString(string key) => Get(key) as string;
         public int GetInt(string key, int defaultValue = 0) => Get(key) is int i ? i : defaultValue;
         public bool GetBoolean(string key, bool defaultValue = false) => Get(key) is bool b ? b : defaultValue;
@@ -94,10 +92,6 @@ namespace Android.OS
                 Monitor.PulseAll(_lock);
             }
         }
-
-        // Host hooks: due time (UTC) of the earliest queued action (null when none), queue length.
-        public DateTime? NextDueTime { get { lock (_lock) return _queue.Count == 0 ? (DateTime?)null : _queue.Min(m => m.Due); } }
-        public int QueuedCount { get { lock (_lock) return _queue.Count; } }
 
         // Host hook: runs every action due now, including ones they post that are due at once;
         // returns how many ran. An action's exception propagates (after it left the queue).

@@ -46,8 +46,6 @@ namespace Android.Views
 
         public ViewGroup(Context context) : base(context) { }
 
-        public int ChildCount => _children.Count;
-        public View GetChildAt(int index) => _children[index];
         public void RemoveView(View child) => _children.Remove(child);
 
         public void AddView(View child)

@@ -211,9 +211,6 @@ namespace AndroidX.Work
                 return new DoneFuture(new JavaList<WorkInfo>(_work.Where(w => w.UniqueName == uniqueWorkName)));
         }
 
-        // Host hook: all work kept, in the order it was enqueued.
-        public IReadOnlyList<WorkInfo> AllWork { get { lock (_work) return _work.ToList(); } }
-
         // Host hook: runs, on the calling thread, each enqueued work that is due (or all enqueued
         // work when `all`): a new worker(Context, WorkerParameters) and its DoWork(). It is due
         // again one period later (also when it failed, as Android does). Returns the work that ran.

@@ -1,7 +1,6 @@
 // Stand-in for Firebase Cloud Messaging, Analytics and Crashlytics, Play services ads and maps
-// model, and the Android part of Xamarin.Forms.GoogleMaps. Analytics events and reported
-// exceptions are kept for the phone host; push messages come from the host, which creates the
-// messaging service and calls it.
+// model, and the Android part of Xamarin.Forms.GoogleMaps. Analytics events are kept for the
+// phone host; push messages come from the host, which creates the messaging service and calls it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,7 +30,6 @@ namespace Firebase.Analytics
     {
         static readonly FirebaseAnalytics s_instance = new FirebaseAnalytics();
         static readonly List<(string Name, Bundle Parameters)> s_events = new List<(string, Bundle)>();
-        static readonly Dictionary<string, string> s_userProperties = new Dictionary<string, string>();
 
         FirebaseAnalytics() { }
 
@@ -43,15 +41,10 @@ namespace Firebase.Analytics
                 s_events.Add((name, new Bundle(parameters)));
         }
 
-        public void SetUserProperty(string name, string value)
-        {
-            lock (s_events)
-                s_userProperties[name] = value;
-        }
+        public void SetUserProperty(string name, string value) { }
 
-        // Host hooks: events logged so far (oldest first) and the current user properties.
+        // Host hook: events logged so far (oldest first).
         public static IReadOnlyList<(string Name, Bundle Parameters)> LoggedEvents { get { lock (s_events) return s_events.ToList(); } }
-        public static IReadOnlyDictionary<string, string> UserProperties { get { lock (s_events) return new Dictionary<string, string>(s_userProperties); } }
     }
 }
 
@@ -59,20 +52,11 @@ namespace Firebase.Crashlytics
 {
     public class FirebaseCrashlytics : Java.Lang.Object
     {
-        static readonly List<Java.Lang.Throwable> s_recorded = new List<Java.Lang.Throwable>();
-
         FirebaseCrashlytics() { }
 
         public static FirebaseCrashlytics Instance { get; } = new FirebaseCrashlytics();
 
-        public void RecordException(Java.Lang.Throwable throwable)
-        {
-            lock (s_recorded)
-                s_recorded.Add(throwable);
-        }
-
-        // Host hook: the exceptions reported so far, oldest first.
-        public static IReadOnlyList<Java.Lang.Throwable> RecordedExceptions { get { lock (s_recorded) return s_recorded.ToList(); } }
+        public void RecordException(Java.Lang.Throwable throwable) { }
     }
 }
 
