@@ -29,7 +29,7 @@ namespace Android.Content
         static readonly ContentResolver s_resolver = new ContentResolver();
 
         public virtual Context ApplicationContext => Android.App.Application.Context;
-        public virtual string PackageName => "it.qualetor.fendenia";
+        public virtual string PackageName => (string)PackageManager.Manifest()?.Attribute("package");
         public virtual Resources Resources => s_resources;
         public virtual ContentResolver ContentResolver => s_resolver;
         public PackageManager PackageManager { get; } = new PackageManager();
@@ -225,10 +225,16 @@ namespace Android.Content.PM
     {
         const string AndroidNs = "{http://schemas.android.com/apk/res/android}";
 
-        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        // The app's manifest (root element), or null.
+        internal static System.Xml.Linq.XElement Manifest()
         {
             var file = Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
-            var manifest = File.Exists(file) ? System.Xml.Linq.XDocument.Load(file).Root : null;
+            return File.Exists(file) ? System.Xml.Linq.XDocument.Load(file).Root : null;
+        }
+
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            var manifest = Manifest();
             if (manifest == null || (string)manifest.Attribute("package") != packageName)
                 throw new NameNotFoundException(packageName);
             return new PackageInfo
