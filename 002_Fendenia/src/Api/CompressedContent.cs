@@ -8,18 +8,16 @@ using System.Threading.Tasks;
 namespace Fendenia.Api
 {
     /// <summary>
-    /// Wraps a content and sends it gzip- or deflate-compressed, with the Content-Encoding header
+    /// Wraps a content and sends it gzip-compressed, with the Content-Encoding header
     /// set to the given encoding name.
     /// </summary>
     public class CompressedContent : HttpContent
     {
         private readonly HttpContent originalContent;
-        private readonly string encodingType;
 
         public CompressedContent(HttpContent content, string encodingType)
         {
             originalContent = content ?? throw new ArgumentNullException(nameof(content));
-            this.encodingType = encodingType;
 
             foreach (var header in originalContent.Headers)
             {
@@ -36,10 +34,7 @@ namespace Fendenia.Api
 
         protected override async Task SerializeToStreamAsync(Stream stream, TransportContext context)
         {
-            Stream compressed = encodingType.IndexOf("deflate", StringComparison.OrdinalIgnoreCase) >= 0
-                ? (Stream)new DeflateStream(stream, CompressionMode.Compress, true)
-                : new GZipStream(stream, CompressionMode.Compress, true);
-            using (compressed)
+            using (var compressed = new GZipStream(stream, CompressionMode.Compress, true))
             {
                 await originalContent.CopyToAsync(compressed);
             }
