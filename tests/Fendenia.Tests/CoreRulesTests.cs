@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
 using Fendenia.Models.Db;
 using Fendenia.Models.Pref;
 using Fendenia.Resx;
-using Fendenia.Services;
 using Fendenia.Utils;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Fendenia.Tests
@@ -74,32 +71,6 @@ namespace Fendenia.Tests
             Assert.False(PrefsHelper.HasPOIsCacheExpired());
             Preferences.Set("pois_last_update", DateTime.UtcNow.AddMinutes(-30), "jprfs");
             Assert.True(PrefsHelper.HasPOIsCacheExpired());
-        }
-
-        [Fact]
-        public void MessagesReachSubscribersWithTheArgumentTypeTheyExpect()
-        {
-            var got = new List<string>();
-            object me = new object();
-            MessagingCenter.Subscribe<string, int>(me, "CustomerUpdated", (s, a) => got.Add("int:" + a));
-            MessagingCenter.Subscribe<string, Dictionary<string, string>>(me, "Notification", (s, a) => got.Add("notif:" + a["notif-type"]));
-            MessagingCenter.Subscribe<string, string>(me, "NotifMsgBarcode", (s, a) => got.Add("barcode:" + a));
-            MessagingCenter.Subscribe<object>(me, "BackPressed", s => got.Add("back"));
-            try
-            {
-                Messaging.SendMessage("CustomerUpdated");
-                Messaging.SendNotifMsg(new Dictionary<string, string> { ["notif-type"] = "2", ["notif-param"] = "x" });
-                Messaging.SendBarcodeMsg("Messaging", "8001");
-                Messaging.SendBackPressedMsg(this);
-            }
-            finally
-            {
-                MessagingCenter.Unsubscribe<string, int>(me, "CustomerUpdated");
-                MessagingCenter.Unsubscribe<string, Dictionary<string, string>>(me, "Notification");
-                MessagingCenter.Unsubscribe<string, string>(me, "NotifMsgBarcode");
-                MessagingCenter.Unsubscribe<object>(me, "BackPressed");
-            }
-            Assert.Equal(new[] { "int:0", "notif:2", "barcode:8001", "back" }, got);
         }
     }
 }

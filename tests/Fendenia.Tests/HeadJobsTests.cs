@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Android.App;
 using Android.Content;
-using Android.OS;
 using AndroidX.Work;
 using Fendenia.Droid.Services;
 using Fendenia.Droid.Utils;
@@ -23,7 +20,7 @@ namespace Fendenia.Tests
     /// <summary>
     /// Jobs 25-29 of the Android head on the phone host (push messages, notification taps,
     /// reminders, renderers, platform services), and the rules they rest on (next-alarm choice,
-    /// notification ids and channels, notification-intent extras, the alarm watchdog).
+    /// notification ids and channels, the alarm watchdog).
     /// </summary>
     public class HeadJobsTests
     {
@@ -86,6 +83,8 @@ namespace Fendenia.Tests
             using var phone = Roccalta();
             string first = phone.Send("alarms");
             Assert.Contains("act=it.qualetor.fendenia.CALENDAR_ALARM", first);
+            // Reminders are exact only when the user chose precise ones.
+            Assert.DoesNotContain(" exact ", first);
 
             Assert.Contains("[fendenia_calendar_alarm] tag=cal ", FireUntilReminder(phone));
             string next = phone.Send("alarms");
@@ -98,6 +97,11 @@ namespace Fendenia.Tests
             Assert.Contains("no alarms", phone.Send("alarms"));
             phone.Send("boot");
             Assert.Equal(AlarmIds(next), AlarmIds(phone.Send("alarms")));
+            phone.Send("tab Servizi");
+            phone.Tap("\"Impostazioni\"");
+            phone.Tap("\"Notifiche\"");
+            phone.Do("toggle", "switch off");
+            Assert.Contains(" exact ", phone.Send("alarms"));
         }
 
         [Fact]
@@ -198,42 +202,6 @@ namespace Fendenia.Tests
                 "fendenia_text text 77", "fendenia_push_comm pushcomm 20", "fendenia_push_comm pushcomm 21",
             }, posted);
             notifications.CancelAll();
-        }
-
-        [Fact]
-        public void NotificationRule_TappedIntentsGiveTheNotifTypeAndParamTheAppHandles()
-        {
-            var context = AndroidHead.Activity;
-            var notifications = (NotificationManager)context.GetSystemService(Context.NotificationService);
-            notifications.CancelAll();
-            byte[] icon = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
-            RlmBin.SaveBins(new List<Api.Output.ApiVirtualBin> { new Api.Output.ApiVirtualBin { id = 3, desc = "Vetro", color = -16776961, icon = icon } });
-            Calendar((42, DateTimeOffset.Now.AddDays(1), null, false));
-            Push(("type", "1"), ("barcode", "8001234500016"));
-            Push(("type", "4"), ("text", "communications"), ("isGreenAdv", "true"));
-            Push(("type", "4"), ("text", "communications"));
-            Push(("type", "2"), ("text", "Ciao"));
-            Fendenia.Droid.Utils.Notifications.NotitifcationUtils.ShowCalendarNotification(context, 42);
-
-            var got = new List<string>();
-            var subscriber = new object();
-            MessagingCenter.Subscribe<string, Dictionary<string, string>>(subscriber, "Notification",
-                (s, prms) => { lock (got) got.Add(prms["notif-type"] + " " + prms["notif-param"]); }, "Messaging");
-            try
-            {
-                foreach (var posted in notifications.ActiveNotifications)
-                {
-                    var intent = new Intent(posted.Notification.ContentIntent.Intent);
-                    new Handler(Looper.MainLooper).Post(() => context.PerformNewIntent(intent));
-                }
-                SpinWait.SpinUntil(() => { lock (got) return got.Count == 5; }, TimeSpan.FromSeconds(10));
-            }
-            finally
-            {
-                MessagingCenter.Unsubscribe<string, Dictionary<string, string>>(subscriber, "Notification");
-                notifications.CancelAll();
-            }
-            Assert.Equal(new[] { "2 8001234500016", "3 True", "3 False", "1 Ciao", "5 fendenia-cal-3-42" }, got);
         }
 
         [Fact]

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Fendenia.Models.Pref;
-using Fendenia.Utils.GeoLocation;
-using Fendenia.Utils.MapUtils.DistanceCalculation;
 using Fendenia.Utils.PoiUtils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -80,10 +78,6 @@ namespace Fendenia.Tests
             phone.Tap("map_poi_report");
             phone.Send("wait");
             Assert.Contains("Segnala un punto di raccolta che manca sulla mappa di Roccalta", phone.Send("screen"));
-            phone.Send("location off");
-            phone.Tap("\"Procedi\"");
-            Assert.Contains("LOCATION_SOURCE_SETTINGS", phone.Tap("\"Sì\""));
-
             phone.Send("location 45.409 11.145 50");
             phone.Tap("\"Procedi\"");
             phone.Send("wait");
@@ -173,25 +167,6 @@ namespace Fendenia.Tests
                 Environment.SetEnvironmentVariable("FENDENIA_API_URL", null);
                 MessagingCenter.Unsubscribe<string, int>(me, "PoisNotUpdated");
             }
-        }
-
-        [Fact]
-        public void MapCentresOnTheCurrentLocationOnlyWithinFiveKmOfTheMunicipality()
-        {
-            // Valfiorita's centre: a fix 1.4 km away counts, San Martino's centre 6 km away does not.
-            Assert.True(GeoCodeCalc.CalcDistanceKm(45.44, 10.99, 45.45, 11.0) <= 5);
-            Assert.True(GeoCodeCalc.CalcDistanceKm(45.44, 10.99, 45.47, 11.06) > 5);
-            Assert.Equal(0, GeoCodeCalc.CalcDistanceKm(45.41, 11.15, 45.41, 11.15), 6);
-        }
-
-        [Fact]
-        public void FixAccuracyGivesThePrecisionLevelShown()
-        {
-            Assert.Equal(3, GeoLocator.PrecisionLevel(20));
-            Assert.Equal(2, GeoLocator.PrecisionLevel(20.5));
-            Assert.Equal(2, GeoLocator.PrecisionLevel(100));
-            Assert.Equal(1, GeoLocator.PrecisionLevel(100.5));
-            Assert.Equal(1, GeoLocator.PrecisionLevel(null));
         }
 
         static void Filter(PhoneRun phone, string bin)

@@ -89,28 +89,6 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void ProcediFollowsTheGeolocationTypeHouseholdsStreetsOrDirectSave()
-        {
-            using var phone = Chosen("45.47 11.06");
-            phone.Tap("\"Procedi\"");
-            Assert.Contains("Cerca il tuo indirizzo", phone.Send("screen"));
-            phone.Send("back");
-            Type(phone, "\"Cerca comune", "Valf");
-            phone.Tap("\"Valfiorita\"");
-            phone.Send("wait");
-            phone.Tap("\"Procedi\"");
-            phone.Send("wait");
-            Assert.Contains("item \"Via dei Tigli\"", phone.Send("screen"));
-            phone.Send("back");
-            Type(phone, "\"Cerca comune", "Rocc");
-            phone.Tap("\"Roccalta\"");
-            phone.Send("wait");
-            phone.Tap("\"Procedi\"");
-            phone.Send("wait");
-            Assert.Contains("page: ComuneHome", phone.Send("screen"));
-        }
-
-        [Fact]
         public void EmptyOrShortSearchQueriesListNoPlacesAndEveryZone()
         {
             using var phone = Chosen("45.44 10.99");

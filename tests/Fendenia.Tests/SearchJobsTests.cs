@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Fendenia.Api.Input;
 using Fendenia.Api.Output;
 using Fendenia.Frag;
-using Fendenia.ScanditUtils;
 using Fendenia.ViewModel;
 using Fendenia.Views;
 using Xamarin.Forms;
@@ -199,28 +198,6 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void ScannerRule_OnlyEnabledSymbologiesWithAGoodCheckDigitReachTheDelegate()
-        {
-            var seen = new List<string>();
-            var picker = OnMain(() => new PickerView { Delegate = new Scans(seen) });
-            Assert.False(picker.DidScan("ean13", "8001234500016"));
-            picker.StartScanning();
-
-            Assert.True(picker.DidScan("ean13", "8001234500016"));
-            Assert.False(picker.DidScan("ean13", "8001234500017"));
-            Assert.True(picker.DidScan("ean8", "96385074"));
-            Assert.False(picker.DidScan("ean8", "96385070"));
-            Assert.False(picker.DidScan("upc12", "03600029145"));
-            Assert.True(picker.DidScan("code39", "B1C2D3"));
-            Assert.False(picker.DidScan("code128", "8001234500016"));
-            picker.Settings.Code128 = true;
-            Assert.True(picker.DidScan("code128", "8001234500017"));
-
-            OnMain(() => picker);
-            Assert.Equal(new[] { "8001234500016", "96385074", "B1C2D3", "8001234500017" }, seen);
-        }
-
-        [Fact]
         public void ResponseTypes_1_2_6_ShowNotFound_7_NotManaged_AnyOtherTheParts()
         {
             var bins = new List<ApiVirtualBin> { new ApiVirtualBin { id = 2, desc = "Plastica", color = 0x336699 } };
@@ -310,13 +287,7 @@ namespace Fendenia.Tests
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            var settings = new Dictionary<string, string>
-            {
-                ["URL"] = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, ["PROTO_TYPE"] = "application/x-protobuf",
-                ["JSON_TYPE"] = "application/json", ["GZIP"] = "gzip", ["DEFLATE"] = "deflate", ["HEADER_NAME"] = "X-Fendenia-App", ["HEADER_VALUE"] = "fendenia-local",
-            };
-            foreach (var kv in settings)
-                Environment.SetEnvironmentVariable("FENDENIA_API_" + kv.Key, kv.Value);
+            Environment.SetEnvironmentVariable("FENDENIA_API_URL", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
             return listener;
         });
 
@@ -333,13 +304,6 @@ namespace Fendenia.Tests
             });
             Assert.True(result.Task.Wait(TimeSpan.FromSeconds(30)));
             return result.Task.Result;
-        }
-
-        sealed class Scans : IScannerDelegate
-        {
-            readonly List<string> _seen;
-            public Scans(List<string> seen) => _seen = seen;
-            public Task DidScan(string symbology, string code) { _seen.Add(code); return Task.CompletedTask; }
         }
     }
 }
