@@ -225,6 +225,9 @@ namespace Phone
                 extras.AddRange(new[] { structured.Header, structured.Footer });
             if (!Realise(items).Any())
                 extras.Add(items.EmptyView);
+            // The adapter makes the empty view a logical child of the list, so it binds to its context.
+            if (items.EmptyView is Element empty && empty.Parent == null)
+                items.AddLogicalChild(empty);
             return extras.OfType<Element>();
         }
 
