@@ -32,8 +32,8 @@ export FENDENIA_SERVER_DATA_DIR="$(mktemp -d)"
 dotnet "$server" --port "$port" > "$FENDENIA_SERVER_DATA_DIR/server.log" 2>&1 &
 server_pid=$!
 trap 'kill "$server_pid" 2>/dev/null || true' EXIT
-for _ in $(seq 150); do
-    (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break
+# Go on once this server is the one listening (another run may have taken the port meanwhile).
+until ss -ltnp "sport = :$port" | grep -q "pid=$server_pid,"; do
     kill -0 "$server_pid" 2>/dev/null || { cat "$FENDENIA_SERVER_DATA_DIR/server.log" >&2; exit 1; }
     sleep 0.2
 done
