@@ -93,6 +93,7 @@ namespace Android.Views.InputMethods
         {
             bool wasShown = IsKeyboardShown;
             IsKeyboardShown = false;
+            Console.WriteLine("[device] the app hides the keyboard" + (wasShown ? "" : " (it was not shown)"));
             return wasShown;
         }
     }

@@ -287,6 +287,8 @@ namespace Phone
                 case "scan": Scan(args); return true;
                 case "js": Js(args); return true;
                 case "click": Click(rest); return true;
+                case "cookie": Cookie(args); return true;
+                case "cookies": Console.WriteLine(Android.Webkit.CookieManager.Instance.GetCookie(args.FirstOrDefault() ?? throw new PhoneError("cookies URL")) ?? "no cookies"); return true;
                 case "push": Push(args); return true;
                 case "token": OffMain(() => new Fendenia.Droid.Services.FendeniaFirebaseMsgService().OnNewToken(rest)); return true;
                 case "notifications": Notifications(); return true;
@@ -307,7 +309,7 @@ namespace Phone
         const string Help = @"screen | tap N | type N TEXT | enter N | toggle N | select N | pin N | tab NAME | back | swipe [back | N DIR]
 map LAT LON | wait | launch | location LAT LON [ACC] | location off | photo FILE | file FILE | scan CODE [SYMBOLOGY]
 js ACTION [ARG] | click URL | push KEY=VALUE... | token TEXT | notifications | open-notification N | alarms | fire-alarm
-boot | work [all] | link URI | events | opened | restart | quit";
+cookie URL NAME=VALUE[; Path=...] | cookies URL | boot | work [all] | link URI | events | opened | restart | quit";
 
         // ---- The screen ----
 
@@ -365,7 +367,8 @@ boot | work [all] | link URI | events | opened | restart | quit";
         {
             while (true)
             {
-                var next = page is Shell s ? s.CurrentPage : page is NavigationPage n ? n.CurrentPage : null;
+                var section = (page as Shell)?.CurrentItem?.CurrentItem;
+                var next = section != null ? section.Stack.LastOrDefault() ?? ((IShellContentController)section.CurrentItem)?.Page : page is NavigationPage n ? n.CurrentPage : null;
                 if (next == null || next == page)
                     return page;
                 page = next;
@@ -434,6 +437,7 @@ boot | work [all] | link URI | events | opened | restart | quit";
             if (_focused != null && _focused != element)
                 _focused.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
             _focused = element;
+            Activity.CurrentFocus = Xamarin.Forms.Platform.Android.Platform.GetRenderer(element) as Android.Views.View ?? new Android.Views.View(Activity);
             element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             ((Android.Views.InputMethods.InputMethodManager)Activity.GetSystemService(Context.InputMethodService)).IsKeyboardShown = true;
         }
@@ -455,6 +459,7 @@ boot | work [all] | link URI | events | opened | restart | quit";
                 throw new PhoneError("that item is not a text field");
             input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
             _focused = null;
+            Activity.CurrentFocus = null;
             ((Android.Views.InputMethods.InputMethodManager)Activity.GetSystemService(Context.InputMethodService)).IsKeyboardShown = false;
             switch (input)
             {
@@ -659,6 +664,15 @@ boot | work [all] | link URI | events | opened | restart | quit";
             var web = InteractiveWebView();
             bool taken = web.ClickLink(url);
             Console.WriteLine(taken ? "[device] the app took the link" : "[device] the web view opens " + url);
+        }
+
+        // The page's server sets a cookie for the URL (its Set-Cookie header).
+        void Cookie(string[] args)
+        {
+            if (args.Length < 2)
+                throw new PhoneError("cookie URL NAME=VALUE[; Path=...]");
+            Android.Webkit.CookieManager.Instance.SetCookie(args[0], string.Join(" ", args.Skip(1)));
+            Console.WriteLine($"[device] cookie for {args[0]}: {string.Join(" ", args.Skip(1))}");
         }
 
         // ---- Android system ----
