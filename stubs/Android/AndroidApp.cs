@@ -1,9 +1,12 @@
 // Stand-in for Android.App (activities, the application context, services, manifest attributes,
 // notifications, pending intents, alarms) and Plugin.CurrentActivity. Notifications, channels,
-// pending intents and alarms are kept in process so the phone host can list and fire them.
+// pending intents and alarms are kept in process so the phone host can list and fire them;
+// KeptState hands what Android keeps across the end of the app's process to the next process.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -168,8 +171,8 @@ namespace Android.App
     public class NotificationManager : Java.Lang.Object
     {
         readonly object _lock = new object();
-        readonly List<NotificationChannel> _channels = new List<NotificationChannel>();
-        readonly List<PostedNotification> _posted = new List<PostedNotification>();
+        internal readonly List<NotificationChannel> _channels = new List<NotificationChannel>();
+        internal readonly List<PostedNotification> _posted = new List<PostedNotification>();
 
         // Creating an existing channel again only updates its name and description (as Android).
         public void CreateNotificationChannel(NotificationChannel channel)
@@ -373,6 +376,79 @@ namespace Android.App
                 next.Operation.Send();
                 return next;
             }
+        }
+    }
+
+    // Host hook: what Android keeps for the app when its process ends (notification channels,
+    // posted notifications, alarms, enqueued work, and the pending intents they hold), written to a
+    // file and read back by the app's next process. A reboot keeps the channels and the work only.
+    public static class KeptState
+    {
+        record KeptIntent(bool IsActivity, int RequestCode, string Action, string Data, string Type, int Flags, string Component, Dictionary<string, JsonElement> Extras);
+        record KeptNotification(string Tag, int Id, DateTimeOffset PostTime, Dictionary<string, JsonElement> Fields, KeptIntent ContentIntent);
+        record KeptAlarm(AlarmType Type, long TriggerAtMillis, bool Exact, KeptIntent Operation);
+        record KeptWork(string Name, string Worker, long IntervalMillis, DateTime NextRunUtc, int RunCount, bool Cancelled);
+        record Kept(bool Boot, List<(string Id, string Name, string Description, NotificationImportance Importance)> Channels, List<KeptNotification> Posted, List<KeptAlarm> Alarms, List<KeptWork> Work);
+
+        static NotificationManager Notifier => (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
+        static AlarmManager Alarms => (AlarmManager)Application.Context.GetSystemService(Context.AlarmService);
+        static AndroidX.Work.WorkManager Work => AndroidX.Work.WorkManager.GetInstance(Application.Context);
+        // The notification's own values (texts, icon, flags); the large icon is not kept.
+        static readonly System.Reflection.PropertyInfo[] Fields = typeof(Notification).GetProperties().Where(p => p.PropertyType == typeof(string) || p.PropertyType == typeof(int) || p.PropertyType == typeof(bool)).ToArray();
+
+        public static void Save(string path, bool boot)
+        {
+            var kept = new Kept(boot, Notifier._channels.Select(c => (c.Id, c.Name, c.Description, c.Importance)).ToList(),
+                boot ? new List<KeptNotification>() : Notifier.ActiveNotifications.Select(p => new KeptNotification(p.Tag, p.Id, p.PostTime,
+                    Fields.ToDictionary(f => f.Name, f => JsonSerializer.SerializeToElement(f.GetValue(p.Notification))), Of(p.Notification.ContentIntent))).ToList(),
+                boot ? new List<KeptAlarm>() : Alarms.Alarms.Where(a => !a.Operation.IsCancelled).Select(a => new KeptAlarm(a.Type, a.TriggerAtMillis, a.Exact, Of(a.Operation))).ToList(),
+                Work._work.Select(w => new KeptWork(w.UniqueName, w.Request.WorkerType.AssemblyQualifiedName, w.Request.RepeatIntervalMillis, w.NextRunUtc, w.RunCount, w.GetState() == AndroidX.Work.WorkInfo.State.Cancelled)).ToList());
+            File.WriteAllText(path, JsonSerializer.Serialize(kept, new JsonSerializerOptions { IncludeFields = true }));
+        }
+
+        // Returns whether the device was rebooted.
+        public static bool Load(string path)
+        {
+            var kept = JsonSerializer.Deserialize<Kept>(File.ReadAllText(path), new JsonSerializerOptions { IncludeFields = true });
+            foreach (var c in kept.Channels)
+                Notifier.CreateNotificationChannel(new NotificationChannel(c.Id, c.Name, c.Importance) { Description = c.Description });
+            foreach (var k in kept.Posted)
+            {
+                var n = new Notification { ContentIntent = From(k.ContentIntent) };
+                foreach (var f in Fields)
+                    f.SetValue(n, k.Fields[f.Name].Deserialize(f.PropertyType));
+                Notifier._posted.Add(new PostedNotification { Tag = k.Tag, Id = k.Id, PostTime = k.PostTime, Notification = n });
+            }
+            foreach (var a in kept.Alarms)
+                if (a.Exact)
+                    Alarms.SetExactAndAllowWhileIdle(a.Type, a.TriggerAtMillis, From(a.Operation));
+                else
+                    Alarms.SetAndAllowWhileIdle(a.Type, a.TriggerAtMillis, From(a.Operation));
+            foreach (var w in kept.Work)
+            {
+                var request = new AndroidX.Work.PeriodicWorkRequest.Builder(System.Type.GetType(w.Worker), w.IntervalMillis / 60000, Java.Util.Concurrent.TimeUnit.Minutes).Build();
+                var info = new AndroidX.Work.WorkInfo(w.Name, request) { NextRunUtc = w.NextRunUtc, RunCount = w.RunCount };
+                if (w.Cancelled)
+                    info.SetState(AndroidX.Work.WorkInfo.State.Cancelled);
+                Work._work.Add(info);
+            }
+            return kept.Boot;
+        }
+
+        static KeptIntent Of(PendingIntent p) => p == null ? null : new KeptIntent(p.IsActivity, p.RequestCode, p.Intent.Action, p.Intent.Data?.ToString(), p.Intent.Type,
+            (int)p.Intent.Flags, p.Intent.ComponentType?.AssemblyQualifiedName, p.Intent.Extras?._values.ToDictionary(e => e.Key, e => JsonSerializer.SerializeToElement(e.Value)));
+
+        static PendingIntent From(KeptIntent k)
+        {
+            if (k == null)
+                return null;
+            var intent = new Intent(k.Action, k.Data == null ? null : Android.Net.Uri.Parse(k.Data)) { Type = k.Type, Flags = (ActivityFlags)k.Flags, ComponentType = k.Component == null ? null : System.Type.GetType(k.Component) };
+            var extras = new Bundle();
+            foreach (var (key, v) in k.Extras ?? new Dictionary<string, JsonElement>())
+                extras.Put(key, v.ValueKind == JsonValueKind.String ? v.GetString() : v.ValueKind == JsonValueKind.Number ? v.GetInt32() : v.ValueKind == JsonValueKind.Array ? v.Deserialize<string[]>() : (object)v.GetBoolean());
+            intent.ReplaceExtras(k.Extras == null ? null : extras);
+            return k.IsActivity ? PendingIntent.GetActivity(Application.Context, k.RequestCode, intent, PendingIntentFlags.UpdateCurrent)
+                : PendingIntent.GetBroadcast(Application.Context, k.RequestCode, intent, PendingIntentFlags.UpdateCurrent);
         }
     }
 }

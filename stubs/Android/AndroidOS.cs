@@ -9,7 +9,7 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object
     {
-        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        internal readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
         public Bundle() { }
         public Bundle(Bundle other) { if (other != null) PutAll(other); }

@@ -180,7 +180,7 @@ namespace AndroidX.Work
     public class WorkManager : Java.Lang.Object
     {
         static readonly WorkManager s_instance = new WorkManager();
-        readonly List<WorkInfo> _work = new List<WorkInfo>();
+        internal readonly List<WorkInfo> _work = new List<WorkInfo>();
 
         WorkManager() { }
 

@@ -37,7 +37,8 @@ namespace Phone
         public bool RestartRequested { get; private set; }
 
         // Creates the app's context and launcher activity and starts it: OnCreate, OnStart,
-        // OnResume (MainActivity does Forms.Init and LoadApplication itself).
+        // OnResume (MainActivity does Forms.Init and LoadApplication itself). After a restart or a
+        // reboot (FENDENIA_PHONE_KEPT names what Android kept) the app stays closed until a command.
         public void Start()
         {
             Looper.PrepareMainLooper();
@@ -45,9 +46,32 @@ namespace Phone
             _screen = new Screen(Application.Context);
             Context.ActivityStarted += (sender, intent) => new Handler(_looper).Post(() => OnActivityStarted(intent));
             Android.App.Activity.ActivityForResultStarted += (activity, intent, code) => new Handler(_looper).Post(() => OnActivityForResult(activity, code));
-            Activity = new MainActivity { Intent = new Intent(Intent.ActionMain) { ComponentType = typeof(MainActivity) } };
-            Lifecycle(Life.Created, Life.Started, Life.Resumed);
+            string kept = Environment.GetEnvironmentVariable("FENDENIA_PHONE_KEPT");
+            if (string.IsNullOrEmpty(kept) || !File.Exists(kept))
+            {
+                FromLauncher();
+                return;
+            }
+            bool boot = KeptState.Load(kept);
+            File.Delete(kept);
+            if (boot)
+                Try(() => Application.Context.SendBroadcast(new Intent(Intent.ActionBootCompleted)));
+            Console.WriteLine((boot ? "[device] BOOT_COMPLETED sent; " : "[device] ") + "the app is closed (open-notification N starts it with the notification's intent; other commands open it)");
             Settle(TimeSpan.FromSeconds(20));
+        }
+
+        // The user opens the app from the launcher.
+        void FromLauncher()
+        {
+            Create(new Intent(Intent.ActionMain) { ComponentType = typeof(MainActivity) });
+            Settle(TimeSpan.FromSeconds(20));
+        }
+
+        // The app's activity is created with the intent that starts it.
+        void Create(Intent intent)
+        {
+            Activity = new MainActivity { Intent = intent };
+            Lifecycle(Life.Created, Life.Started, Life.Resumed);
         }
 
         // Runs the main loop's due work and the platform's pass; waits up to `wait` for work.
@@ -183,7 +207,12 @@ namespace Phone
         void OnActivityStarted(Intent intent)
         {
             var type = Context.ResolveActivity(intent);
-            if (type != null && type.IsInstanceOfType(Activity) && _life != Life.Destroyed)
+            if (type == typeof(MainActivity) && Activity == null)
+            {
+                Console.WriteLine("[device] the app starts with: " + intent);
+                Create(intent);
+            }
+            else if (type != null && type.IsInstanceOfType(Activity) && _life != Life.Destroyed)
             {
                 Console.WriteLine("[device] intent to the app: " + intent);
                 BringToFront(() => Try(() => Activity.PerformNewIntent(intent)));
@@ -206,6 +235,18 @@ namespace Phone
             BringToFront(() => Try(() => activity.PerformActivityResult(requestCode, photo == null ? Result.Canceled : Result.Ok, data)));
         }
 
+        // The app's process ends (a reboot too: BOOT_COMPLETED follows); the next one gets what
+        // Android keeps: notifications, alarms and work, after a reboot the work only.
+        void Restart(bool boot)
+        {
+            End();
+            string kept = Path.GetTempFileName();
+            KeptState.Save(kept, boot);
+            Environment.SetEnvironmentVariable("FENDENIA_PHONE_KEPT", kept);
+            RestartRequested = true;
+            Console.WriteLine(boot ? "[device] the device reboots" : "[device] the app's process ends; starting it again");
+        }
+
         // Pauses, stops and destroys the activity (before quit or restart).
         void End()
         {
@@ -213,7 +254,7 @@ namespace Phone
                 Lifecycle(Life.Paused);
             if (_life == Life.Paused || _life == Life.Started)
                 Lifecycle(Life.Stopped);
-            if (_life != Life.Destroyed)
+            if (_life != Life.Destroyed && Activity != null)
                 Lifecycle(Life.Destroyed);
             Finished = true;
         }
@@ -265,6 +306,8 @@ namespace Phone
 
         bool Run(string command, string[] args, string rest)
         {
+            if (Activity == null && !new[] { "open-notification", "notifications", "alarms", "help", "launch", "restart", "boot", "quit" }.Contains(command))
+                FromLauncher();
             switch (command)
             {
                 case "help": Console.WriteLine(Help); return true;
@@ -295,12 +338,12 @@ namespace Phone
                 case "open-notification": OpenNotification(args); return true;
                 case "alarms": Alarms(); return true;
                 case "fire-alarm": FireAlarm(); return true;
-                case "boot": Application.Context.SendBroadcast(new Intent(Intent.ActionBootCompleted)); Console.WriteLine("[device] BOOT_COMPLETED sent"); return true;
+                case "boot": Restart(true); return true;
                 case "work": Work(args.FirstOrDefault() == "all"); return true;
                 case "link": Link(rest); return true;
                 case "events": Events(); return true;
                 case "opened": Opened(); return true;
-                case "restart": End(); RestartRequested = true; Console.WriteLine("[device] the app's process ends; starting it again"); return true;
+                case "restart": Restart(false); return true;
                 case "quit": End(); Console.WriteLine("[device] the app closed"); return true;
                 default: return false;
             }
@@ -309,7 +352,8 @@ namespace Phone
         const string Help = @"screen | tap N | type N TEXT | enter N | toggle N | select N | pin N | tab NAME | back | swipe [back | N DIR]
 map LAT LON | wait | launch | location LAT LON [ACC] | location off | photo FILE | file FILE | scan CODE [SYMBOLOGY]
 js ACTION [ARG] | click URL | push KEY=VALUE... | token TEXT | notifications | open-notification N | alarms | fire-alarm
-cookie URL NAME=VALUE[; Path=...] | cookies URL | boot | work [all] | link URI | events | opened | restart | quit";
+cookie URL NAME=VALUE[; Path=...] | cookies URL | boot | work [all] | link URI | events | opened | restart | quit
+restart and boot end the app's process (boot: only the work stays); the next command opens the app, open-notification N with its intent";
 
         // ---- The screen ----
 
@@ -580,6 +624,11 @@ cookie URL NAME=VALUE[; Path=...] | cookies URL | boot | work [all] | link URI |
 
         void Launch()
         {
+            if (Activity == null)
+            {
+                FromLauncher();
+                return;
+            }
             if (_life == Life.Resumed)
                 throw new PhoneError("the app is already on screen");
             if (_life == Life.Destroyed)

@@ -5,8 +5,8 @@
 //   dotnet Phone.dll [--data DIR] [--fresh]
 //
 // --data DIR (or FENDENIA_DATA_DIR): the app's data folder; --fresh empties it first.
-// `restart` ends the app's process and starts a new one on the same data: a child process of
-// this program, which gets the following commands and whose exit code this one returns.
+// `restart` (and `boot`) ends the app's process and starts a new one on the same data: a child
+// process of this program, which gets the following commands and whose exit code this one returns.
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -78,6 +78,13 @@ namespace Fendenia.Tests
             phone.Send("open-notification 1");
             phone.Send("wait");
             Assert.Contains("page: Calendario", phone.Send("screen"));
+
+            // The notification stays when the app's process ends; its tap starts the app with it.
+            phone.Send("push type=1 barcode=8001234500016");
+            phone.Send("restart");
+            Assert.Contains("the app starts with: Intent { flg=0x24000000 cmp=Fendenia.Droid.MainActivity extras=Bundle[{barcode=8001234500016}]", phone.Send("open-notification 1"));
+            phone.Send("wait");
+            Assert.Contains("page: CercaSchedaProdotto", phone.Send("screen"));
         }
 
         [Fact]
@@ -93,10 +100,11 @@ namespace Fendenia.Tests
 
             Assert.Contains("ran fendenia-alarms-watchdog-service (FendeniaAlarmWatchdogService)", phone.Send("work all"));
 
-            // A new process has no alarms; BOOT_COMPLETED schedules the next untriggered entries.
+            // The alarms stay when the app's process ends; a reboot drops them and BOOT_COMPLETED
+            // schedules the next untriggered entries again.
             phone.Send("restart");
-            Assert.Contains("no alarms", phone.Send("alarms"));
-            phone.Send("boot");
+            Assert.Equal(AlarmIds(next), AlarmIds(phone.Send("alarms")));
+            Assert.Contains("BOOT_COMPLETED sent", phone.Send("boot"));
             Assert.Equal(AlarmIds(next), AlarmIds(phone.Send("alarms")));
         }
 

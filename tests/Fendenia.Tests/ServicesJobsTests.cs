@@ -73,6 +73,19 @@ namespace Fendenia.Tests
             Assert.Contains("page: Servizi", list);
             Assert.Contains("Ecosportello", list);
             Assert.Contains("Prenota un ritiro", list);
+
+            // Job 18: after a logout the token comes back as the page's cookie, found when it loads.
+            phone.Tap("\"Ecosportello\"");
+            phone.Send("js logout");
+            phone.Send("wait");
+            Assert.DoesNotContain("Prenota un ritiro", phone.Send("screen"));
+            phone.Send("cookie 127.0.0.1 ECO_TOKEN=T2");
+            phone.Tap("\"Ecosportello\"");
+            phone.Send("wait");
+            Assert.Contains("ECO_TOKEN=T2; DeviceInfo=", phone.Send("cookies 127.0.0.1/static/ecosportello/index.html"));
+            phone.Send("js backToApp");
+            phone.Send("wait");
+            Assert.Contains("Prenota un ritiro", phone.Send("screen"));
         }
 
         [Fact]
