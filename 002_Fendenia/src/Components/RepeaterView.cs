@@ -63,7 +63,9 @@ namespace Fendenia.Components
             // for the template to be used.
             foreach (var item in items)
             {
-                repeater.Children.Add(repeater.ViewFor(item));
+                var view = repeater.ViewFor(item);
+                if (view != null)
+                    repeater.Children.Add(view);
             }
         }
     }
