@@ -61,6 +61,10 @@ namespace Fendenia.Frag
         {
             base.OnAppearing();
 
+            // Reloads the streets if an earlier call was cancelled before the list was filled.
+            if (allStreets == null)
+                QueryMunicipalityStreets(municipality.municipalityId);
+
             // The commands are rebuilt on every appearance, so ProceedCmd on the shared root view
             // model points to this view again when it comes back into view.
             currentBC.BackNavCmd = new Command<string>((val) =>
@@ -322,7 +326,7 @@ namespace Fendenia.Frag
 
         void SaveAndContinue()
         {
-            if (selectedStreet == null || municipality == null)
+            if (selectedStreet == null || municipality == null || municipality.children == null)
                 return;
 
             // cerco la street selezionata 
