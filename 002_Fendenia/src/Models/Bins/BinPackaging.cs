@@ -28,11 +28,10 @@ namespace Fendenia.Models.Bins
             BinDecode rbd1 = this;
             BinDecode rbd2 = other;
 
-            // When both sides match this test, each returns -1 against the other, so their
-            // relative order is not consistent.
+            // When both sides match this test, they compare as equal.
             if (!rbd1.bin.isDoor2Door && !rbd1.hasCalendar && rbd1.numPois <= 0)
             {
-                return -1;
+                return (!rbd2.bin.isDoor2Door && !rbd2.hasCalendar && rbd2.numPois <= 0) ? 0 : -1;
             }
 
             if (!rbd2.bin.isDoor2Door && !rbd2.hasCalendar && rbd2.numPois <= 0)
@@ -52,14 +51,16 @@ namespace Fendenia.Models.Bins
                 return 1;
             }
 
-            // Because door-to-door was settled above, reaching here means both are not
-            // door-to-door.
+            // Because door-to-door was settled above, reaching here means both have the same
+            // door-to-door state.
             if (rbd1.hasCalendar || rbd1.numPois <= 0)
             {
-                return -1;
+                if (!(rbd2.hasCalendar || rbd2.numPois <= 0))
+                {
+                    return -1;
+                }
             }
-
-            if (rbd2.hasCalendar)
+            else if (rbd2.hasCalendar || rbd2.numPois <= 0)
             {
                 return 1;
             }
@@ -82,13 +83,13 @@ namespace Fendenia.Models.Bins
                 }
                 else
                 {
-                    return 1;
+                    return -1;
                 }
             }
 
             if (rbd2.isGreen)
             {
-                return -1;
+                return 1;
             }
 
             if (rbd2.numPois == rbd1.numPois)
