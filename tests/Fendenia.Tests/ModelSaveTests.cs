@@ -30,7 +30,7 @@ namespace Fendenia.Tests
         [Fact]
         public void CalendarSaveDropsOldAndInvalidEntriesAndSetsBinFlags()
         {
-            Assert.True(RlmBin.SaveBins(new List<ApiVirtualBin> { Bin(1, "Carta"), Bin(2, "Vetro"), Bin(3, "Sfalci") }));
+            Assert.True(RlmBin.SaveBins(new List<ApiVirtualBin> { Bin(1, "Carta"), Bin(2, "Vetro"), Bin(3, "Sfalci"), Bin(257, "Organico") }));
             DateTime nextWeek = DateTime.Today.AddDays(7);
             Assert.True(RlmCalendarEntry.SaveCalendar(new List<ApiCalendarEntry>
             {
@@ -52,6 +52,13 @@ namespace Fendenia.Tests
             Assert.False(vetro.inCalendar);
             Assert.True(sfalci.inCalendar && sfalci.isSpecial && sfalci.sysNotifDisabled && !sfalci.notifEnabled);
             Assert.True(RlmCalendarEntry.HasCalendar());
+
+            // The key holds the bin id in the start's low 8 bits, so bin 257 and bin 1 at the same
+            // time get one key when the start has bit 8 set; both entries are kept.
+            DateTime day = Enumerable.Range(7, 4).Select(d => DateTime.Today.AddDays(d))
+                .First(d => (new DateTimeOffset(d.AddHours(20)).ToUnixTimeSeconds() & 0x100) != 0);
+            Assert.True(RlmCalendarEntry.SaveCalendar(new List<ApiCalendarEntry> { Entry(1, 1, day, "20:00", "23:00"), Entry(2, 257, day, "20:00", "23:00") }));
+            Assert.Equal(2, realm.All<RlmCalendarEntry>().Count());
         }
 
         [Fact]

@@ -144,7 +144,12 @@ namespace Fendenia.Models.Db
                                     // that will not work because realm dotnet does not index concatenated keys 
                                     UInt32 binIdMask = (UInt32)rlmCalendarEntry.binId;
                                     UInt32 start32 = ((((UInt32)rlmCalendarEntry.start.ToUnixTimeSeconds()) >> 8) << 8) | binIdMask;
-                                    rlmCalendarEntry.calendarEntryId = (int)start32;
+                                    int calendarEntryId = (int)start32;
+                                    while (rlm.Find<RlmCalendarEntry>(calendarEntryId) != null)
+                                    {
+                                        calendarEntryId++;
+                                    }
+                                    rlmCalendarEntry.calendarEntryId = calendarEntryId;
 
                                     rlm.Add(rlmCalendarEntry);
                                 }
