@@ -53,6 +53,7 @@ namespace Fendenia.ViewModel
 				OnPropertyChanged(nameof(Photo));
 				OnPropertyChanged(nameof(PhotoStream));
 				OnPropertyChanged(nameof(HasPhoto));
+				OnPropertyChanged(nameof(PhotoBoxHeight));
 			}
 		}
 
@@ -100,8 +101,8 @@ namespace Fendenia.ViewModel
 		}
 		/// <summary>
 		/// The box takes no space when there is no photo, and the stored height is kept for when
-		/// one arrives. The photo setter does not raise PhotoBoxHeight, so a view bound to it is
-		/// not told when HasPhoto changes.
+		/// one arrives. The photo setter also raises PhotoBoxHeight, so a view bound to it is
+		/// told when HasPhoto changes.
 		/// </summary>
 		public double PhotoBoxHeight
 		{
