@@ -432,9 +432,9 @@ namespace Fendenia.Views
             }
             currentBC.IsBusy = true;
 
-            // POI details open collection points; every other type, including MAP_BIN and
-            // MAP_FILTER from OpenDetailsView, opens circular economy points.
-            if (details.Type == PartDetailsType.POI) {
+            // MAP_BIN details open collection points; every other type, including MAP_FILTER
+            // from OpenDetailsView, opens circular economy points.
+            if (details.Type == PartDetailsType.MAP_BIN) {
 
                 MappaPoi newMap = new MappaPoi(MappeHome.TabMappeType.PUNTI_RACCOLTA, details.MapFilter);
                 Shell.SetTabBarIsVisible(newMap, false);
