@@ -19,6 +19,7 @@ namespace Fendenia.Views
         private bool checkingCameraPermission;
         private bool haveCameraPermission;
         private bool isScanning;
+        private bool isPageVisible;
         private string realCodeValue;
 
         public CodiciScan()
@@ -67,6 +68,7 @@ namespace Fendenia.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            isPageVisible = true;
 
             // aggiungi handler per resume/sleep app su iOS
             if(Device.RuntimePlatform == Device.iOS)
@@ -85,11 +87,12 @@ namespace Fendenia.Views
 
         /// <summary>
         /// The scanner is left untouched while a permission check is in progress, because that
-        /// check starts the scanner itself when it finishes.
+        /// check starts the scanner itself when it finishes, if the page is still shown.
         /// </summary>
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            isPageVisible = false;
             // se non sta effettuando alrti check e sta abilitato a scansione
             if(!checkingCameraPermission && isScanning)
             {
@@ -151,7 +154,7 @@ namespace Fendenia.Views
 
                 // esci dallo stato di check e rendi bloccato lo start/stop scanning
                 checkingCameraPermission = false;
-                // isScanning stays false from here until the scanner is actually started on the
+                // isScanning stays false from here until the dispatch runs on the
                 // main thread, so OnAppearing and OnDisappearing skip their start/stop while the
                 // Android delay or the dispatch is still pending.
                 isScanning = false;
@@ -164,6 +167,13 @@ namespace Fendenia.Views
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    if(!isPageVisible)
+                    {
+                        // pagina non visibile: lo scanner riparte al prossimo OnAppearing
+                        isScanning = true;
+                        return;
+                    }
+
                     ScannerView.StartScanning();
 
                     // sblocca stop/start scanning
