@@ -27,6 +27,7 @@ namespace Fendenia.Views
         private ComuneHomeVM currentBC;
         private ApiAreaInfoPage selectedInfo;
         private ApiAreaInfoPagesInput apiInput;
+        private bool infoPagesCancelled;
 
         public ComuneHome()
         {
@@ -50,6 +51,12 @@ namespace Fendenia.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // A request cancelled by OnDisappearing is sent again when the page comes back.
+            if (this.infoPagesCancelled)
+            {
+                this.infoPagesCancelled = false;
+                this.QueryAreaInfoPages();
+            }
         }
 
         protected override void OnDisappearing()
@@ -63,6 +70,7 @@ namespace Fendenia.Views
                 if (this.apiInput.IsExecuting())
                 {
                     this.apiInput.Cancel();
+                    this.infoPagesCancelled = true;
                 }
 
                 this.apiInput = null;
