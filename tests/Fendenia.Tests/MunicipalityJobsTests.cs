@@ -203,6 +203,11 @@ namespace Fendenia.Tests
             phone.Send("wait");
             Assert.Contains("L'app ti aiuta a differenziare", phone.Send("screen"));
             phone.Send("back");
+            // Picking another language and then the first one again keeps the first one.
+            phone.Tap("\"Lingua\"");
+            phone.Tap("\"Deutsch\"");
+            phone.Tap("\"Italiano\"");
+            phone.Send("back");
             phone.Tap("\"Lingua\"");
             phone.Tap("\"Deutsch\"");
             phone.Send("back");

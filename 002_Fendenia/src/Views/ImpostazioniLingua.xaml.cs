@@ -72,10 +72,9 @@ namespace Fendenia.Views
                     l.Selected = false;
             }
 
-            // Compares against the language selected when the page opened, so picking another
-            // entry and then the original again saves the original back; selectedLang is null if
-            // no supported code matched the stored one.
-            if (lastSelectedLang != null && lastSelectedLang.LangCode != selectedLang.LangCode)
+            // Compares against the language currently stored, so picking another entry and then
+            // the original again saves the original back.
+            if (lastSelectedLang != null && lastSelectedLang.LangCode != LangUtils.GetSelectedLang())
             {
                 LangUtils.SetSelectedLang(lastSelectedLang.LangCode);
                 LangUtils.LoadLang();
@@ -93,9 +92,9 @@ namespace Fendenia.Views
 
             currentBC.IsBusy = true;
 
-            // Same test as in OnSelection: updates restart and the alert shows only when the last
-            // pick differs from the language at page open.
-            if (lastSelectedLang != null && lastSelectedLang.LangCode != selectedLang.LangCode)
+            // Updates restart and the alert shows only when the last pick differs from the
+            // language at page open.
+            if (lastSelectedLang != null && lastSelectedLang.LangCode != selectedLang?.LangCode)
             {
                 // Stop then Start so background updates run again after the language change.
                 DataUpdater.GetInstance().Stop();
