@@ -377,12 +377,20 @@ namespace Fendenia.Views
         {
             cts?.Cancel();
             cts = new CancellationTokenSource();
+            CancellationToken token = cts.Token;
+
+            // attende la fine delle operazioni annullate
+            while (buildMarkersRunning || filterMarkerRunning)
+                await Task.Yield();
+            // una richiesta successiva ha annullato questa
+            if (token.IsCancellationRequested)
+                return;
 
             // step1 : costruosci i markers corrispondenti ai pois
-            await BuildMarkers(cts.Token);
+            await BuildMarkers(token);
 
             // step2 : filtri in base alle preferenze
-            await FilterMarkers(true, cts.Token);
+            await FilterMarkers(true, token);
         }
 
         private void ClearMap()
