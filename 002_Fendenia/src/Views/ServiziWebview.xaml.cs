@@ -101,7 +101,7 @@ namespace Fendenia.Views
             {
                 // Only the green_apes service page defines ok/ko/loading, so other services ignore
                 // these messages.
-                if(service_key != "green_apes")
+                if(this.service_key != "green_apes")
                     return;
 
                 switch (arg)
