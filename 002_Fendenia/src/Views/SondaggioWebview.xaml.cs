@@ -408,7 +408,9 @@ namespace Fendenia.Views
                 Stream stream = await fr.OpenReadAsync();
                 long len = stream.Length;
                 byte[] buff = new byte[len];
-                int read = await stream.ReadAsync(buff, 0, (int) len);
+                int read = 0, n;
+                while (read < len && (n = await stream.ReadAsync(buff, read, (int) len - read)) > 0)
+                    read += n;
 
                 // Same short-read rule as for photos: a partial PDF is dropped rather than passed
                 // on.
