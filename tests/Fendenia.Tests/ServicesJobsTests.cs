@@ -307,6 +307,10 @@ namespace Fendenia.Tests
             Android.Webkit.CookieManager.Instance.SetCookie("svc.test", "P_TOKEN=abc; Path=/app");
             renderer.Control.FirePageFinished("http://svc.test/app/c.html");
             Assert.Equal("abc", realm.Find<RlmWebviewService>("p").tokenCookieValue);
+            // A value holding '=' (base64 padding) is kept whole.
+            Android.Webkit.CookieManager.Instance.SetCookie("svc.test", "P_TOKEN=YWJj==; Path=/app");
+            renderer.Control.FirePageFinished("http://svc.test/app/c.html");
+            Assert.Equal("YWJj==", realm.Find<RlmWebviewService>("p").tokenCookieValue);
 
             // Opened on the activation page, the view gets its cookie name only after activation.
             Xamarin.Essentials.Preferences.Set("webviewServicesActivationPage", "http://svc.test/app/start.html", "jprfs");

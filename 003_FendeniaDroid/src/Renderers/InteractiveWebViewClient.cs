@@ -51,7 +51,7 @@ namespace Fendenia.Droid.Renderers
                     {
                         foreach (var cookie in cookies.Split(colon_sep, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            string[] temp = cookie.Split(equal_sep, StringSplitOptions.RemoveEmptyEntries);
+                            string[] temp = cookie.Split(equal_sep, 2, StringSplitOptions.RemoveEmptyEntries);
 
                             if (temp.Length == 0)
                                 continue;
