@@ -41,7 +41,7 @@ namespace Fendenia.Droid.Renderers
             {
                 //WebView IJavascriptInterface removal
                 Control.RemoveJavascriptInterface(js_bridge_name);
-                ((InteractiveWebView)Element).Cleanup();
+                ((InteractiveWebView)e.OldElement).Cleanup();
             }
 
             if (e.NewElement != null)
