@@ -109,7 +109,7 @@ namespace Fendenia.Droid.Utils
                         {
                             var scheduleStatus = enumerator.Current.GetState();
 
-                            running = scheduleStatus == AndroidX.Work.WorkInfo.State.Enqueued || scheduleStatus == AndroidX.Work.WorkInfo.State.Running;
+                            running = running || scheduleStatus == AndroidX.Work.WorkInfo.State.Enqueued || scheduleStatus == AndroidX.Work.WorkInfo.State.Running;
                         }
                 return running;
             }
