@@ -429,8 +429,8 @@ namespace Fendenia.Droid.Utils
             values.Put(CalendarContract.Calendars.InterfaceConsts.CalendarColor, 10798649);
             values.Put(CalendarContract.Calendars.InterfaceConsts.CalendarAccessLevel, (int)CalendarAccess.Owner);
             values.Put(CalendarContract.Calendars.InterfaceConsts.OwnerAccount, CALENDAR_NAME);
-            // The value is the enum names joined with commas, for example "Default,Alarm,Alert".
-            values.Put(CalendarContract.Calendars.InterfaceConsts.AllowedReminders, RemindersMethod.Default.ToString() + "," + RemindersMethod.Alarm.ToString() + "," + RemindersMethod.Alert.ToString());
+            // The value is the numeric method codes joined with commas.
+            values.Put(CalendarContract.Calendars.InterfaceConsts.AllowedReminders, ((int)RemindersMethod.Default).ToString() + "," + ((int)RemindersMethod.Alarm).ToString() + "," + ((int)RemindersMethod.Alert).ToString());
             values.Put(CalendarContract.Calendars.InterfaceConsts.Visible, 1);
             values.Put(CalendarContract.Calendars.InterfaceConsts.SyncEvents, 1);
             return values;
