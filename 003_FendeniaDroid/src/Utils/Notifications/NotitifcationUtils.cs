@@ -168,6 +168,7 @@ namespace Fendenia.Droid.Utils.Notifications
 			{
 				channel.Importance = NotificationImportance.Max; // Enable
 			}
+			nm.CreateNotificationChannel(channel);
 		}
 
 		public static void ShowBarcodeNotification(Context ctx, NotificationMessage msg)
