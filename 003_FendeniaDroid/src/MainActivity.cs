@@ -149,11 +149,11 @@ namespace Fendenia.Droid
 			{
 				var uri = this.Intent.Data;
 
-				var scheme = uri.Host;
+				var host = uri.Host;
 				var query = uri.Query;
 				var lastPathSegment = uri.LastPathSegment;
 
-				if("nav" == scheme)
+				if("nav" == host)
 				{
 					if (query.Contains("dst"))
 					{

@@ -23,9 +23,9 @@ namespace Fendenia.Components
 
         static void HtmlContentChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var ieyWeb = bindable as InfoPagesHtmlView;
+            var view = bindable as InfoPagesHtmlView;
 
-            if(ieyWeb == null)
+            if(view == null)
                 return;
 
             var html = (string)newValue;
@@ -54,10 +54,10 @@ namespace Fendenia.Components
             htmlSource.BaseUrl = DependencyService.Get<IBaseUrl>().Get();
             htmlSource.Html = sb.ToString();
 
-            ieyWeb.Source = htmlSource;
-            ieyWeb.BindingContextChanged += (sender, args) =>
+            view.Source = htmlSource;
+            view.BindingContextChanged += (sender, args) =>
             {
-                htmlSource.BindingContext = ieyWeb.BindingContext;
+                htmlSource.BindingContext = view.BindingContext;
             };
         }
     }

@@ -293,9 +293,9 @@ namespace Fendenia.Frag
 		/// </summary>
 		public async Task OpenDettProdotto(string code)
 		{
-			var tm = new CercaSchedaProdotto(code, this);
-			Shell.SetTabBarIsVisible(tm, false);
-			await Shell.Current.Navigation.PushAsync(tm, true);
+			var page = new CercaSchedaProdotto(code, this);
+			Shell.SetTabBarIsVisible(page, false);
+			await Shell.Current.Navigation.PushAsync(page, true);
 		}
 
 

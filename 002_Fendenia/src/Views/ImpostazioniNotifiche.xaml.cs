@@ -102,14 +102,14 @@ namespace Fendenia.Views
             bc.CalNotifsPrevValue = isEnabled;
             PrefsHelper.SetCalendarAlarmsEnabled(isEnabled);
 
-            var a = DependencyService.Get<ICalendarAlarmUtils>();
+            var alarmUtils = DependencyService.Get<ICalendarAlarmUtils>();
             if (isEnabled)
             {
-                a.ScheduleAllAlarms();
+                alarmUtils.ScheduleAllAlarms();
             }
             else
             {
-                a.ClearAllAlarms();
+                alarmUtils.ClearAllAlarms();
             }
         }
 
@@ -122,10 +122,10 @@ namespace Fendenia.Views
             bc.CalNotifsPrecisePrevValue = isPrecise;
             PrefsHelper.SetCalendarAlarmsPrecise(isPrecise);
 
-            var a = DependencyService.Get<ICalendarAlarmUtils>();
+            var alarmUtils = DependencyService.Get<ICalendarAlarmUtils>();
             // Precision only matters when reminders are on; with them off the choice is saved but
             // nothing is scheduled.
-            if (bc.CalNotifsEnabled) a.ScheduleAllAlarms();
+            if (bc.CalNotifsEnabled) alarmUtils.ScheduleAllAlarms();
         }
 
 
@@ -143,10 +143,10 @@ namespace Fendenia.Views
             // this bin's choice.
             RlmBin.EnbaleBinAlarms(bvm.BinId, isEnabled);
 
-            var a = DependencyService.Get<ICalendarAlarmUtils>();
+            var alarmUtils = DependencyService.Get<ICalendarAlarmUtils>();
             // Every alarm is rescheduled, not just this bin's, because the schedule is rebuilt
             // from stored settings.
-            a.ScheduleAllAlarms();
+            alarmUtils.ScheduleAllAlarms();
         }
 
 

@@ -102,9 +102,9 @@ namespace Fendenia.Droid.Utils
             {
                 bool running = false;
                 // Get() blocks the calling thread until WorkManager answers the query.
-                var chats = Android.Runtime.Extensions.JavaCast<Android.Runtime.JavaList<AndroidX.Work.WorkInfo>>(workInfos.Get());
-                if (chats != null)
-                    using (var enumerator = chats.GetEnumerator())
+                var workInfoList = Android.Runtime.Extensions.JavaCast<Android.Runtime.JavaList<AndroidX.Work.WorkInfo>>(workInfos.Get());
+                if (workInfoList != null)
+                    using (var enumerator = workInfoList.GetEnumerator())
                         while (enumerator.MoveNext())
                         {
                             var scheduleStatus = enumerator.Current.GetState();

@@ -473,14 +473,14 @@ namespace Fendenia.Droid.Utils.Notifications
 			}
 			// Special bins build their text from whichever of startStr and endStr is present. With
 			// neither present, only the start weekday is shown.
-			var type = evt.bin.isSpecial;
+			var isSpecial = evt.bin.isSpecial;
 			var binName = evt.bin.desc;
 			string message;
 			var startWeekDay = CalendarDateUtils.TranslateWeekDay(evt.start.LocalDateTime);
 			var endWeekDay = CalendarDateUtils.TranslateWeekDay(evt.end.LocalDateTime);
 			var startCompactTime = evt.start.LocalDateTime.ToString("HH:mm");
 			var endCompactTime = evt.end.LocalDateTime.ToString("HH:mm");
-			if (type)
+			if (isSpecial)
 			{
 				// Only the textual fields decide which branch is taken. The start and end times
 				// are always formatted, whether or not they are used.
