@@ -811,8 +811,7 @@ namespace Fendenia.Views
                     PoiMarkerData data = selectedPin.Tag as PoiMarkerData;
                     if (null != data)
                     {
-                        Pin prevPin = selectedPin;
-                        prevPin.Icon = poiIconsCache.GetIcon(data.iconKey);
+                        selectedPin.Icon = poiIconsCache.GetIcon(data.iconKey);
                     }
                 }
 
@@ -872,10 +871,10 @@ namespace Fendenia.Views
             }
             else
             {
-                double playerHeight = ScreenUtils.DeviceHeight;
+                double screenHeight = ScreenUtils.DeviceHeight;
                 // The panel starts below the screen and slides up to 0 over 800 ms; the busy flag
                 // is released when the animation ends.
-                filtriMappa.TranslationY = playerHeight;
+                filtriMappa.TranslationY = screenHeight;
                 filtriMappaContainer.IsVisible = true;
 
                 Animation easeInOut = new Animation();
@@ -919,13 +918,13 @@ namespace Fendenia.Views
                                         .ToList();
                 }
 
-                double playerHeight = ScreenUtils.DeviceHeight;
+                double screenHeight = ScreenUtils.DeviceHeight;
 
                 Animation easeInOut = new Animation();
                 Animation move = new Animation(
                     (double v) => { filtriMappa.TranslationY = v; },
                     filtriMappa.TranslationY,
-                    playerHeight,
+                    screenHeight,
                     Easing.CubicInOut
                     );
                 easeInOut.Add(0, 1, move);
@@ -1248,15 +1247,15 @@ namespace Fendenia.Views
         {
             // Preview offset: half the screen height when that exceeds 400, otherwise the height
             // minus 400; for example 1000 gives 500 and 700 gives 300.
-            double thirdHeight = ScreenUtils.DeviceHeight * 0.5 > 400 ? ScreenUtils.DeviceHeight * 0.5 : ScreenUtils.DeviceHeight - 400;
+            double previewOffset = ScreenUtils.DeviceHeight * 0.5 > 400 ? ScreenUtils.DeviceHeight * 0.5 : ScreenUtils.DeviceHeight - 400;
             // Shifts the map up by half the panel's offset so the selected area stays visible
             // above the panel.
-            double mapYOffset = -thirdHeight / 2.0;
+            double mapYOffset = -previewOffset / 2.0;
 
             mapBC.PoiDetailsBC.CornerRadius = 25;
 
             schedaPuntoMappa.IsVisible = true;
-            schedaPuntoMappa.TranslateTo(0, thirdHeight, 500, Easing.CubicOut);
+            schedaPuntoMappa.TranslateTo(0, previewOffset, 500, Easing.CubicOut);
             map.TranslateTo(0, mapYOffset, 500, Easing.CubicOut);
 
             mapBC.PoiDetailsBC.IsExpanded = false;
@@ -1269,14 +1268,13 @@ namespace Fendenia.Views
                 return;
             }
 
-            double playerHeight = ScreenUtils.DeviceHeight;
+            double screenHeight = ScreenUtils.DeviceHeight;
 
-            var mapAnim = map.TranslateTo(0, 0, 500, Easing.CubicOut);
-            mapAnim.SafeFireAndForget(false, null);
+            map.TranslateTo(0, 0, 500, Easing.CubicOut).SafeFireAndForget(false, null);
             
             // The map slides back without waiting, and the panel's own slide is awaited before it
             // is hidden.
-            await schedaPuntoMappa.TranslateTo(0, playerHeight, 500, Easing.CubicIn);
+            await schedaPuntoMappa.TranslateTo(0, screenHeight, 500, Easing.CubicIn);
             schedaPuntoMappa.IsVisible = false;
 
             mapBC.PoiDetailsBC.IsBusy = false;
