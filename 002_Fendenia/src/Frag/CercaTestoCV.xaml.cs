@@ -90,8 +90,7 @@ namespace Fendenia.Frag
 
         void Search_Bar_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var newTextValue = e.NewTextValue;
-            GenericsListFilterAsync(newTextValue).SafeFireAndForget(false);
+            GenericsListFilterAsync(e.NewTextValue).SafeFireAndForget(false);
         }
 
         async Task GenericsListFilterAsync(string query)

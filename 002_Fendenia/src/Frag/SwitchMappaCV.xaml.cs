@@ -184,8 +184,7 @@ namespace Fendenia.Frag
                 return;
             }
             IsBusy = true;
-            EventArgs esender = new EventArgs();
-			ZoomToCurrLocationRequested?.Invoke(this, esender);
+			ZoomToCurrLocationRequested?.Invoke(this, EventArgs.Empty);
 			IsBusy = false;
         }
 

@@ -250,8 +250,7 @@ namespace Fendenia.Views
                 {
                     return;
                 }
-                string param = value;
-                ShowBarcode(param).SafeFireAndForget(false, null);
+                ShowBarcode(value).SafeFireAndForget(false, null);
             }
         }
 
@@ -259,8 +258,7 @@ namespace Fendenia.Views
         {
             set
             {
-                string param = value;
-                ShowBarcode(param).SafeFireAndForget(false, null);
+                ShowBarcode(value).SafeFireAndForget(false, null);
             }
         }
 

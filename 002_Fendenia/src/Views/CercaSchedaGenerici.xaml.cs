@@ -60,8 +60,7 @@ namespace Fendenia.Views {
         /// list so the shared part converter can build the rows with their bin and details actions.
         /// </summary>
         private void SetupBindings(ApiGenericDetailsOutput api_output){
-            ApiProductPartNew data = api_output.genericDetails;
-            currentBC.Desc = data.desc;
+            currentBC.Desc = api_output.genericDetails.desc;
             List<Prodotto_PartVM> parts = BindingUtils.ConvertApiParts( 
                     new List<ApiProductPartNew>{ api_output.genericDetails }, 
                     api_output.vBins,
@@ -84,12 +83,10 @@ namespace Fendenia.Views {
         protected override void OnBackPressed(){            
             // While the sheet is open, back closes it instead of leaving the page.
             if ( modalwebview_cnt.IsVisible ) { //Controllo che la modale sia aperta
-                Task task = CloseInfoModalViewAsync();
-                task.SafeFireAndForget();
+                CloseInfoModalViewAsync().SafeFireAndForget();
                 return;
             }
-            Task task2 = GoBack();
-            task2.SafeFireAndForget();
+            GoBack().SafeFireAndForget();
         }
         private async Task GoBack(){
             if ( currentBC.IsBusy ) { //Controllo che non ci sia un altro task in esecuzione
@@ -138,8 +135,7 @@ namespace Fendenia.Views {
         public void OnApiCallCompleteGenericDetails(ApiGenericDetailsInput input, HttpStatusCode result, ApiGenericDetailsOutput output){
             if ( result != HttpStatusCode.OK ) {
                 Logger.Log(LogSeverity.ERROR, TAG, "OnApiCallComplete", "http error : " + result);
-                Task task = ShowError();
-                task.SafeFireAndForget();
+                ShowError().SafeFireAndForget();
                 return;
             }
 
