@@ -88,7 +88,7 @@ namespace Fendenia.Frag
 
             // Shape 0 or the shape already selected does nothing; IsBusy is released so later taps
             // still work.
-            if (selectedShape == (int)currentBC.CurrentShape || selectedShape == 0)
+            if (selectedShape == (int)currentBC.CurrentShape || selectedShape == (int)ApiSymbolsShapeType.SHAPE_ID_UNKNOWN)
             {
                 currentBC.IsBusy = false;
                 return;
@@ -159,7 +159,7 @@ namespace Fendenia.Frag
         {
             // A reply for no shape and a blank query only clears the busy and loading state and
             // leaves the list as it is.
-            if (input.shapeId == 0 && string.IsNullOrWhiteSpace(input.query))
+            if (input.shapeId == (int)ApiSymbolsShapeType.SHAPE_ID_UNKNOWN && string.IsNullOrWhiteSpace(input.query))
             {
                 currentBC.ShowLoading = false;
                 currentBC.IsBusy = false;

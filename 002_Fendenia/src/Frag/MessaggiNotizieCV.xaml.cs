@@ -51,7 +51,7 @@ namespace Fendenia.Frag
 			IRealmCollection<RlmCommunication> messages = RlmDb
 												.getInstance()
 												.All<RlmCommunication>()
-												.Where(c => c.type == 1)
+												.Where(c => c.type == (int)RlmCommunication.COMM_TYPE.NOTIZIA)
 												.OrderByDescending(c => c.date)
 												.AsRealmCollection();
             

@@ -205,22 +205,22 @@ namespace Fendenia.Views
             // tipi code da 1 a 7
             switch(code.type)
             {
-                case 1:
+                case RlmCode.CODE_TYPE_TYPE_EAN8:
                     bc.CodeType = BarcodeFormat.EAN_8;
                     break;
-                case 2:
+                case RlmCode.CODE_TYPE_TYPE_EAN13:
                     bc.CodeType = BarcodeFormat.EAN_13;
                     break;
-                case 3:
+                case RlmCode.CODE_TYPE_TYPE_UPCA:
                     bc.CodeType = BarcodeFormat.UPC_A;
                     break;
-                case 4:
+                case RlmCode.CODE_TYPE_TYPE_CODE39:
                     bc.CodeType = BarcodeFormat.CODE_39;
                     break;
-                case 5:
+                case RlmCode.CODE_TYPE_TYPE_CODE128:
                     bc.CodeType = BarcodeFormat.CODE_128;
                     break;
-                case 6:
+                case RlmCode.CODE_TYPE_TYPE_QR:
                     bc.CodeType = BarcodeFormat.QR_CODE;
                     // regex : all'interno della stringa ". 123456 ." su 6 cifre
                     var regex = new System.Text.RegularExpressions.Regex("\\.([0-9]{6})\\.");
@@ -231,7 +231,7 @@ namespace Fendenia.Views
                         value = match.Groups[1].Value + " E";
                     }
                     break;
-                case 7:
+                case RlmCode.CODE_TYPE_TYPE_PDF417:
                     bc.CodeType = BarcodeFormat.PDF_417;
                     break;
                 default:

@@ -293,14 +293,14 @@ namespace Fendenia.Views
             // with its name still kept in desc.
             code.type = bc.CodeType switch
             {
-                "EAN8" => 1,
-                "EAN13" => 2,
-                "UPCA" => 3,
-                "CODE39" => 4,
-                "CODE128" => 5,
-                "QR" => 6,
-                "PDF417" => 7,
-                _ => 0,
+                "EAN8" => RlmCode.CODE_TYPE_TYPE_EAN8,
+                "EAN13" => RlmCode.CODE_TYPE_TYPE_EAN13,
+                "UPCA" => RlmCode.CODE_TYPE_TYPE_UPCA,
+                "CODE39" => RlmCode.CODE_TYPE_TYPE_CODE39,
+                "CODE128" => RlmCode.CODE_TYPE_TYPE_CODE128,
+                "QR" => RlmCode.CODE_TYPE_TYPE_QR,
+                "PDF417" => RlmCode.CODE_TYPE_TYPE_PDF417,
+                _ => RlmCode.CODE_TYPE_TYPE_UNSUPPORTED,
             };
             code.val = realCodeValue;
             RlmCode.SaveCode(code);

@@ -205,9 +205,9 @@ namespace Fendenia.Views
                 return;
             }
 
-            // Template type 13 gets the fixed "Fendenia" title; every other template falls back to
-            // the partner title, so a new page type will show the partner title unless added here.
-            string title = input.templateType == 13 ? "Fendenia" : AppResources.ImpostazioniPartner;
+            // The Fendenia info page gets the fixed "Fendenia" title; every other template falls back
+            // to the partner title, so a new page type will show the partner title unless added here.
+            string title = input.templateType == (int)ApiInfoPageType.SCHEDA_INFORMATIVA_FENDENIA_INFO_PAGE ? "Fendenia" : AppResources.ImpostazioniPartner;
             // Navigation is fired without awaiting, so IsBusy is cleared below before the pushed
             // page has finished appearing.
             ShowInfoPage(title, output.content).SafeFireAndForget();

@@ -282,9 +282,9 @@ namespace Fendenia.Views
             reportInput.userPosition.lat = lat;
             reportInput.userPosition.lon = lon;
             reportInput.userPosition.acc = acc;
-            // The request type is fixed at 10 for this screen; the caller's category goes
+            // The request type is fixed for this screen; the caller's category goes
             // separately in envReportType.
-            reportInput.type = 10;
+            reportInput.type = (int)ApiPhotoReportType.SEGNALAZIONE_DEGRADO;
             reportInput.msg = msg;
             reportInput.image = bc.Image;
             reportInput.envReportType = reportType;

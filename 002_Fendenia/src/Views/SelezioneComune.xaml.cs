@@ -166,8 +166,8 @@ namespace Fendenia.Views
 
             Animation anim_width_start = new Animation(
                 v => goto_map_cnt.WidthRequest = v,
-                (double)goto_map_cnt.WidthRequest,
-                (double)d,
+                goto_map_cnt.WidthRequest,
+                d,
                 Easing.CubicInOut
             );
 
@@ -826,7 +826,7 @@ namespace Fendenia.Views
             // The checks run in priority order: the address step comes first, then the zone and
             // street step, and a direct save only when there are no children. A municipality with
             // children but none of those flags leaves the button hidden.
-            if (municipality.geoLocationType == 3)
+            if (municipality.geoLocationType == (int)RlmMunicipality.GeolocationType.HOUSEHOLD)
             {
                 rootViewBindingContext.ProceedCmd = new Command<string>((val) =>
                 {

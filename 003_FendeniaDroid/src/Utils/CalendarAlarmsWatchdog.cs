@@ -25,9 +25,7 @@ namespace Fendenia.Droid.Utils
         {
             if (IsAlarmsWatchdogActive() == false)
             {
-                // The interval is written as the literal 30 rather than the constant, so changing
-                // the constant alone does not change the schedule.
-                PeriodicWorkRequest job = new PeriodicWorkRequest.Builder(typeof(FendeniaAlarmWatchdogService), 30, TimeUnit.Minutes).Build();
+                PeriodicWorkRequest job = new PeriodicWorkRequest.Builder(typeof(FendeniaAlarmWatchdogService), CALENDAR_ALARMS_WATCHDOG_JOB_REPEAT_INTERVAL_MINUTES, TimeUnit.Minutes).Build();
                 // Replace only runs when no active job exists, so an existing enqueued or running
                 // job keeps its timing.
                 WorkManager.GetInstance(Plugin.CurrentActivity.CrossCurrentActivity.Current.AppContext).EnqueueUniquePeriodicWork(CALENDAR_ALARMS_WATCHDOG_JOB_TAG, ExistingPeriodicWorkPolicy.Replace, job); 

@@ -33,7 +33,7 @@ namespace Fendenia.Models.Pref {
     }
 
     public static int GetAppBuildNumber() {
-      return Preferences.Get("app_build_number", 0, "jprfs");
+      return Preferences.Get("app_build_number", Prefs.PREF_APP_BUILD_NUMBER_DEF, "jprfs");
     }
     public static void SetAppBuildNumber(int appBuildNumber) {
       Preferences.Set("app_build_number", appBuildNumber, "jprfs");
@@ -43,8 +43,7 @@ namespace Fendenia.Models.Pref {
     /// before IsAppUpdate hides the update.
     /// </summary>
     public static void UpdateAppBuildNumber() {
-      int newValue = SysUtils.appBuildNumber;
-      Preferences.Set("app_build_number", newValue, "jprfs");
+      Preferences.Set("app_build_number", SysUtils.appBuildNumber, "jprfs");
     }
     /// <summary>
     /// True only when the running build is greater than the stored one. Example: stored 41, running
@@ -52,9 +51,7 @@ namespace Fendenia.Models.Pref {
     /// true.
     /// </summary>
     public static bool IsAppUpdate() {
-      int curr = SysUtils.appBuildNumber;
-      int upd = GetAppBuildNumber();
-      return curr > upd;
+      return SysUtils.appBuildNumber > GetAppBuildNumber();
     }
     /// <summary>
     /// Relies on 0 being the default for an unset build number, so any stored nonzero build means
@@ -166,14 +163,14 @@ namespace Fendenia.Models.Pref {
     }
 
     public static long GetGenericsRowversion() {
-      return Preferences.Get("generics_maxrowv", 0L, "jprfs");
+      return Preferences.Get("generics_maxrowv", Prefs.PREF_GENERICS_MAXROWV_DEF, "jprfs");
     }
     public static void SetGenericsRowversion(long rowversion) {
       Preferences.Set("generics_maxrowv", rowversion, "jprfs");
     }
 
     public static long GetCommunicationsRowversion() {
-      return Preferences.Get("communications_maxrowv", 0L, "jprfs");
+      return Preferences.Get("communications_maxrowv", Prefs.PREF_COMMUNICATIONS_MAXROWV_DEF, "jprfs");
     }
     public static void SetCommunicationsRowversion(long rowversion) {
       Preferences.Set("communications_maxrowv", rowversion, "jprfs");
@@ -303,7 +300,7 @@ namespace Fendenia.Models.Pref {
     }
     public static int GetCameraOrientationPreference() {
       return Preferences.Get("camera_orientation",
-        0, "jprfs");
+        Prefs.PREF_CAMERA_ORIENTATION_DEF, "jprfs");
     }
     public static void SetCameraOrientationPreference(int cameraOrientation) {
       Preferences.Set("camera_orientation", cameraOrientation,
