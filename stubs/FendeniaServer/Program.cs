@@ -13,7 +13,7 @@ int port = int.Parse(Env("FENDENIA_SERVER_PORT", "5080"));
 int portArg = Array.IndexOf(args, "--port");
 if (portArg >= 0 && portArg + 1 < args.Length) port = int.Parse(args[portArg + 1]);
 
-// The protocol values the app sends (PLAN.md 6); the same settings the app reads.
+// The protocol values the app sends; the same settings the app reads.
 string protoType = Env("FENDENIA_API_PROTO_TYPE", "application/x-protobuf");
 string gzip = Env("FENDENIA_API_GZIP", "gzip");
 string headerName = Env("FENDENIA_API_HEADER_NAME", "X-Fendenia-App");

@@ -60,7 +60,7 @@ namespace Fendenia.Tests
     public class AndroidHeadTests
     {
         [Fact]
-        public void Job29_AfterMainActivityStartsEachPlatformServiceResolvesToTheHeadsClass()
+        public void AfterMainActivityStartsEachPlatformServiceResolvesToTheHeadsClass()
         {
             Assert.NotNull(AndroidHead.Activity);
 

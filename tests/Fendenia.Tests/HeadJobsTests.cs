@@ -18,14 +18,14 @@ using Xunit;
 namespace Fendenia.Tests
 {
     /// <summary>
-    /// Jobs 25-29 of the Android head on the phone host (push messages, notification taps,
+    /// Jobs of the Android head on the phone host (push messages, notification taps,
     /// reminders, renderers, platform services), and the rules they rest on (next-alarm choice,
     /// notification ids and channels, the alarm watchdog).
     /// </summary>
     public class HeadJobsTests
     {
         [Fact]
-        public void Job25_PushMessagesPostNotificationsResyncRegisterTheTokenAndRelocalize()
+        public void PushMessagesPostNotificationsResyncRegisterTheTokenAndRelocalize()
         {
             using var phone = Roccalta();
             phone.Send("push type=1 barcode=8001234500016");
@@ -53,7 +53,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job26_NotificationTapsNavigateToWhatEachKindShows()
+        public void NotificationTapsNavigateToWhatEachKindShows()
         {
             using var phone = Roccalta();
             phone.Send("push type=1 barcode=8001234500016");
@@ -85,7 +85,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job27_RemindersScheduledAfterSyncFiredChainedWatchdogAndBoot()
+        public void RemindersScheduledAfterSyncFiredChainedWatchdogAndBoot()
         {
             using var phone = Roccalta();
             string first = phone.Send("alarms");
@@ -113,7 +113,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job28_WebViewRenderersRegisterTheBridgeToggleTheLoaderAndHandleLinks()
+        public void WebViewRenderersRegisterTheBridgeToggleTheLoaderAndHandleLinks()
         {
             using var phone = Roccalta();
             // The info-page web view sends web links out of the app.
@@ -137,7 +137,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job29_PlatformServicesSendAnalyticsAndOpenTheLocationSettings()
+        public void PlatformServicesSendAnalyticsAndOpenTheLocationSettings()
         {
             using var phone = Roccalta();
             phone.Send("location off");
@@ -154,7 +154,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job28_SearchEntryLosesItsBackgroundAndTheTintEffectColoursTheIcon()
+        public void SearchEntryLosesItsBackgroundAndTheTintEffectColoursTheIcon()
         {
             var context = AndroidHead.Activity;
             var entry = (EntryRenderer)Platform.CreateRendererWithContext(new SearchBarEntry(), context);

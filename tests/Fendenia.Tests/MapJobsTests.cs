@@ -10,8 +10,8 @@ using Xunit;
 namespace Fendenia.Tests
 {
     /// <summary>
-    /// Maps of collection points (J13), report of a new point (J14), the POI map from a detail
-    /// (J15) on the phone host; the rules they rest on in-process.
+    /// Maps of collection points, report of a new point, the POI map from a detail on the phone
+    /// host; the rules they rest on in-process.
     /// </summary>
     public class MapJobsTests
     {

@@ -17,13 +17,13 @@ using Xunit;
 namespace Fendenia.Tests
 {
     /// <summary>
-    /// The search tab (jobs 7-12, 24): on the phone host from the start, and the rules they rest
+    /// The search tab and its reports: on the phone host from the start, and the rules they rest
     /// on in process (the Android head started as in AndroidHeadTests).
     /// </summary>
     public class SearchJobsTests
     {
         [Fact]
-        public void Job7_SearchHomeSwitchesAmongItsModesAndANotifiedBarcodeOpensItsProduct()
+        public void SearchHomeSwitchesAmongItsModesAndANotifiedBarcodeOpensItsProduct()
         {
             using var phone = OnSearchTab("45.41 11.15");
             Assert.Contains("scanner camera scanning", phone.Send("screen"));
@@ -48,7 +48,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job7_AfterANotifiedBarcodeTheModeTheSearchWasOnCanBeChosenAgain()
+        public void AfterANotifiedBarcodeTheModeTheSearchWasOnCanBeChosenAgain()
         {
             using var phone = OnSearchTab("45.41 11.15");
             phone.Tap("tap \"Cerca\"");
@@ -63,7 +63,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job8_AScannedBarcodeShowsItsPartsAndBinInfoAndACalendarDetailOpensTheCalendar()
+        public void AScannedBarcodeShowsItsPartsAndBinInfoAndACalendarDetailOpensTheCalendar()
         {
             using var phone = OnSearchTab("45.41 11.15");
             // Code 39 opens the fixed product only for the six-character pattern (no vowels).
@@ -92,7 +92,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job8_DetailKinds_ACircularEconomyDetailOpensItsMapAndACollectionPointDetailTheOther()
+        public void DetailKinds_ACircularEconomyDetailOpensItsMapAndACollectionPointDetailTheOther()
         {
             // San Martino del Colle has a collection point (bins 6, 1, 2, 3) and a green reuse
             // point (bins 9, 7).
@@ -118,7 +118,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job9_AReportWithPhotoAndTextReachesTheServerAndEndsOnTheThankYouPage()
+        public void AReportWithPhotoAndTextReachesTheServerAndEndsOnTheThankYouPage()
         {
             using var phone = OnSearchTab("45.41 11.15");
             phone.Send("scan 8009999999991");
@@ -141,7 +141,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job10_TheSyncedGenericsAreFilteredAfterTypingAndAPickOpensTheGenericSheet()
+        public void TheSyncedGenericsAreFilteredAfterTypingAndAPickOpensTheGenericSheet()
         {
             using var phone = OnSearchTab("45.41 11.15");
             phone.Tap("tap \"Cerca\"");
@@ -164,7 +164,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job11_SymbolsOfTheChosenShapeFilteredByTextOpenTheSymbolDetailWithItsParts()
+        public void SymbolsOfTheChosenShapeFilteredByTextOpenTheSymbolDetailWithItsParts()
         {
             using var phone = OnSearchTab("45.41 11.15");
             phone.Tap("tap \"Simboli\"");
@@ -185,7 +185,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job12_ARecognisedPhotoRightOpensTheDetailsAnUnknownOneTheGenericsWithValidationsSent()
+        public void ARecognisedPhotoRightOpensTheDetailsAnUnknownOneTheGenericsWithValidationsSent()
         {
             using var phone = OnSearchTab("45.41 11.15");
             phone.Tap("tap \"Foto\"");
@@ -213,7 +213,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job12_LeavingThePhotoProcessingBeforeItsResultIgnoresTheLateAnswers()
+        public void LeavingThePhotoProcessingBeforeItsResultIgnoresTheLateAnswers()
         {
             using var phone = OnSearchTab("45.41 11.15");
             phone.Tap("tap \"Foto\"");
@@ -247,7 +247,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public async Task Job24_AFailedProductReportShowsTheErrorModalWhichCloses()
+        public async Task AFailedProductReportShowsTheErrorModalWhichCloses()
         {
             var modals = OnMain(() => Application.Current.MainPage.Navigation.ModalStack);
             while (modals.Count > 0)

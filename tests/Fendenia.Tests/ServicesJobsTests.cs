@@ -21,7 +21,7 @@ namespace Fendenia.Tests
 {
     /// <summary>
     /// Messages, services, web-view services, calendar, notification settings, environmental
-    /// reports and personal code (jobs 16-22, 24): on the phone host from the start, and the
+    /// reports and personal code: on the phone host from the start, and the
     /// rules they rest on.
     /// </summary>
     public class ServicesJobsTests
@@ -29,7 +29,7 @@ namespace Fendenia.Tests
         static readonly string Photo = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/FendeniaServer/photos/can.jpg"));
 
         [Fact]
-        public void Job16_NoticesAndNewsOpenTheirDetailsAndACommunicationsPushOpensTheList()
+        public void NoticesAndNewsOpenTheirDetailsAndACommunicationsPushOpensTheList()
         {
             using var phone = Roccalta();
             phone.Send("tab Messaggi");
@@ -52,7 +52,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job17_ServicesListShowsCalendarReportsAndAnActivatedServiceWithItsChildren()
+        public void ServicesListShowsCalendarReportsAndAnActivatedServiceWithItsChildren()
         {
             using var phone = Valfiorita();
             phone.Send("tab Servizi");
@@ -74,7 +74,7 @@ namespace Fendenia.Tests
             Assert.Contains("Ecosportello", list);
             Assert.Contains("Prenota un ritiro", list);
 
-            // Job 18: after a logout the token comes back as the page's cookie, found when it loads.
+            // After a logout the token comes back as the page's cookie, found when it loads.
             phone.Tap("\"Ecosportello\"");
             phone.Send("js logout");
             phone.Send("wait");
@@ -89,7 +89,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job18_TheServicePageCallsReachTheApp()
+        public void TheServicePageCallsReachTheApp()
         {
             using var phone = Roccalta();
             phone.Send("tab Servizi");
@@ -117,7 +117,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job19_CalendarWeeksBinInfoAndTheReminderNotificationOpensIt()
+        public void CalendarWeeksBinInfoAndTheReminderNotificationOpensIt()
         {
             using var phone = Valfiorita();
             phone.Send("tab Servizi");
@@ -139,7 +139,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job20_NotificationSettingsClearAndScheduleAlarmsAndMuteBins()
+        public void NotificationSettingsClearAndScheduleAlarmsAndMuteBins()
         {
             using var phone = Roccalta();
             phone.Send("tab Servizi");
@@ -159,7 +159,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job21_EnvironmentalReportIsSentWithItsCategoryAndThanked()
+        public void EnvironmentalReportIsSentWithItsCategoryAndThanked()
         {
             using var phone = Valfiorita();
             phone.Send("tab Servizi");
@@ -179,7 +179,7 @@ namespace Fendenia.Tests
         }
 
         [Fact]
-        public void Job22_PersonalCodeIsScannedShownAsBarcodeAndDeleted()
+        public void PersonalCodeIsScannedShownAsBarcodeAndDeleted()
         {
             using var phone = Roccalta();
             phone.Send("tab Servizi");
