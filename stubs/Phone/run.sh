@@ -12,7 +12,7 @@ phone="$root/stubs/Phone/bin/Debug/net10.0/Phone.dll"
 server="$root/stubs/FendeniaServer/bin/Debug/net10.0/FendeniaServer.dll"
 
 # Build when an output is missing or a source is newer than it.
-if [ ! -f "$phone" ] || [ ! -f "$server" ] || [ -n "$(find "$root/002_Fendenia" "$root/003_FendeniaDroid" "$root/stubs" -newer "$phone" \
+if [ ! -f "$phone" ] || [ ! -f "$server" ] || [ -n "$(find "$root/Fendenia" "$root/FendeniaDroid" "$root/stubs" -newer "$phone" \
         \( -name '*.cs' -o -name '*.xaml' -o -name '*.csproj' -o -name '*.json' \) -not -path '*/bin/*' -not -path '*/obj/*' | head -1)" ]; then
     dotnet build "$root/stubs/Phone/Phone.csproj" -v q -nologo >&2
     dotnet build "$root/stubs/FendeniaServer/FendeniaServer.csproj" -v q -nologo >&2

@@ -198,7 +198,7 @@ namespace Fendenia.Tests
             Assert.Contains("\"Tappo\" | \"Plastica e metalli\"", phone.Send("screen"));
             phone.Send("back");
 
-            phone.Send("photo " + Path.Combine(Root, "003_FendeniaDroid", "Resources", "mipmap", "ic_launcher.png"));
+            phone.Send("photo " + Path.Combine(Root, "FendeniaDroid", "Resources", "mipmap", "ic_launcher.png"));
             phone.Tap("\"Procedi\"");
             AfterPolling(phone, "page: MonocoloNotFound");
             phone.Tap("\"Procedi\"");
