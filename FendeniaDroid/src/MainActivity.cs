@@ -205,7 +205,7 @@ namespace Fendenia.Droid
 			{
 				bool isGreen = false;
 				
-				// If "isgreen" is absent the flag stays false. It is sent as "True" or "False".
+				// If the bool extra "isgreen" is absent the flag stays false. It is passed on as "True" or "False".
 				if (extras.ContainsKey("isgreen"))
                     isGreen = extras.GetBoolean("isgreen");
 
