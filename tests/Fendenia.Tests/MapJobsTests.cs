@@ -1,8 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using Fendenia.Api;
+using Fendenia.Api.Input;
+using Fendenia.Api.Output;
 using Fendenia.Models.Pref;
 using Fendenia.Utils.PoiUtils;
+using Fendenia.ViewModel;
+using Fendenia.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -168,6 +174,35 @@ namespace Fendenia.Tests
                 MessagingCenter.Unsubscribe<string, int>(me, "PoisNotUpdated");
             }
         }
+
+        [Fact]
+        public void ALateInfoPageOfAnotherPointLeavesTheOpenCardAsItIs()
+        {
+            foreach (var (map, details) in SearchJobsTests.OnMain(() =>
+            {
+                var home = new MappeHome();
+                var poiMap = new MappaPoi();
+                return new (IApiCallback, MapsPoiDetailsVM)[]
+                {
+                    (home, ((MapsHomeVM)home.BindingContext).PoiDetailsBC),
+                    (poiMap, ((MapsVM)poiMap.BindingContext).PoiDetailsBC),
+                };
+            }))
+            {
+                // Point 1 was tapped, then point 2, whose page came back first.
+                SearchJobsTests.OnMain(() =>
+                {
+                    details.PoiId = 2;
+                    map.OnApiCallComplete(PoiInfoPage(2), HttpStatusCode.OK, new ApiInfoPageOutput { content = "Punto 2" });
+                    map.OnApiCallComplete(PoiInfoPage(1), HttpStatusCode.OK, new ApiInfoPageOutput { content = "Punto 1" });
+                    return 0;
+                });
+                Assert.Equal("Punto 2", details.ExtendedInfo);
+            }
+        }
+
+        static ApiInfoPageInput PoiInfoPage(int poiId) =>
+            new ApiInfoPageInput { templateType = (int)ApiInfoPageType.SCHEDA_INFORMATIVA_POI, poiId = poiId };
 
         static void Filter(PhoneRun phone, string bin)
         {

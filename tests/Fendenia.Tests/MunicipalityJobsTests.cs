@@ -213,6 +213,10 @@ namespace Fendenia.Tests
             phone.Send("back");
             Assert.Contains("Starte die App neu", phone.Send("screen"));
             phone.Tap("\"OK\"");
+            // A page opened before the restart takes the new language too.
+            phone.Tap("\"Lingua\"");
+            Assert.Contains("text \"Einstellungen\"", phone.Send("screen"));
+            phone.Send("back");
             phone.Send("restart");
             Assert.Contains("tab bar: [Suchen] | Gemeinde", phone.Send("screen"));
         }

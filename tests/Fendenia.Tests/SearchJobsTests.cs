@@ -321,7 +321,7 @@ namespace Fendenia.Tests
         });
 
         // Runs on the main thread of the Android head started in process; returns the result.
-        static T OnMain<T>(Func<T> run)
+        internal static T OnMain<T>(Func<T> run)
         {
             Assert.NotNull(SilentServer.Value);
             Assert.NotNull(AndroidHead.Activity);

@@ -856,6 +856,11 @@ namespace Fendenia.Views
 
         private void OnApiCallCompleteInfoPagePoi(ApiInfoPageInput input, HttpStatusCode result, ApiInfoPageOutput output)
         {
+            // An answer for another point (or for a card cleared to PoiId 0 while the download
+            // ran) is dropped instead of being shown on the open card.
+            if (input.poiId != this.currentBC.PoiDetailsBC.PoiId)
+                return;
+
             // ExtendedInfo is reset first so that any failed download leaves the field empty
             // rather than showing an older point's text.
             this.currentBC.PoiDetailsBC.ExtendedInfo = null;
@@ -877,11 +882,6 @@ namespace Fendenia.Views
                 Logger.Log(Logger.LogSeverity.ERROR, TAG, "OnApiCallCompleteInfoPage", "content is null or empty");
                 return;
             }
-
-            // PoiId 0 means the details were cleared while the download ran. The late result is
-            // then dropped instead of being shown on a closed card.
-            if (this.currentBC.PoiDetailsBC.PoiId == 0)
-                return;
 
             this.currentBC.PoiDetailsBC.ExtendedInfo = output.content;
         }

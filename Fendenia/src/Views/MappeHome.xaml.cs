@@ -1130,6 +1130,10 @@ namespace Fendenia.Views
 
         private void OnApiCallCompleteInfoPagePoi(ApiInfoPageInput input, HttpStatusCode result, ApiInfoPageOutput output)
         {
+            // potrebbe tornare dopo che ha cliccato su altro poi
+            if (input.poiId != mapBC.PoiDetailsBC.PoiId)
+                return;
+
             // Cleared before the checks so a failed request does not leave the previous POI's text
             // on screen.
             mapBC.PoiDetailsBC.ExtendedInfo = null;
@@ -1149,10 +1153,6 @@ namespace Fendenia.Views
                 Logger.Log(Logger.LogSeverity.ERROR, TAG, "OnApiCallCompleteInfoPagePoi", "content is null or empty");
                 return;
             }
-
-            // potrebbe tornare dopo che ha cliccato su altro poi
-            if (0 == mapBC.PoiDetailsBC.PoiId)
-                return;
 
             // visualizza in riquadro di testo
             mapBC.PoiDetailsBC.ExtendedInfo = output.content;

@@ -21,7 +21,7 @@ namespace Fendenia.Utils.Localization
 
         public TranslateExtension()
         {
-            if (ci == null)
+            if (ci == null || ci.Name != LangUtils.GetSelectedLang())
                 ci = new CultureInfo(LangUtils.GetSelectedLang());
         }
 

@@ -150,8 +150,8 @@ namespace Fendenia.Droid.Utils.Notifications
 		}
 
 		/// <summary>
-		/// Changes the importance of the already registered calendar channel. The enable flag maps
-		/// to the importance values exactly as written below.
+		/// Changes the importance of the already registered calendar channel: enabled is the Max it
+		/// is created with, disabled is None.
 		/// </summary>
 		public static void EnableCalendarNotificationChannel(Context ctx, bool enable) {
 			if (Build.VERSION.SdkInt < BuildVersionCodes.O)
@@ -161,7 +161,7 @@ namespace Fendenia.Droid.Utils.Notifications
 			NotificationManager nm = (NotificationManager)ctx.GetSystemService(Context.NotificationService)!;
 			// The channel must already exist, otherwise this is null and the next line throws.
 			NotificationChannel channel = nm.GetNotificationChannel(NOTIF_CHANNEL_CALENDAR)!;
-			if (enable)
+			if (!enable)
 			{
 				channel.Importance = NotificationImportance.None; // Disable
 			} else
