@@ -152,7 +152,7 @@ namespace Fendenia.Tests
             phone.Do("toggle", "switch off");
             Assert.Contains("CALENDAR_ALARM", phone.Send("alarms"));
 
-            foreach (string bin in new[] { "Organico", "Plastica e metalli", "Secco residuo" })
+            foreach (string bin in new[] { "Ingombranti", "Organico", "Plastica e metalli", "Secco residuo" })
                 phone.Send("toggle " + (int.Parse(Line(phone.Send("screen"), bin).Split(' ')[0]) + 1));
             phone.Send("fire-alarm");
             Assert.Contains("no notifications", phone.Send("notifications"));
