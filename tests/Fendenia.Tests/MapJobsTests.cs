@@ -150,6 +150,7 @@ namespace Fendenia.Tests
             int notUpdated = 0;
             object me = new object();
             MessagingCenter.Subscribe<string, int>(me, "PoisNotUpdated", (s, a) => notUpdated++);
+            string apiUrl = Environment.GetEnvironmentVariable("FENDENIA_API_URL");
             Environment.SetEnvironmentVariable("FENDENIA_API_URL", "http://127.0.0.1:9");
             try
             {
@@ -170,7 +171,7 @@ namespace Fendenia.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("FENDENIA_API_URL", null);
+                Environment.SetEnvironmentVariable("FENDENIA_API_URL", apiUrl); // the in-process tests' silent server stays
                 MessagingCenter.Unsubscribe<string, int>(me, "PoisNotUpdated");
             }
         }
